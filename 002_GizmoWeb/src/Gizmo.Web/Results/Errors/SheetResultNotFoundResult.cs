@@ -1,0 +1,16 @@
+using Jalbebex.Gizmo.Web.Results;
+
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Net;
+
+namespace Jalbebex.Gizmo.Web.Results.Errors
+{ 
+    [SuppressMessage("Microsoft.Design", "CA1063: Implement IDisposable correctly", Justification = "Dispose is inherited.")]
+    public class SheetResultNotFoundResult : ErrorCodeResult
+    {
+        public SheetResultNotFoundResult() : base(HttpStatusCode.NotFound, ErrorCodes.SheetResultNotFound)
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+namespace DevExpress.Xpf.DataAccess.Native.Editors {
+    public class Stub {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace DevExpress.Xpf.DataAccess.Native.Editors {
+    public class TableNameChangedEventArgs : EventArgs {
+        public string OldName { get; set; }
+
+        public TableNameChangedEventArgs(string oldName) {
+            OldName = oldName;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Runtime.InteropServices;
+
+namespace CSUACSelfElevation
+{
+    [StructLayoutAttribute(LayoutKind.Sequential)]
+    internal struct TOKEN_ELEVATION
+    {
+        public int TokenIsElevated;
+    }
+}

@@ -1,0 +1,6 @@
+namespace Jalbebex.Launcher.Core
+{
+    public delegate void GroupButtonClickHandler(
+        object sender,
+        GroupButtonClickArgs args);
+}

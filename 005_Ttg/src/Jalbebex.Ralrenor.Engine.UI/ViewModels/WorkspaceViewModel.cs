@@ -1,0 +1,40 @@
+using System;
+using Jalbebex.Ralrenor.Engine.Core;
+
+namespace Jalbebex.Ralrenor.Engine.UI.ViewModels
+{
+    public abstract class WorkspaceViewModel : ViewModelBase, IRequestSwitchWorkspace, IClosable
+    {
+        public event EventHandler<SwitchWorkspaceEventArgs> RequestSwitchWorkspace;
+        
+        protected WorkspaceViewModel()
+        {
+            Title = GetType().ToString();
+        }
+
+        public abstract bool CanClose
+        {
+            get;
+        }
+
+        public virtual bool Close()
+        {
+            RaiseRequestClose();
+            return true;
+        }
+
+        protected void SwitchWorkspace(WorkspaceViewModel workspace)
+        {
+            OnRequestSwitchWorkspace(workspace);
+        }
+
+        private void OnRequestSwitchWorkspace(WorkspaceViewModel workspace)
+        {
+            EventHandler<SwitchWorkspaceEventArgs> handler = RequestSwitchWorkspace;
+            if (handler != null)
+            {
+                handler(this, new SwitchWorkspaceEventArgs(workspace));
+            }
+        }
+    }
+}

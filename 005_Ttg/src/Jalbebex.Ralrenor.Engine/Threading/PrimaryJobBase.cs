@@ -1,0 +1,7 @@
+namespace Jalbebex.Ralrenor.Engine.Threading
+{
+    public abstract class PrimaryJobBase
+    {
+        public static PrimaryJobBase Current { get; protected set; }
+    }
+}

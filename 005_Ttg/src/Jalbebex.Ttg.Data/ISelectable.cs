@@ -1,0 +1,7 @@
+namespace Jalbebex.Ttg.Data
+{
+    public interface ISelectable
+    {
+        bool IsSelected { get; set; }
+    }
+}

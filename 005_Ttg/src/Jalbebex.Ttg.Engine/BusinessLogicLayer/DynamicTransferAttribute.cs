@@ -1,0 +1,10 @@
+using System;
+
+
+namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
+{
+    [AttributeUsage(AttributeTargets.Property)]
+    public class DynamicTransferAttribute : Attribute
+    {
+    }
+}

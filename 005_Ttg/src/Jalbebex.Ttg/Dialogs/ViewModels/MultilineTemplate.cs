@@ -1,0 +1,17 @@
+namespace Jalbebex.Ttg.Dialogs.ViewModels
+{
+    public enum PlaceholderTokenType
+    {
+        StaticText,
+
+        DatabaseField,
+
+        GenderText,
+
+        List,
+
+        SpecialList,
+
+        Code
+    }
+}

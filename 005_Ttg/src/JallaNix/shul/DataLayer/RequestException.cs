@@ -1,0 +1,54 @@
+using Jalbebex.Ttg.Text.Resources;
+using System;
+using System.Runtime.Serialization;
+namespace Jalbebex.Ttg.Engine.DataLayer
+{
+
+    /// <summary>
+    /// Represents the exception that is thrown when a web request fails.
+    /// </summary>
+    [Serializable]
+    public sealed class RequestException : System.Exception
+    {
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RequestException"/> class.
+        /// </summary>
+        public RequestException()
+            : base(Strings.PathNotValid)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RequestException"/> class with a specified error message.
+        /// </summary>
+        /// <param name="message">The error message that explains the reason for the exception.</param>
+        public RequestException(string message)
+            : base(message)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RequestException"/> class with a specified error message
+        /// and a reference to the inner exception that is the cause of this exception.
+        /// </summary>
+        /// <param name="message">The error message that explains the reason for the exception.</param>
+        /// <param name="innerException">The exception that is the cause of the current exception, or a null reference
+        /// (Nothing in Visual Basic) if no inner exception is specified.</param>
+        public RequestException(string message, System.Exception innerException)
+            : base(message, innerException)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RequestException"/> class with serialized data.
+        /// </summary>
+        /// <param name="info">The System.Runtime.Serialization.SerializationInfo that holds the serialized object data about the exception being thrown.</param>
+        /// <param name="context">The System.Runtime.Serialization.StreamingContext that contains contextual information about the source or destination.</param>
+        protected RequestException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+
+namespace Jalbebex.Ttg.BusinessLogicLayer.VirtualModels {
+  public sealed class TextModuleData : DynamicModel {
+    public TextModuleData(TextModule textModule) : base(textModule) {}
+  }
+}

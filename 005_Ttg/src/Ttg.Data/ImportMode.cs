@@ -1,0 +1,9 @@
+namespace Jalbebex.Ttg.Data
+{
+    public enum ImportMode
+    {
+        New,
+        Update,
+        Full
+    }
+}

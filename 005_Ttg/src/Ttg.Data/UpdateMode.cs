@@ -1,0 +1,8 @@
+namespace Jalbebex.Ttg.Data
+{
+    public enum UpdateMode
+    {
+        Append,
+        Override
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Data;
+using Jalbebex.Ralrenor.Engine.Diagnostics;
+
+
+namespace Jalbebex.Ralrenor.Data
+{
+   public abstract class DatabaseFormat
+   {
+      public abstract bool Load(string path, out DataTable table);
+
+      #region Constructors
+
+      protected DatabaseFormat(string title, string filter)
+      {
+         Release.Validate<ArgumentNullException>(title != null);
+         Release.Validate<ArgumentNullException>(filter != null);
+
+         Title = title;
+         Filter = filter;
+      }
+
+      #endregion
+
+      #region Properties
+
+      public string Title { get; private set; }
+
+      public string Filter { get; private set; }
+      public bool HasHeaders { get; set; }
+
+      #endregion
+   }
+}

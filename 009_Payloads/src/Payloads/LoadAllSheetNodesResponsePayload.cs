@@ -1,0 +1,14 @@
+using System;
+
+using Jalbebex.Gizmo.Web;
+
+using Jalbebex.Gizmo.Storage.Models;
+
+namespace Jalbebex.Everywhere.Core.Payloads
+{
+    public sealed class LoadAllSheetNodesResponsePayload : Payload
+    {
+        public Guid SheetId { get; set; }
+        public SheetNode[] SheetNodes { get; set; }
+    }
+}
