@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 
 using Jalbebex.Deployment.Installer.Framework;
@@ -22,6 +23,9 @@ namespace Jalbebex.Deployment.Installer
         [STAThread]
         private static void Main()
         {
+            // Code page 858 (zip entry names, RemoveInstaller.bat)
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+
             using (var ewh = new EventWaitHandle(false, EventResetMode.AutoReset, "Global\\Jalbebex.Installer", out var createdNew))
             {
                 if (!createdNew && !ewh.WaitOne(3000, false))

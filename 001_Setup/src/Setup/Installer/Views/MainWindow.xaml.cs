@@ -20,7 +20,7 @@ namespace Jalbebex.Deployment.Installer.Views
 
         public MainWindow()
         {
-            string assemblyLocation = Assembly.GetExecutingAssembly().Location;
+            string assemblyLocation = MainWindowViewModel.InstallerFilePath;
             string xmlFilePath = Path.ChangeExtension(assemblyLocation, ".xml");
 
             if (!File.Exists(xmlFilePath))

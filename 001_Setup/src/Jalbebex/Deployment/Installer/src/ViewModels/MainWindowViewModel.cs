@@ -46,6 +46,16 @@ namespace Jalbebex.Deployment.Installer.ViewModels
         public string ApplicationExecutable { get; private set; }
         public string ApplicationIcon { get; private set; }
 
+        // The installer's own file: the executable when published as a single file (its assembly has no location then).
+        public static string InstallerFilePath
+        {
+            get
+            {
+                var location = Assembly.GetExecutingAssembly().Location;
+                return string.IsNullOrEmpty(location) ? Environment.ProcessPath : location;
+            }
+        }
+
         public PageViewModel CurrentPage
         {
             get { return currentPage; }
@@ -149,12 +159,13 @@ namespace Jalbebex.Deployment.Installer.ViewModels
                     lmKey.DeleteSubKeyTree(registryKeyPath);
 
                     var cmdFilePath = Path.Combine(installLocation, "RemoveInstaller.bat");
-                    var contents = string.Format(":Repeat\r\ndel \"{0}\"\r\nif exist \"{0}\" goto Repeat\r\ndel \"{1}\"\r\ndel \"{2}\"\r\nrd \"{3}\"", Assembly.GetExecutingAssembly().Location,
-                        Path.ChangeExtension(Assembly.GetExecutingAssembly().Location, ".xml"), cmdFilePath, installLocation);
+                    var contents = string.Format(":Repeat\r\ndel \"{0}\"\r\nif exist \"{0}\" goto Repeat\r\ndel \"{1}\"\r\ndel \"{2}\"\r\nrd \"{3}\"", InstallerFilePath,
+                        Path.ChangeExtension(InstallerFilePath, ".xml"), cmdFilePath, installLocation);
                     File.WriteAllText(cmdFilePath, contents, Encoding.GetEncoding(858));
                     using (var process = new Process())
                     {
                         process.StartInfo.FileName = cmdFilePath;
+                        process.StartInfo.UseShellExecute = true;
                         process.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                         process.Start();
                     }
@@ -178,7 +189,7 @@ namespace Jalbebex.Deployment.Installer.ViewModels
 
         private void LoadConfiguration()
         {
-            var path = Path.ChangeExtension(Assembly.GetExecutingAssembly().Location, ".xml");
+            var path = Path.ChangeExtension(InstallerFilePath, ".xml");
             var document = XDocument.Load(path);
             var root = document.Root;
             if (root == null)

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using System.Windows;
@@ -205,7 +206,7 @@ namespace Jalbebex.Deployment.Installer.ViewModels
                 if (!IsInstallation)
                     Directory.CreateDirectory(Path.Combine(TargetFolder, "Data"));
 
-                var installerFilePath = Assembly.GetExecutingAssembly().Location;
+                var installerFilePath = MainWindowViewModel.InstallerFilePath;
                 if (Path.GetDirectoryName(installerFilePath) == null)
                     throw new InvalidStateException("Das Verzeichnis des Installationsprogramms konnte nicht ermittelt werden.");
 
@@ -314,10 +315,11 @@ namespace Jalbebex.Deployment.Installer.ViewModels
 
                 registryKey.Close();
 
-                Dispatcher.CurrentDispatcher.Invoke(() => MainWindowViewModel.CurrentPage.GotoNextPageCommand.Execute(parameter));
+                System.Windows.Application.Current.Dispatcher.Invoke(() => MainWindowViewModel.CurrentPage.GotoNextPageCommand.Execute(parameter));
             });
 
             GotoNextPageCommand.Execute(parameter);
+            task.ContinueWith(t => System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => ExceptionDispatchInfo.Throw(t.Exception.InnerException))), TaskContinuationOptions.OnlyOnFaulted);
             task.Start();
         }
 
