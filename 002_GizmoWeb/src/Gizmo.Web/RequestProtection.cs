@@ -14,6 +14,11 @@ namespace Jalbebex.Gizmo.Web
         public long Salt { get; }
         public long Nonce { get; private set; }
 
+        public RequestProtection(long salt)
+            : this(salt, 0)
+        {
+        }
+
         public RequestProtection(long salt, long nonce)
         {
             this.Salt = salt;
