@@ -38,7 +38,7 @@ namespace Jalbebex.Gizmo.Web
 
             var toSign = string.Concat(
                 request.Method.ToUpper(), "\n",
-                request.Headers["ContentEncoding"].FirstOrDefault(), "\n",
+                request.Headers["Content-Encoding"].FirstOrDefault(), "\n",
                 request.ContentLength, "\n",
                 contentMd5, "\n",
                 request.ContentType, "\n",

@@ -91,7 +91,7 @@ namespace Jalbebex.Copernicus.Api
         /// <returns>A <see cref="Task{LoginPayload}"/> representing the asynchronous operation to request the login information.</returns>
         public async Task<(Guid? accountId, string passwordPrf, Byte[] passwordSalt, int passwordIterationCount)> RequestLoginAsync(string accountName)
         {
-            Dictionary<string, string> urlParams = new Dictionary<string, string> { { nameof(accountName), accountName } };
+            Dictionary<string, string> urlParams = new Dictionary<string, string> { { nameof(accountName), Uri.EscapeDataString(accountName) } };
             RequestLoginResponsePayload responsePayload = (await base.ExecuteAsync<RequestLoginResponsePayload>(HttpMethod.Get, "RequestLogin", urlParams)).Item2;
             return (responsePayload.AccountId, responsePayload.PasswordPrf, responsePayload.PasswordSalt, responsePayload.PasswordIterationCount);
         }

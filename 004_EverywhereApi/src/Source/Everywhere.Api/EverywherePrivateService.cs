@@ -279,12 +279,10 @@ namespace Jalbebex.Everywhere.Api {
         public async Task SaveSheetNodesAsync(Guid sheetId, SheetNode[] sheetNodes) {
             try {
                 this.requestProtection.BeginRequest();
-                foreach (var sheetNode in sheetNodes) {
-                    sheetNode.SchoolState = null;
-                    sheetNode.SchoolNumber = null;
-                    sheetNode.SheetId = null;
-                }
-                var payload = new SaveSheetNodesRequestPayload { SheetId = sheetId, SheetNodes = sheetNodes };
+                var payload = new SaveSheetNodesRequestPayload {
+                    SheetId = sheetId,
+                    SheetNodes = sheetNodes.Select(sheetNode => new SheetNode { NodeId = sheetNode.NodeId, TypeId = sheetNode.TypeId, ParentId = sheetNode.ParentId, Index = sheetNode.Index, Content = sheetNode.Content }).ToArray()
+                };
                 var headers = new Dictionary<string, string> {
                     { "requestSalt", this.requestProtection.Salt.ToString() },
                     { "requestNonce", this.requestProtection.Nonce.ToString() }
@@ -381,13 +379,11 @@ namespace Jalbebex.Everywhere.Api {
         public async Task SaveSheetValuesAsync(Guid sheetId, byte[] studentHash, SheetValue[] sheetValues) {
             try {
                 this.requestProtection.BeginRequest();
-                foreach (var sheetValue in sheetValues) {
-                    sheetValue.SchoolState = null;
-                    sheetValue.SchoolNumber = null;
-                    sheetValue.SheetId = null;
-                    sheetValue.StudentHash = null;
-                }
-                var payload = new SaveSheetValuesRequestPayload { SheetId = sheetId, StudentHash = studentHash, SheetValues = sheetValues };
+                var payload = new SaveSheetValuesRequestPayload {
+                    SheetId = sheetId,
+                    StudentHash = studentHash,
+                    SheetValues = sheetValues.Select(sheetValue => new SheetValue { NodeId = sheetValue.NodeId, Content = sheetValue.Content }).ToArray()
+                };
                 var headers = new Dictionary<string, string> {
                     { "requestSalt", this.requestProtection.Salt.ToString() },
                     { "requestNonce", this.requestProtection.Nonce.ToString() }
