@@ -1,0 +1,7 @@
+// Stand-in for DevExpress.Xpf.Charts (DevExpress.Xpf.Charts.v18.2): plain state, no rendering.
+namespace DevExpress.Xpf.Charts
+{
+    public class SeriesPoint : System.Windows.DependencyObject
+    {
+    }
+}

@@ -1,0 +1,7 @@
+// Stand-in for DevExpress.Xpf.Editors (DevExpress.Xpf.Core.v18.2): plain state, no rendering.
+namespace DevExpress.Xpf.Editors
+{
+    public class EditValueChangedEventArgs : System.Windows.RoutedEventArgs
+    {
+    }
+}
