@@ -1,7 +1,9 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): a band of columns.
+using System.Windows;
+
 namespace DevExpress.Xpf.Grid
 {
-    public abstract class BandBase : System.Windows.DependencyObject
+    public abstract class BandBase : DependencyObject
     {
     }
 }

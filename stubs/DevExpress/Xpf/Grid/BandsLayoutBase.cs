@@ -1,7 +1,9 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): the band layout of a view.
+using System.Windows;
+
 namespace DevExpress.Xpf.Grid
 {
-    public abstract class BandsLayoutBase : System.Windows.DependencyObject
+    public abstract class BandsLayoutBase : DependencyObject
     {
     }
 }

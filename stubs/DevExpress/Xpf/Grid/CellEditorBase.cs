@@ -1,7 +1,10 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): the element of one cell.
+using System.Windows.Controls;
+
 namespace DevExpress.Xpf.Grid
 {
-    public class CellEditorBase : System.Windows.Controls.Control
+    public class CellEditorBase : Control
     {
+        public RowData RowData { get; set; }
     }
 }

@@ -1,7 +1,23 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): tells which cell value was changed.
+using System.Windows;
+
 namespace DevExpress.Xpf.Grid
 {
-    public class CellValueChangedEventArgs : System.Windows.RoutedEventArgs
+    public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
+
+    public class CellValueChangedEventArgs : RoutedEventArgs
     {
+        public CellValueChangedEventArgs(object row, GridColumn column, object value)
+        {
+            Row = row;
+            Column = column;
+            Value = value;
+        }
+
+        public object Row { get; }
+
+        public GridColumn Column { get; }
+
+        public object Value { get; }
     }
 }

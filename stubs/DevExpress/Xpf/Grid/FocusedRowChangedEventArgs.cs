@@ -1,7 +1,20 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): tells which row got the focus.
+using System.Windows;
+
 namespace DevExpress.Xpf.Grid
 {
-    public class FocusedRowChangedEventArgs : System.Windows.RoutedEventArgs
+    public delegate void FocusedRowChangedEventHandler(object sender, FocusedRowChangedEventArgs e);
+
+    public class FocusedRowChangedEventArgs : RoutedEventArgs
     {
+        public FocusedRowChangedEventArgs(object oldRow, object newRow)
+        {
+            OldRow = oldRow;
+            NewRow = newRow;
+        }
+
+        public object OldRow { get; }
+
+        public object NewRow { get; }
     }
 }

@@ -1,7 +1,54 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): a table view of a grid: format conditions, summary and selection settings.
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Input;
+using DevExpress.Xpf.Grid.ConditionalFormatting;
+
 namespace DevExpress.Xpf.Grid
 {
     public class TableView : GridViewBase
     {
+        private DataViewBehavior behavior;
+
+        public event FocusedRowChangedEventHandler FocusedRowChanged;
+
+        public event CellValueChangedEventHandler CellValueChanged;
+
+        public event ShowingEditorEventHandler ShowingEditor;
+
+        public ObservableCollection<FormatCondition> FormatConditions { get; } = new ObservableCollection<FormatCondition>();
+
+        public bool ShowTotalSummary { get; set; }
+
+        public bool PrintAutoWidth { get; set; } = true;
+
+        public int FocusedRowHandle { get; set; } = GridControl.InvalidRowHandle;
+
+        protected internal TableViewBehavior TableViewBehavior
+        {
+            get { return (TableViewBehavior)(behavior ?? (behavior = CreateViewBehavior())); }
+        }
+
+        protected virtual DataViewBehavior CreateViewBehavior()
+        {
+            return new TableViewBehavior(this);
+        }
+
+        public void SelectRow(int rowHandle)
+        {
+            var oldRow = Grid?.GetRow(FocusedRowHandle);
+            FocusedRowHandle = rowHandle;
+            FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, Grid?.GetRow(rowHandle)));
+        }
+
+        public TableViewHitInfo CalcHitInfo(DependencyObject element)
+        {
+            return new TableViewHitInfo(TableViewHitTest.None, GridControl.InvalidRowHandle);
+        }
+
+        public int GetRowHandleByMouseEventArgs(MouseEventArgs e)
+        {
+            return GridControl.InvalidRowHandle;
+        }
     }
 }

@@ -4,5 +4,7 @@ namespace DevExpress.XtraReports.UI
     public abstract class Band : XRControl
     {
         public abstract BandKind BandKind { get; }
+
+        public PageBreak PageBreak { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for DevExpress.XtraReports.UI (DevExpress.XtraReports.v18.2): a report control with its plain properties and child controls; nothing is drawn.
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using DevExpress.XtraPrinting;
@@ -126,6 +127,17 @@ namespace DevExpress.XtraReports.UI
                 while (control != null && !(control is XtraReport))
                     control = control.Parent;
                 return (XtraReport)control;
+            }
+        }
+
+        public IEnumerable<T> AllControls<T>() where T : XRControl
+        {
+            foreach (var child in Controls)
+            {
+                if (child is T)
+                    yield return (T)child;
+                foreach (var grandChild in child.AllControls<T>())
+                    yield return grandChild;
             }
         }
 

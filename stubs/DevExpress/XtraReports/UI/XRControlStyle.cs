@@ -20,6 +20,8 @@ namespace DevExpress.XtraReports.UI
 
         public BorderSide Borders { get; set; }
 
+        public BorderDashStyle BorderDashStyle { get; set; }
+
         public PaddingInfo Padding { get; set; }
 
         public TextAlignment TextAlignment { get; set; }

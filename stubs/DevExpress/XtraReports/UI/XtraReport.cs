@@ -109,17 +109,7 @@ namespace DevExpress.XtraReports.UI
         public XRControl FindControl(string name, bool ignoreCase)
         {
             var comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-            return Bands.SelectMany(band => Descendants(band)).FirstOrDefault(control => string.Equals(control.Name, name, comparison));
-        }
-
-        private static IEnumerable<XRControl> Descendants(XRControl control)
-        {
-            foreach (var child in control.Controls)
-            {
-                yield return child;
-                foreach (var grandChild in Descendants(child))
-                    yield return grandChild;
-            }
+            return Bands.SelectMany(band => band.AllControls<XRControl>()).FirstOrDefault(control => string.Equals(control.Name, name, comparison));
         }
 
         public void SaveLayout(string path)
@@ -187,7 +177,7 @@ namespace DevExpress.XtraReports.UI
                 ? ((IEnumerable)DataSource).Cast<object>().Count()
                 : 1;
             for (var row = 0; row < rowCount; row++)
-                builder.Place(Bands[BandKind.Detail]);
+                builder.Place(Bands[BandKind.Detail], row == 0, row == rowCount - 1);
             foreach (var footer in Bands.OfType<GroupFooterBand>())
                 builder.Place(footer);
             builder.Place(Bands[BandKind.ReportFooter]);
@@ -260,6 +250,7 @@ namespace DevExpress.XtraReports.UI
             private readonly float contentHeight;
             private CompositeBrick content;
             private float y;
+            private bool pendingBreak;
 
             public PageBuilder(XtraReport report)
             {
@@ -276,17 +267,19 @@ namespace DevExpress.XtraReports.UI
                 }
             }
 
-            public void Place(Band band)
+            public void Place(Band band, bool first = true, bool last = true)
             {
                 if (band == null || !band.Visible)
                     return;
-                if (content == null || (y > 0 && y + band.HeightF > contentHeight - FooterHeight))
+                var breakBefore = band.PageBreak == PageBreak.BeforeBand || (band.PageBreak == PageBreak.BeforeBandExceptFirstEntry && !first);
+                if (content == null || pendingBreak || (y > 0 && (breakBefore || y + band.HeightF > contentHeight - FooterHeight)))
                     NewPage();
+                pendingBreak = false;
                 var writeInfo = new XRWriteInfo();
                 PlaceControls(band, y, writeInfo);
                 y += band.HeightF;
-                if (writeInfo.PageBreaks.Count > 0)
-                    NewPage();
+                var breakAfter = band.PageBreak == PageBreak.AfterBand || (band.PageBreak == PageBreak.AfterBandExceptLastEntry && !last);
+                pendingBreak = writeInfo.PageBreaks.Count > 0 || breakAfter;
             }
 
             private void PlaceControls(Band band, float top, XRWriteInfo writeInfo)

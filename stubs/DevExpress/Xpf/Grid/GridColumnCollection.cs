@@ -1,0 +1,14 @@
+// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): the columns of a grid, also found by field name.
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace DevExpress.Xpf.Grid
+{
+    public class GridColumnCollection : ObservableCollection<GridColumn>
+    {
+        public GridColumn this[string fieldName]
+        {
+            get { return this.FirstOrDefault(column => column.FieldName == fieldName); }
+        }
+    }
+}

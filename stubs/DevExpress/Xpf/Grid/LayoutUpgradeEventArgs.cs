@@ -1,7 +1,0 @@
-// Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): plain state, no rendering.
-namespace DevExpress.Xpf.Grid
-{
-    public class LayoutUpgradeEventArgs : System.Windows.RoutedEventArgs
-    {
-    }
-}
