@@ -1,7 +1,13 @@
-// Stand-in for DevExpress.Xpf.Charts (DevExpress.Xpf.Charts.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Charts (DevExpress.Xpf.Charts.v18.2): a point of a series.
 namespace DevExpress.Xpf.Charts
 {
-    public class SeriesPoint : System.Windows.DependencyObject
+    public class SeriesPoint
     {
+        public SeriesPoint(BarSideBySideSeries2D series)
+        {
+            Series = series;
+        }
+
+        public BarSideBySideSeries2D Series { get; }
     }
 }

@@ -1,7 +1,7 @@
-// Stand-in for DevExpress.Xpf.Charts (DevExpress.Xpf.Charts.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Charts (DevExpress.Xpf.Charts.v18.2): the look of a bar.
 namespace DevExpress.Xpf.Charts
 {
-    public class SimpleBar2DModel : System.Windows.DependencyObject
+    public class SimpleBar2DModel
     {
     }
 }

@@ -37,7 +37,9 @@ namespace DevExpress.Xpf.RichEdit
 
         public bool Modified { get; set; }
 
-        public object SpellChecker { get; set; }
+        public DevExpress.Xpf.SpellChecker.SpellChecker SpellChecker { get; set; }
+
+        public RichEditControlOptions Options { get; } = new RichEditControlOptions();
 
         public object BarManager { get; set; }
 

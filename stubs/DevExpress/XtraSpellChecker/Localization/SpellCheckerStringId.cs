@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.XtraSpellChecker.Localization (DevExpress.SpellChecker.v18.2.Core): plain state, no rendering.
+// Stand-in for DevExpress.XtraSpellChecker.Localization (DevExpress.SpellChecker.v18.2.Core): the ids of the spell checker's user texts.
 namespace DevExpress.XtraSpellChecker.Localization
 {
     public enum SpellCheckerStringId

@@ -13,7 +13,7 @@ namespace DevExpress.XtraRichEdit.API.Native
 
         public List<Section> Sections { get; }
 
-        public List<object> Tables { get; } = new List<object>();
+        public List<Table> Tables { get; } = new List<Table>();
 
         public List<object> Shapes { get; } = new List<object>();
 

@@ -15,5 +15,10 @@ namespace DevExpress.XtraRichEdit.API.Native
         public DocumentPosition End { get; }
 
         public int Length { get; }
+
+        public bool Contains(DocumentPosition position)
+        {
+            return position.ToInt() >= Start.ToInt() && position.ToInt() <= End.ToInt();
+        }
     }
 }

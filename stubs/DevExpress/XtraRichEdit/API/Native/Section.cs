@@ -18,6 +18,8 @@ namespace DevExpress.XtraRichEdit.API.Native
 
         public SectionPage Page { get; } = new SectionPage();
 
+        public SectionMargins Margins { get; } = new SectionMargins();
+
         public bool DifferentFirstPage { get; set; }
 
         public SubDocument BeginUpdateHeader(HeaderFooterType type)
@@ -45,6 +47,17 @@ namespace DevExpress.XtraRichEdit.API.Native
                 parts[type] = part = new SubDocument();
             return part;
         }
+    }
+
+    public class SectionMargins
+    {
+        public float Left { get; set; }
+
+        public float Top { get; set; }
+
+        public float Right { get; set; }
+
+        public float Bottom { get; set; }
     }
 
     public class SectionPage
