@@ -1,7 +1,7 @@
-// Stand-in for DevExpress.Xpf.Editors (DevExpress.Xpf.Core.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Editors (DevExpress.Xpf.Core.v18.2): a combo box editor.
 namespace DevExpress.Xpf.Editors
 {
-    public class ComboBoxEdit : System.Windows.Controls.Control
+    public class ComboBoxEdit : PopupBaseEdit
     {
     }
 }

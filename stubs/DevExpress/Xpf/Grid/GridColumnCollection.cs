@@ -8,7 +8,20 @@ namespace DevExpress.Xpf.Grid
     {
         public GridColumn this[string fieldName]
         {
-            get { return this.FirstOrDefault(column => column.FieldName == fieldName); }
+            get { return GetColumnByFieldName(fieldName); }
+        }
+
+        public GridColumn GetColumnByFieldName(string fieldName)
+        {
+            return this.FirstOrDefault(column => column.FieldName == fieldName);
+        }
+
+        public void BeginUpdate()
+        {
+        }
+
+        public void EndUpdate()
+        {
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): the view of a grid.
 using System.Windows;
 using System.Windows.Controls;
+using DevExpress.Xpf.Editors.Filtering;
 
 namespace DevExpress.Xpf.Grid
 {
@@ -9,7 +10,23 @@ namespace DevExpress.Xpf.Grid
         public static readonly DependencyProperty VisibleColumnsProperty =
             DependencyProperty.Register("VisibleColumns", typeof(object), typeof(GridViewBase));
 
+        public event FilterEditorEventHandler FilterEditorCreated;
+
         public GridControl Grid { get; internal set; }
+
+        public void SelectAll()
+        {
+        }
+
+        // Shows the filter criteria of the grid as text in a dialog; closing the dialog takes the text as the grid's filter.
+        public void ShowFilterEditor(GridColumn column)
+        {
+            var filterControl = new FilterControl { Text = Grid.FilterString, AcceptsReturn = true };
+            FilterEditorCreated?.Invoke(this, new FilterEditorEventArgs(filterControl));
+            var window = new Window { Title = "Filter", Content = filterControl, Width = 500, Height = 200, Owner = Window.GetWindow(this) };
+            window.Closing += (s, a) => Grid.FilterString = filterControl.Text;
+            window.ShowDialog();
+        }
 
         public void CloseEditor()
         {

@@ -6,7 +6,7 @@ using DevExpress.Xpf.Grid.ConditionalFormatting;
 
 namespace DevExpress.Xpf.Grid
 {
-    public class TableView : GridViewBase
+    public class TableView : GridViewBase, DevExpress.Xpf.Printing.IPrintableControl
     {
         private DataViewBehavior behavior;
 

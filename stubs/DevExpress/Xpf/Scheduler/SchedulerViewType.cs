@@ -1,7 +1,12 @@
-// Stand-in for DevExpress.Xpf.Scheduler (DevExpress.Xpf.Scheduler.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Scheduler (DevExpress.Xpf.Scheduler.v18.2): the views of a scheduler.
 namespace DevExpress.Xpf.Scheduler
 {
     public enum SchedulerViewType
     {
+        Day,
+        WorkWeek,
+        Week,
+        Month,
+        Timeline
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for DevExpress.XtraScheduler.Reporting (DevExpress.XtraScheduler.v18.2.Reporting): plain state, no rendering.
+// Stand-in for DevExpress.XtraScheduler.Reporting (DevExpress.XtraScheduler.v18.2.Reporting): a report of scheduler data.
+using DevExpress.XtraReports.UI;
+
 namespace DevExpress.XtraScheduler.Reporting
 {
-    public class XtraSchedulerReport : DevExpress.XtraReports.UI.XtraReport
+    public class XtraSchedulerReport : XtraReport
     {
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for DevExpress.Xpf.Scheduler.Drawing (DevExpress.Xpf.Scheduler.v18.2): plain state, no rendering.
+// Stand-in for DevExpress.Xpf.Scheduler.Drawing (DevExpress.Xpf.Scheduler.v18.2): a list of items.
+using System.Collections.ObjectModel;
+
 namespace DevExpress.Xpf.Scheduler.Drawing
 {
-    public class AssignableCollection<T> : System.Collections.ObjectModel.Collection<T>
+    public class AssignableCollection<T> : Collection<T>
     {
     }
 }
