@@ -31,23 +31,4 @@ namespace DevExpress.XtraPrinting
             return InnerBricks.ToArray();
         }
     }
-
-    public class MarginsF
-    {
-        public MarginsF(float left, float right, float top, float bottom)
-        {
-            Left = left;
-            Right = right;
-            Top = top;
-            Bottom = bottom;
-        }
-
-        public float Left { get; set; }
-
-        public float Right { get; set; }
-
-        public float Top { get; set; }
-
-        public float Bottom { get; set; }
-    }
 }

@@ -5,19 +5,4 @@ namespace DevExpress.XtraPrinting
     {
         public PdfDocumentOptions DocumentOptions { get; } = new PdfDocumentOptions();
     }
-
-    public class PdfDocumentOptions
-    {
-        public string Author { get; set; }
-
-        public string Title { get; set; }
-
-        public string Subject { get; set; }
-
-        public string Keywords { get; set; }
-
-        public string Application { get; set; }
-
-        public string Producer { get; set; }
-    }
 }

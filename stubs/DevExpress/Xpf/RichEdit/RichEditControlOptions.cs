@@ -7,13 +7,4 @@ namespace DevExpress.Xpf.RichEdit
     {
         public CommentOptions Comments { get; } = new CommentOptions();
     }
-
-    public class CommentOptions
-    {
-        public string Author { get; set; }
-
-        public bool ShowAllAuthors { get; set; }
-
-        public RichEditCommentVisibility Visibility { get; set; }
-    }
 }

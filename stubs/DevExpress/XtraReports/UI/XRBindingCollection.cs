@@ -12,20 +12,4 @@ namespace DevExpress.XtraReports.UI
             return binding;
         }
     }
-
-    public class XRBinding
-    {
-        public XRBinding(string propertyName, object dataSource, string dataMember)
-        {
-            PropertyName = propertyName;
-            DataSource = dataSource;
-            DataMember = dataMember;
-        }
-
-        public string PropertyName { get; }
-
-        public object DataSource { get; }
-
-        public string DataMember { get; }
-    }
 }

@@ -51,6 +51,8 @@ namespace DevExpress.XtraReports.UI
 
         public string StyleName { get; set; } = string.Empty;
 
+        public StylePriority StylePriority { get; } = new StylePriority();
+
         public float Angle { get; set; }
 
         public PointF LocationF { get; set; }

@@ -45,6 +45,14 @@ namespace DevExpress.XtraReports.UI
             controls.Insert(index, item);
         }
 
+        public void SetChildIndex(T item, int index)
+        {
+            controls.Remove(item);
+            var items = controls.OfType<T>().ToList();
+            var position = index < items.Count ? controls.IndexOf(items[index]) : controls.Count;
+            controls.Insert(position, item);
+        }
+
         public int IndexOf(T item)
         {
             return controls.OfType<T>().ToList().IndexOf(item);

@@ -349,22 +349,4 @@ namespace DevExpress.XtraReports.UI
             }
         }
     }
-
-    public interface IDocumentModifier
-    {
-        void AddPages(IEnumerable<Page> pages);
-    }
-
-    public enum SnappingMode
-    {
-        None,
-        SnapLines,
-        SnapToGrid,
-        SnapToGridAndSnapLines
-    }
-
-    public class DesignerOptions
-    {
-        public bool ShowExportWarnings { get; set; } = true;
-    }
 }

@@ -48,22 +48,4 @@ namespace DevExpress.XtraRichEdit.API.Native
             return part;
         }
     }
-
-    public class SectionMargins
-    {
-        public float Left { get; set; }
-
-        public float Top { get; set; }
-
-        public float Right { get; set; }
-
-        public float Bottom { get; set; }
-    }
-
-    public class SectionPage
-    {
-        public bool Landscape { get; set; }
-
-        public System.Drawing.Printing.PaperKind PaperKind { get; set; } = System.Drawing.Printing.PaperKind.A4;
-    }
 }

@@ -7,19 +7,4 @@ namespace DevExpress.XtraRichEdit.API.Native
     {
         public List<TableRow> Rows { get; } = new List<TableRow>();
     }
-
-    public class TableRow
-    {
-        public List<TableCell> Cells { get; } = new List<TableCell>();
-    }
-
-    public class TableCell
-    {
-        public TableCell(DocumentRange range)
-        {
-            Range = range;
-        }
-
-        public DocumentRange Range { get; }
-    }
 }
