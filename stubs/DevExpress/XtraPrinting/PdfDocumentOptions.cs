@@ -7,12 +7,6 @@ namespace DevExpress.XtraPrinting
 
         public string Title { get; set; }
 
-        public string Subject { get; set; }
-
-        public string Keywords { get; set; }
-
         public string Application { get; set; }
-
-        public string Producer { get; set; }
     }
 }
