@@ -2,7 +2,6 @@ namespace Jalbebex.Gizmo.Security.Crypto;
 
 using System;
 using Org.BouncyCastle.Crypto.Digests;
-using Hash = Jalbebex.Gizmo.Security.Crypto.Hash;
 
 /// <summary>
 /// MD5 hash helper.
