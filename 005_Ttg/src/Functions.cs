@@ -43,6 +43,9 @@ namespace Jalbebex.Ttg.Engine.Scripting
                 all += 1;
             }
 
+            if (all == 0.0m)
+                return 0.0m;
+
             return System.Math.Round((decimal) count*100.0m/all, 2, System.MidpointRounding.AwayFromZero);
         }
 

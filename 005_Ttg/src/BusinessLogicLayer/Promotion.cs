@@ -12,35 +12,8 @@ using Jalbebex.Ttg.Views;
 namespace Jalbebex.Ttg.Framework
 {
   /// <summary>Bietet eine Reihe von Methoden und Eigenschaften für den Datenzugriff im Zusammenhang mit der Versetzung.</summary>
-  public static class Promotion
+  public static partial class Promotion
   {
-    /// <summary>Gibt das aktuell korrekte Halbjahr anhand der abgespeicherten Daten zurück.</summary>
-    /// <returns>Der aktuell korrekte Term.</returns>
-    public static int GetCorrectTerm()
-    {
-      var now = MyDateTime.Today;
-      if (now.Month >= 8 || now.Month <= 1)
-      {
-        return 1;
-      }
-      return 2;
-    }
-
-    /// <summary>Gibt das aktuell korrekte Schuljahr anhand der abgespeicherten Daten zurück.</summary>
-    /// <returns>Das aktuell korrekte Schuljahr.</returns>
-    public static string GetCorrectSchoolYear()
-    {
-      var now = MyDateTime.Today;
-      var previousYear = string.Format("{0}/{1}", now.Year - 1, now.Year);
-      var nextYear = string.Format("{0}/{1}", now.Year, now.Year + 1);
-
-      if (now.Month >= 8)
-      {
-        return nextYear;
-      }
-      return previousYear;
-    }
-
     /// <summary>Überträgt die aktuellen Notenspiegeleinträge in die Historie.</summary>
     /// <param name="singleStudent">Der Schüler, von dessen Noten nur eine Kopie erstellt wird.</param>
     /// <param name="showProgressBar">Gibt an, ob ein Fortschrittsdialog angezeigt wird.</param>

@@ -211,7 +211,7 @@ namespace Jalbebex.Ttg.Engine.IO
                     path = directory;
                 }
 
-                string value = Debugger.IsAttached ? @"C:\Users\Developer\OneDrive - Examplesoft\Examplesoft\MainData" : Path.Combine(path, "MainData");
+                string value = Path.Combine(path, "MainData");
 
                 if (!Directory.Exists(value))
                 {

@@ -466,7 +466,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
 
             if (type == typeof(decimal) || type == typeof(decimal?))
             {
-                return "DECIMAL";
+                return "DECIMAL(18,4)";
             }
 
             if (type == typeof(byte[]))

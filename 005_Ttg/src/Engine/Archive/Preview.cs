@@ -8,18 +8,8 @@ using Jalbebex.Ttg.Engine.UI;
 
 namespace Jalbebex.Ttg.Engine.IO
 {
-    public static class Preview
+    public static partial class Preview
     {
-        public static void CleanStringForIo(ref string text)
-        {
-            if (text == null)
-            {
-                return;
-            }
-
-            text = Path.GetInvalidFileNameChars().Aggregate(text, (current, c) => current.Replace(c.ToString(), string.Empty));
-        }
-
         /// <summary>
         /// Gets an archive/preview target path.
         /// </summary>

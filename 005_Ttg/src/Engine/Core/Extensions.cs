@@ -9,5 +9,30 @@ namespace Jalbebex.Ttg.Engine.Core
         {
             return enumeration.Any(i => ReferenceEquals(i, item));
         }
+
+        public static int IndexOfReference<T>(this IList<T> list, T item)
+        {
+            for (var i = 0; i < list.Count; i++)
+            {
+                if (ReferenceEquals(list[i], item))
+                {
+                    return i;
+                }
+            }
+
+            return -1;
+        }
+
+        public static bool RemoveReference<T>(this IList<T> list, T item)
+        {
+            var index = list.IndexOfReference(item);
+            if (index < 0)
+            {
+                return false;
+            }
+
+            list.RemoveAt(index);
+            return true;
+        }
     }
 }

@@ -1,8 +1,8 @@
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.IO;
-using Jalbebex.Ralrenor.Engine.UI;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.UI;
 
-namespace Jalbebex.Ralrenor.Dialogs.ViewModels
+namespace Jalbebex.Ttg.Dialogs.ViewModels
 {
   /// <summary>
   /// Options for archiving Text-Preview-Documents

@@ -1,10 +1,11 @@
 using System;
 using System.ComponentModel;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Engine.BusinessLogicLayer;
-using Jalbebex.Ralrenor.Engine.Core;
+using System.Linq;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
+using Jalbebex.Ttg.Engine.Core;
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
   /// <summary>
   /// Hält sämtliche Verweise auf das aktuell aktive Objekt der betreffenden Kategorie.

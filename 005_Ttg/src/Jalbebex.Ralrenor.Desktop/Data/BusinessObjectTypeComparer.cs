@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
   /// <summary>
   /// Objekttypen vergleichen.

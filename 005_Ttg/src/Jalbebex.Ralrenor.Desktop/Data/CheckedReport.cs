@@ -12,17 +12,17 @@ using System.Xml;
 using System.Xml.Linq;
 using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UI;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.IO;
-using Jalbebex.Ralrenor.Engine.Network;
-using Jalbebex.Ralrenor.Engine.Security;
-using Jalbebex.Ralrenor.Engine.UI;
-using Jalbebex.Ralrenor.Framework;
-using Jalbebex.Ralrenor.IO;
-using Jalbebex.Ralrenor.ViewModels;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.Network;
+using Jalbebex.Ttg.Engine.Security;
+using Jalbebex.Ttg.Engine.UI;
+using Jalbebex.Ttg.Framework;
+using Jalbebex.Ttg.IO;
+using Jalbebex.Ttg.ViewModels;
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
   /// <summary>
   /// Dynamischer Satzbau-Baustein für den Lernsatzbericht.

@@ -2,10 +2,10 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Framework;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Framework;
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
   /// <summary>
   /// Einzelner Satz (Entry) eines "CheckedReport".

@@ -2,12 +2,12 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Windows.Input;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.IO;
-using Jalbebex.Ralrenor.Text.Resources;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Text.Resources;
 
-namespace Jalbebex.Ralrenor.Engine.UI.ViewModels
+namespace Jalbebex.Ttg.Engine.UI.ViewModels
 {
     public sealed class PlaceholderViewModel : ViewModelBase, IClosable
     {

@@ -4,10 +4,10 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.Framework;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.Framework;
 
-namespace Jalbebex.Ralrenor.Engine.UI.ViewModels
+namespace Jalbebex.Ttg.Engine.UI.ViewModels
 {
     public sealed class SpellCheckViewModel : ViewModelBase
     {

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Input;
 
-namespace Jalbebex.Ralrenor.Engine.UI.ViewModels
+namespace Jalbebex.Ttg.Engine.UI.ViewModels
 {
     public sealed class UpdateInfoViewModel : ViewModelBase
     {

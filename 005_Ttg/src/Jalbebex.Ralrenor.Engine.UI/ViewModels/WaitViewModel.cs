@@ -1,7 +1,7 @@
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
 
-namespace Jalbebex.Ralrenor.Engine.UI.ViewModels
+namespace Jalbebex.Ttg.Engine.UI.ViewModels
 {
     public sealed class WaitViewModel : ViewModelBase
     {

@@ -1,7 +1,7 @@
 using System;
-using Jalbebex.Ralrenor.Engine.Core;
+using Jalbebex.Ttg.Engine.Core;
 
-namespace Jalbebex.Ralrenor.Engine.UI.ViewModels
+namespace Jalbebex.Ttg.Engine.UI.ViewModels
 {
     public abstract class WorkspaceViewModel : ViewModelBase, IRequestSwitchWorkspace, IClosable
     {

@@ -2,10 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Jalbebex.Ralrenor.Engine.BusinessLogicLayer;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
+using Jalbebex.Ttg.Engine.Diagnostics;
 
-namespace Jalbebex.Ralrenor.Engine.Text
+namespace Jalbebex.Ttg.Engine.Text
 {
     public sealed class BusinessObjectSearch
     {

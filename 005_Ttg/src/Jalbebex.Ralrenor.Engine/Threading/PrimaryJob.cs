@@ -1,10 +1,10 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.UI;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.UI;
 
-namespace Jalbebex.Ralrenor.Engine.Threading
+namespace Jalbebex.Ttg.Engine.Threading
 {
     public sealed class PrimaryJob<TResult> : PrimaryJobBase
     {

@@ -1,4 +1,4 @@
-namespace Jalbebex.Ralrenor.Engine.Threading
+namespace Jalbebex.Ttg.Engine.Threading
 {
     public abstract class PrimaryJobBase
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Threading;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.UI;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.UI;
 
-namespace Jalbebex.Ralrenor.Engine.Threading
+namespace Jalbebex.Ttg.Engine.Threading
 {
     public sealed class SecondaryJob<TResult> : SecondaryJobBase
     {

@@ -11,6 +11,26 @@ namespace Jalbebex.Ttg.Engine.IO
         ///   and Windows Server 2003. </summary>
         public const int MaxPathLength = 260;
 
+        /// <summary>
+        ///   Determines whether the specified path is a valid path: not empty, not too long,
+        ///   without invalid characters and, where it names a drive, on an existing volume. </summary>
+        public static bool IsValidPath(string path)
+        {
+            if (string.IsNullOrWhiteSpace(path) || path.Length > MaxPathLength)
+                return false;
+
+            // A drive name ("C:") is the only place where a colon may appear.
+            if (path.Length >= 2 && path[1] == ':' && char.IsLetter(path[0]))
+            {
+                if (IsVolumeOfPathInvalid(path))
+                    return false;
+
+                path = path.Substring(2);
+            }
+
+            return !ContainsInvalidPathChars(path);
+        }
+
         // Does the specified path contain invalid characters?
         private static bool ContainsInvalidPathChars(string path)
         {

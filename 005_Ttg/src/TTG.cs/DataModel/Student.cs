@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
-using System.Diagnostics.CodeAnalysis;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -123,7 +122,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
       set
       {
         Release.Validate<ArgumentNullException>(value != null, null);
-        if (schoolClass == value)
+        if (this.schoolClass == value)
           return;
         SchoolClass schoolClass = this.schoolClass;
         this.schoolClass = value;

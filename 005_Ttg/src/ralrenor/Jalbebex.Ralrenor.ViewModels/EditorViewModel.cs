@@ -1,19 +1,19 @@
 using DevExpress.XtraRichEdit;
 using Microsoft.Win32;
-using Jalbebex.Ralrenor.BusinessLogicLayer;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.BusinessLogicLayer.VirtualModels;
-using Jalbebex.Ralrenor.Data;
-using Jalbebex.Ralrenor.Dialogs.ViewModels;
-using Jalbebex.Ralrenor.DomRichEdit;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.IO;
-using Jalbebex.Ralrenor.Engine.Network;
-using Jalbebex.Ralrenor.Engine.Security;
-using Jalbebex.Ralrenor.Engine.Threading;
-using Jalbebex.Ralrenor.Engine.UI;
-using Jalbebex.Ralrenor.Ui;
+using Jalbebex.Ttg.BusinessLogicLayer;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
+using Jalbebex.Ttg.Data;
+using Jalbebex.Ttg.Dialogs.ViewModels;
+using Jalbebex.Ttg.DomRichEdit;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.Network;
+using Jalbebex.Ttg.Engine.Security;
+using Jalbebex.Ttg.Engine.Threading;
+using Jalbebex.Ttg.Engine.UI;
+using Jalbebex.Ttg.Ui;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -31,13 +31,13 @@ using DevExpress.Office;
 using DevExpress.Xpf.RichEdit;
 using DevExpress.XtraRichEdit.API.Native;
 using DevExpress.XtraRichEdit.API.Native.Implementation;
-using Jalbebex.Ralrenor.Dialogs.Views;
-using Jalbebex.Ralrenor.Framework;
-using Jalbebex.Ralrenor.Text.Resources;
-using Jalbebex.Ralrenor.Views;
+using Jalbebex.Ttg.Dialogs.Views;
+using Jalbebex.Ttg.Framework;
+using Jalbebex.Ttg.Text.Resources;
+using Jalbebex.Ttg.Views;
 using Formatting = System.Xml.Formatting;
 
-namespace Jalbebex.Ralrenor.ViewModels
+namespace Jalbebex.Ttg.ViewModels
 {
     public sealed class EditorViewModel : ViewModelBase, IPersistent
     {
@@ -678,7 +678,7 @@ namespace Jalbebex.Ralrenor.ViewModels
                 }
             };
 
-            var dialog = new ChildWindow(templateSelectionViewModel, view, "Einfügen", Jalbebex.Ralrenor.Text.Resources.Strings.Cancel, fn);
+            var dialog = new ChildWindow(templateSelectionViewModel, view, "Einfügen", Jalbebex.Ttg.Text.Resources.Strings.Cancel, fn);
             dialog.ShowModal();
         }
 
@@ -709,7 +709,7 @@ namespace Jalbebex.Ralrenor.ViewModels
                 }
             };
 
-            var dialog = new ChildWindow(textModuleSelectionViewModel, view, "Einfügen", Jalbebex.Ralrenor.Text.Resources.Strings.Cancel, fn);
+            var dialog = new ChildWindow(textModuleSelectionViewModel, view, "Einfügen", Jalbebex.Ttg.Text.Resources.Strings.Cancel, fn);
             dialog.ShowModal();
         }
 

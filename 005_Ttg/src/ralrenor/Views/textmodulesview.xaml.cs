@@ -6,14 +6,14 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Xml;
 using DevExpress.Xpf.Grid;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Controls;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Extensions;
-using Jalbebex.Ralrenor.Framework;
-using Jalbebex.Ralrenor.Text.Resources;
-using Jalbebex.Ralrenor.ViewModels;
-namespace Jalbebex.Ralrenor.Views {
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Controls;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Extensions;
+using Jalbebex.Ttg.Framework;
+using Jalbebex.Ttg.Text.Resources;
+using Jalbebex.Ttg.ViewModels;
+namespace Jalbebex.Ttg.Views {
     /// <summary>
     /// Interaction logic for TextModulesView.xaml
     /// </summary>

@@ -18,7 +18,7 @@ using Jalbebex.Ttg.Framework;
 
 namespace Jalbebex.Ttg.ViewModels
 {
-    public class SubjectAssignmentViewModel : WorkspaceViewModel, IPersistent
+    public partial class SubjectAssignmentViewModel : WorkspaceViewModel, IPersistent
     {
         private readonly IList<SubjectsSet> subjectSets;
         private SubjectsSet currentSubjectsSet;
@@ -315,18 +315,6 @@ namespace Jalbebex.Ttg.ViewModels
             }
 
             return newSubject;
-        }
-
-        public static bool ValidateSubjectTitle(string subjectTitle)
-        {
-            if (subjectTitle.Length > 0)
-            {
-                return subjectTitle.All(c => char.IsLetterOrDigit(c) || c == '/' || c == '-' || c == ' ' || c == ',');
-            }
-            else
-            {
-                return false;
-            }
         }
 
         private bool CanAddSubject(object parameter)

@@ -5,15 +5,15 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
-using Jalbebex.Ralrenor.Data.Transfers;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Engine.BusinessLogicLayer;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
+using Jalbebex.Ttg.Data.Transfers;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
 
 #endregion
 
-namespace Jalbebex.Ralrenor.Data.Transfers
+namespace Jalbebex.Ttg.Data.Transfers
 {
     public sealed class DynamicTransfer : ForeignTransfer
     {

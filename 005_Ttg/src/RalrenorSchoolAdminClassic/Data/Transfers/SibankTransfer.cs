@@ -10,11 +10,11 @@ using System.Reflection;
 using System.Text;
 using Microsoft.Win32;
 using NDbfReader;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
 
 #endregion
 
-namespace Jalbebex.Ralrenor.Data.Transfers
+namespace Jalbebex.Ttg.Data.Transfers
 {
     public class SibankTransfer : ForeignTransfer
     {

@@ -8,7 +8,6 @@ namespace Jalbebex.Ttg.DataAccessLayer {
 
     public static class DataAccessManager {
         static DataAccessManager() {
-            Dns.GetHostEntry(Dns.GetHostName());
             Provider = new MySqlProvider("localhost", 3306, "Jalbebex" + EntryAssembly.Title, "root");
         }
 

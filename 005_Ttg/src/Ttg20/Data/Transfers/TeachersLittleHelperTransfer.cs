@@ -22,7 +22,7 @@ namespace Jalbebex.Ttg.Data.Transfers {
 
         protected override int Initialize() {
             var myDocuments = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), @"Software für die Schule\TLH\data\Schools");
-            var defaultPath = Directory.Exists(myDocuments) ? myDocuments : this.MyComputer;
+            var defaultPath = Directory.Exists(myDocuments) ? myDocuments : MyComputer;
 
             var initialPath = (string)Setting.Get("TeachersLittleHelperTransfer.LastFolder");
 

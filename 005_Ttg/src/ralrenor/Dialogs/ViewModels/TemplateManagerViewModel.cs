@@ -14,26 +14,26 @@ using DevExpress.XtraRichEdit;
 using DevExpress.Xpf.Grid;
 using DevExpress.XtraRichEdit.API.Native;
 using Gizmo.Security;
-using Jalbebex.Ralrenor.Crosswise;
-using Jalbebex.Ralrenor.Crosswise.Models;
-using Jalbebex.Ralrenor.Dialogs.Views;
-using Jalbebex.Ralrenor.Domainmodel;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.Export.Excel;
-using Jalbebex.Ralrenor.Engine.IO;
-using Jalbebex.Ralrenor.Engine.UI;
-using Jalbebex.Ralrenor.Framework;
-using Jalbebex.Ralrenor.IO;
-using Jalbebex.Ralrenor.Mdf;
-using Jalbebex.Ralrenor.Reporting;
-using Jalbebex.Ralrenor.Text.Resources;
+using Jalbebex.Ttg.Crosswise;
+using Jalbebex.Ttg.Crosswise.Models;
+using Jalbebex.Ttg.Dialogs.Views;
+using Jalbebex.Ttg.Domainmodel;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.Export.Excel;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.UI;
+using Jalbebex.Ttg.Framework;
+using Jalbebex.Ttg.IO;
+using Jalbebex.Ttg.Mdf;
+using Jalbebex.Ttg.Reporting;
+using Jalbebex.Ttg.Text.Resources;
 using DevExpress.Printing;
 using System.Drawing.Printing;
 using DevExpress.XtraReports.Native;
 using File = System.IO.File;
 
-namespace Jalbebex.Ralrenor.Dialogs.ViewModels
+namespace Jalbebex.Ttg.Dialogs.ViewModels
 {
     public sealed class TemplateManagerViewModel : ViewModelBase, IPersistent
     {

@@ -1,9 +1,9 @@
 using System;
 using System.Data;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.Diagnostics;
 
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
    public abstract class DatabaseFormat
    {

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.Diagnostics;
 
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
    public sealed class HierarchicalWrapper<T> where T : class
    {

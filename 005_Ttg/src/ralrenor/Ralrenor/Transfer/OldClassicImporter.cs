@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Linq;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Engine.BusinessLogicLayer;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.DataLayer;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.UI;
-using Jalbebex.Ralrenor.DataAccessLayer;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.DataLayer;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.UI;
+using Jalbebex.Ttg.DataAccessLayer;
 
 
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
    public sealed class OldClassicImporter : DatabaseImport
    {

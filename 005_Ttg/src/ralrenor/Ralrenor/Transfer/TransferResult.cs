@@ -1,4 +1,4 @@
-namespace Jalbebex.Ralrenor.Data
+namespace Jalbebex.Ttg.Data
 {
    public sealed class TransferResult
    {

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.IO;
-using Jalbebex.Ralrenor.Engine.UI;
-using Jalbebex.Ralrenor.Extensions;
-using Jalbebex.Ralrenor.Framework;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.UI;
+using Jalbebex.Ttg.Extensions;
+using Jalbebex.Ttg.Framework;
 using System.IO;
 
-namespace Jalbebex.Ralrenor.BusinessLogicLayer.VirtualModels
+namespace Jalbebex.Ttg.BusinessLogicLayer.VirtualModels
 {
     // ReSharper disable CheckNamespace
     public sealed class StudentData : DynamicModel

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Dynamic;
 using System.Linq;
-using Jalbebex.Ralrenor.BusinessLogicLayer.Models;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Extensions;
-using Jalbebex.Ralrenor.Framework;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Extensions;
+using Jalbebex.Ttg.Framework;
 
-namespace Jalbebex.Ralrenor.BusinessLogicLayer.VirtualModels
+namespace Jalbebex.Ttg.BusinessLogicLayer.VirtualModels
 {
 	public class StudentGrades : DynamicObject, INotifyPropertyChanged
 	{

@@ -178,8 +178,13 @@ namespace Jalbebex.Ttg.Engine.Diagnostics
                                ? "The value" + " is not valid."
                                : "The value of parameter '" + parameterName + "' is not valid.";
 
-                throw (TException)
-                    typeof(TException).GetConstructor(new[] { typeof(string), typeof(string) }).Invoke(new object[] { message, parameterName });
+                // ArgumentNullException and ArgumentOutOfRangeException take the parameter name first.
+                var isParameterNameFirst = typeof(TException) == typeof(ArgumentNullException) || typeof(TException) == typeof(ArgumentOutOfRangeException);
+                var constructor = typeof(TException).GetConstructor(new[] { typeof(string), typeof(string) });
+
+                throw (TException)(constructor != null
+                    ? constructor.Invoke(isParameterNameFirst ? new object[] { parameterName, message } : new object[] { message, parameterName })
+                    : Activator.CreateInstance(typeof(TException), message));
             }
         }
 

@@ -1,12 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using Jalbebex.Ralrenor.DataAccessLayer;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.BusinessLogicLayer;
+using Jalbebex.Ttg.DataAccessLayer;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
 
-namespace Jalbebex.Ralrenor.BusinessLogicLayer.Models
+namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 {
 	[BusinessObject("Settings")]
 	public sealed class Setting : BusinessObject
@@ -169,7 +169,7 @@ namespace Jalbebex.Ralrenor.BusinessLogicLayer.Models
             var typeName = $"{type}, {type.Assembly.GetName().Name}";
             var typeNameQualified = type.AssemblyQualifiedName;
 
-            setting.TypeName = name.StartsWith("Jalbebex") ? typeName : typeNameQualified;
+            setting.TypeName = typeName.StartsWith("Jalbebex") ? typeName : typeNameQualified;
 
             setting.Save();
 		}

@@ -29,7 +29,7 @@ namespace Jalbebex.Ttg.Data.Transfers
 
         protected override int Initialize()
         {
-            var defaultFolder = Directory.Exists(@"C:\TLHKlassisch") ? @"C:\TLHKlassisch" : this.MyComputer;
+            var defaultFolder = Directory.Exists(@"C:\TLHKlassisch") ? @"C:\TLHKlassisch" : MyComputer;
             var lastFolder = (string)Setting.Get("TeachersLittleHelperClassicTransfer.LastFolder");
             var fileDialog = new OpenFileDialog
             {
