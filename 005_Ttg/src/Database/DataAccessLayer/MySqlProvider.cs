@@ -137,6 +137,18 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
             return true;
         }
 
+        /// <summary>
+        /// Creates the database this provider connects to, if it does not exist yet.
+        /// </summary>
+        public bool CreateDatabase()
+        {
+            var builder = new MySqlConnectionStringBuilder(Connection.ConnectionString);
+            var password = string.IsNullOrEmpty(builder.Password) ? null : builder.Password;
+
+            return DatabaseExists(builder.Server, (int)builder.Port, builder.Database, builder.UserID, password) == true ||
+                   CreateDatabase(builder.Server, (int)builder.Port, builder.Database, builder.UserID, password);
+        }
+
         public override SecureString GetPassword()
         {
             return securePassword;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows.Media;
 using System.Xml;
 using System.Xml.Linq;
@@ -67,9 +68,9 @@ namespace Jalbebex.Ttg.Engine.Core
                                 result = new Guid(text);
                             }
 
-                            if(type == typeof(Color))
+                            if(type.FullName == "System.Windows.Media.Color")
                             {
-                                result = ColorConverter.ConvertFromString(text);
+                                result = ConvertFromColorString(text);
                             }
 
                             if(result == null)
@@ -102,6 +103,13 @@ namespace Jalbebex.Ttg.Engine.Core
                     }
                 }
             }
+        }
+
+        // Apart from Load, so that the presentation assembly is loaded only when a colour is read.
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static object ConvertFromColorString(string text)
+        {
+            return ColorConverter.ConvertFromString(text);
         }
 
         public override void Save()

@@ -1,6 +1,9 @@
 namespace Jalbebex.Ttg.DataAccessLayer {
     using System;
+    using System.Collections.Generic;
     using System.Net;
+    using Jalbebex.Ttg.BusinessLogicLayer.Models;
+    using Jalbebex.Ttg.Data;
     using Jalbebex.Ttg.Engine.BusinessLogicLayer;
     using Jalbebex.Ttg.Engine.Core;
     using Jalbebex.Ttg.Engine.DataAccessLayer;
@@ -22,6 +25,29 @@ namespace Jalbebex.Ttg.DataAccessLayer {
             }
 
             Provider = provider;
+        }
+
+        /// <summary>
+        /// Creates the database and the tables that are missing, then loads all business objects into their repositories.
+        /// </summary>
+        /// <returns> Returns <b>true</b> if every table has been loaded; otherwise <b>false</b>. </returns>
+        public static bool LoadDatabase() {
+            var mySqlProvider = Provider as MySqlProvider;
+            if(mySqlProvider != null && !mySqlProvider.CreateDatabase()) {
+                return false;
+            }
+
+            var businessObjectTypes = new List<Type> { typeof(SchoolClass), typeof(Student), typeof(Subject), typeof(Rating), typeof(TextModule), typeof(Appointment), typeof(Setting) };
+            businessObjectTypes.Sort(new BusinessObjectTypeComparer());
+
+            var isLoaded = true;
+            foreach(var businessObjectType in businessObjectTypes) {
+                var arguments = new object[0];
+                typeof(IBusinessObjectStructureService).GetMethod("CreateStructure").MakeGenericMethod(businessObjectType).Invoke(Provider, arguments);
+                isLoaded &= (bool)typeof(IBusinessObjectDataService).GetMethod("LoadRepository").MakeGenericMethod(businessObjectType).Invoke(Provider, arguments);
+            }
+
+            return isLoaded;
         }
     }
 }

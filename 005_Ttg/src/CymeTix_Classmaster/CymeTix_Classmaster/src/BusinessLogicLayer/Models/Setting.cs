@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.Diagnostics;
@@ -122,9 +123,9 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 					result = new Guid(value);
 				}
 
-				if (type == typeof(System.Windows.Media.Color))
+				if (type.FullName == "System.Windows.Media.Color")
 				{
-					result = System.Windows.Media.ColorConverter.ConvertFromString(value);
+					result = ConvertFromColorString(value);
 				}
 
                 if (result == null)
@@ -143,6 +144,13 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 			}
 
 			return result;
+		}
+
+		// Apart from Get, so that the presentation assembly is loaded only when a colour is read.
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static object ConvertFromColorString(string value)
+		{
+			return System.Windows.Media.ColorConverter.ConvertFromString(value);
 		}
 
 		[DebuggerStepThrough]
