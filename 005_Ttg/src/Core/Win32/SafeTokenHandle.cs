@@ -3,7 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 
 
-namespace Jalbebex.Ttg.Win32
+namespace CSUACSelfElevation
 {
 
 	/// <summary>

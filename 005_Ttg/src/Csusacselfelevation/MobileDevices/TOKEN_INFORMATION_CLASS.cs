@@ -1,0 +1,8 @@
+namespace CSUACSelfElevation
+{
+    internal enum TOKEN_INFORMATION_CLASS
+    {
+        TokenElevationType = 18,
+        TokenLinkedToken = 19
+    }
+}
