@@ -227,11 +227,16 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
 				definition.Append(foreignKey.TableName);
 				definition.Append("] ON DELETE CASCADE");
 			}
+			bool connected = false;
 			try
 			{
 				using (OleDbCommand command = new OleDbCommand(string.Format("CREATE TABLE [{0}] ([Id] {1} PRIMARY KEY NOT NULL, {2})", tableName, this.GetFieldType(typeof(Guid), null), definition), (OleDbConnection)this.Connection))
 				{
-					OpenConnection(true);
+					if (!IsConnectionOpen)
+					{
+						OpenConnection(true);
+						connected = true;
+					}
 					command.ExecuteNonQuery();
 				}
 			}
@@ -242,12 +247,15 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
 			}
 			finally
 			{
-				try
+				if (connected)
 				{
-					CloseConnection();
-				}
-				catch (OleDbException)
-				{
+					try
+					{
+						CloseConnection();
+					}
+					catch (OleDbException)
+					{
+					}
 				}
 			}
 			return true;
