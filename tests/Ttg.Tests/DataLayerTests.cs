@@ -61,6 +61,7 @@ namespace Jalbebex.Ttg.Tests
             student.Gender = "m";
             student.Birthday = new DateTime(2014, 5, 17);
             student.Picture = new byte[] { 0xFF, 0xD8, 0x00, 0x27, 0x42 };
+            student.Note = @"Zeugnis in C:\Schule\neu";
             student.Save();
 
             var subject = Subject.CreateNew(true);
@@ -77,6 +78,7 @@ namespace Jalbebex.Ttg.Tests
             Assert.Same(schoolClass, loadedStudent.SchoolClass);
             Assert.Equal("O'Neill", loadedStudent.LastName);
             Assert.Equal(student.Picture, loadedStudent.Picture);
+            Assert.Equal(student.Note, loadedStudent.Note);
             Assert.Equal(new DateTime(2014, 5, 17), loadedStudent.Birthday);
             Assert.False(loadedStudent.IsNew);
             Assert.False(loadedStudent.HasChanged);

@@ -333,7 +333,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
                     else if (value is string || value is Guid)
                     {
                         assignments.Append("'");
-                        assignments.Append(value is string ? ((string)value).Replace("'", "&#39;") : value);
+                        assignments.Append(value is string ? ((string)value).Replace("\\", "\\\\").Replace("'", "&#39;") : value);
                         assignments.Append("'");
                     }
                     else if (value is BusinessObject)
@@ -407,7 +407,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
                     else if (value is string || value is Guid)
                     {
                         values.Append("'");
-                        values.Append(value is string ? ((string)value).Replace("'", "&#39;") : value);
+                        values.Append(value is string ? ((string)value).Replace("\\", "\\\\").Replace("'", "&#39;") : value);
                         values.Append("'");
                     }
                     else if (value is BusinessObject)

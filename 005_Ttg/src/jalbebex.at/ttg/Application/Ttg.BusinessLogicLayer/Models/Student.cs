@@ -1,13 +1,9 @@
-using Jalbebex.Ttg.BusinessLogicLayer.ModelViews;
-using Jalbebex.Ttg.BusinessLogicLayer.Orm;
 using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Engine;
 using Jalbebex.Ttg.Engine.BusinessLogicLayer;
-using Jalbebex.Ttg.Engine.Collections.Generic;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.Diagnostics;
 using Jalbebex.Ttg.Engine.Text;
-using Jalbebex.Ttg.Engine.Windows;
 using Jalbebex.Ttg.Text;
 using System;
 using System.Linq;
