@@ -99,6 +99,18 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
+        public void LoadingAnInclusionStudent_StoresTheInclusionTag()
+        {
+            var student = CreateStudent(CreateSchoolClass("4a Inklusion", 4), "Inklusiv");
+            DatabaseFixture.Execute($"UPDATE Students SET IsInclusion = 1, Tags = '' WHERE Id = '{student.Id}'");
+
+            var loaded = DatabaseFixture.Reload(student);
+
+            Assert.True(loaded.HasInclusionTag);
+            Assert.Equal(1L, DatabaseFixture.Count("Students", $"Id = '{student.Id}' AND IsInclusion = 0 AND Tags = 'RIK'"));
+        }
+
+        [Fact]
         public void DeletingSchoolClass_CascadesToStudentsAndRatings()
         {
             var schoolClass = CreateSchoolClass("6b Löschen", 6);

@@ -389,8 +389,14 @@ var nonNullDefaultValueAttribute = defaultValueAttribute != null
 AddField(tableName, propertyName, fieldType, nonNullDefaultValueAttribute);
 }
 
-// populate the repository
+// populate the repository; the records are read first, so that loading an object may save it
+var records = new DataTable();
 using (var reader = command.ExecuteReader())
+{
+records.Load(reader);
+}
+
+using (var reader = records.CreateDataReader())
 {
 while (reader.Read())
 {
