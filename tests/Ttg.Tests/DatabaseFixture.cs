@@ -13,13 +13,13 @@ using Xunit;
 namespace Jalbebex.Ttg.Tests
 {
     /// <summary>
-    /// Points the program at an empty MariaDB database of its own (the one .ci/start-mariadb.sh starts)
+    /// Points the program at an empty MariaDB database of its own (on the server .ci/start-mariadb.sh starts)
     /// and at a portable data folder beside the test binaries.
     /// </summary>
-    public sealed class DatabaseFixture
+    public sealed class DatabaseFixture : IDisposable
     {
         public const string Server = "127.0.0.1";
-        public const string DatabaseName = "JalbebexTtgTests";
+        public static readonly string DatabaseName = "JalbebexTtgTests" + Environment.ProcessId;
 
         public DatabaseFixture()
         {
@@ -33,9 +33,15 @@ namespace Jalbebex.Ttg.Tests
 
         public bool IsLoaded { get; private set; }
 
-        public static object Execute(string commandText, string database = DatabaseName)
+        public void Dispose()
         {
-            using (var connection = new MySqlConnection($"Server={Server};Port=3306;Database={database};Uid=root"))
+            DataAccessManager.Provider.CloseConnection();
+            Execute("DROP DATABASE IF EXISTS `" + DatabaseName + "`", "mysql");
+        }
+
+        public static object Execute(string commandText, string database = null)
+        {
+            using (var connection = new MySqlConnection($"Server={Server};Port=3306;Database={database ?? DatabaseName};Uid=root"))
             using (var command = new MySqlCommand(commandText, connection))
             {
                 connection.Open();
