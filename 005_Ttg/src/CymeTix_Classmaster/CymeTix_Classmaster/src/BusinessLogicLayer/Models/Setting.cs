@@ -1,12 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using Jalbebex.Ralrenor.DataAccessLayer;
-using Jalbebex.Ralrenor.Engine.Core;
-using Jalbebex.Ralrenor.Engine.Diagnostics;
-using Jalbebex.Ralrenor.Engine.BusinessLogicLayer;
+using System.Runtime.CompilerServices;
+using Jalbebex.Ttg.DataAccessLayer;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.Diagnostics;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
 
-namespace Jalbebex.Ralrenor.BusinessLogicLayer.Models
+namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 {
 	[BusinessObject("Settings")]
 	public sealed class Setting : BusinessObject
@@ -122,9 +123,9 @@ namespace Jalbebex.Ralrenor.BusinessLogicLayer.Models
 					result = new Guid(value);
 				}
 
-				if (type == typeof(System.Windows.Media.Color))
+				if (type.FullName == "System.Windows.Media.Color")
 				{
-					result = System.Windows.Media.ColorConverter.ConvertFromString(value);
+					result = ConvertFromColorString(value);
 				}
 
                 if (result == null)
@@ -143,6 +144,13 @@ namespace Jalbebex.Ralrenor.BusinessLogicLayer.Models
 			}
 
 			return result;
+		}
+
+		// Apart from Get, so that the presentation assembly is loaded only when a colour is read.
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static object ConvertFromColorString(string value)
+		{
+			return System.Windows.Media.ColorConverter.ConvertFromString(value);
 		}
 
 		[DebuggerStepThrough]
@@ -169,7 +177,7 @@ namespace Jalbebex.Ralrenor.BusinessLogicLayer.Models
             var typeName = $"{type}, {type.Assembly.GetName().Name}";
             var typeNameQualified = type.AssemblyQualifiedName;
 
-            setting.TypeName = name.StartsWith("Jalbebex") ? typeName : typeNameQualified;
+            setting.TypeName = typeName.StartsWith("Jalbebex") ? typeName : typeNameQualified;
 
             setting.Save();
 		}
