@@ -18,6 +18,7 @@ namespace Jalbebex.Ttg.Engine.Core
     {
         public JalbebexApplication()
         {
+            AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
             var resourceDictionary = new ResourceDictionary {Source = new Uri("/Ttg;component/Engine/Styles/Generic.xaml", UriKind.RelativeOrAbsolute)};
             Resources.MergedDictionaries.Add(resourceDictionary);
             var skinFile = Path.Combine(Folder.DynamicData, "Skin.xml");
@@ -168,7 +169,6 @@ namespace Jalbebex.Ttg.Engine.Core
 
         public static void ShowErrorDialog(Exception ex, bool failFast)
         {
-            System.Windows.MessageBox.Show(JsonConvert.SerializeObject(ex));
             if(ex is XamlParseException || ex is System.Windows.Markup.XamlParseException)
             {
                 ErrorReport.SendAsync(ex).Wait();

@@ -1,0 +1,27 @@
+namespace Jalbebex.Ttg.Engine.UI
+{
+    /// <summary>
+    /// Die Schaltfläche, mit der ein Dialog geschlossen wurde. Die positive Schaltfläche ist 0.
+    /// </summary>
+    public enum DialogResult
+    {
+        Positive = 0,
+        Negative = 1,
+        Neutral = 2,
+
+        OK = Positive,
+        Ok = Positive,
+        Yes = Positive,
+        FirstButton = Positive,
+        Result1 = Positive,
+        Affirmative = Positive,
+    }
+
+    public static class DialogResultExtensions
+    {
+        public static bool IsPositive(this DialogResult result)
+        {
+            return result == DialogResult.Positive;
+        }
+    }
+}
