@@ -155,7 +155,7 @@ namespace Jalbebex.Ttg.Engine.Extensions
             if (viewModel.StartSpellCheck())
             {
                 var view = new SpellCheckView();
-                Dialog.Show(viewModel, view, Text.Resources.Strings.Close);
+                Dialog.Show(viewModel, view, Ttg.Text.Resources.Strings.Close);
             }
         }
 

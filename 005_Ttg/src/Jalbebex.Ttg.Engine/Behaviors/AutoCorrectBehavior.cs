@@ -24,7 +24,7 @@ namespace Jalbebex.Ttg.Engine.Behaviors
             var filename = "AutoCorrect.dic";
             var mainFile = Path.Combine(Folder.DynamicData, filename);
             var lines = File.Exists(mainFile) ? File.ReadAllLines(mainFile) : MainData.LoadLines(filename);
-            this.dictionary = lines.Where(line => !string.IsNullOrWhiteSpace(line)).Select(line => line.Split(new[] { '\t' }, StringSplitOptions.RemoveEmptyEntries)).Where(values => values.Length == 2).ToDictionary(values => values[0].Trim(), values => values[1].Trim());
+            this.dictionary = lines.Where(line => !string.IsNullOrWhiteSpace(line)).Select(line => line.Split(new[] { '\t' }, StringSplitOptions.RemoveEmptyEntries)).Where(values => values.Length == 2).GroupBy(values => values[0].Trim()).ToDictionary(g => g.Key, g => g.First()[1].Trim());
         }
 
         protected override void OnAttached()
