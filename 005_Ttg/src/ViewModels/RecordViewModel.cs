@@ -308,7 +308,7 @@ namespace Jalbebex.Ttg.ViewModels
             try
             {
                 var folderDialog = new FolderBrowserDialog();
-                if (folderDialog.ShowDialog() != DialogResult.OK)
+                if (folderDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                 {
                     return;
                 }

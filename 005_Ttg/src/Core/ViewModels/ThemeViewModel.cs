@@ -145,7 +145,7 @@ namespace Jalbebex.Ttg.ViewModels
 				var brush = (SolidColorBrush)propertyInfo.GetValue(this, null);
 				colorDialog.Color = System.Drawing.Color.FromArgb(brush.Color.A, brush.Color.R, brush.Color.G, brush.Color.B);
 
-				if (colorDialog.ShowDialog() == DialogResult.OK)
+				if (colorDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					var windowsColor = colorDialog.Color;
 					brush = new SolidColorBrush(System.Windows.Media.Color.FromArgb(windowsColor.A, windowsColor.R, windowsColor.G, windowsColor.B));

@@ -17,7 +17,7 @@ namespace Jalbebex.Ttg.Engine.UI.ViewModels
         {
             try
             {
-                Process.Start("http://updateinfo.vendor.example");
+                Process.Start(new ProcessStartInfo("http://updateinfo.vendor.example") { UseShellExecute = true });
             }
             catch (Win32Exception e)
             {

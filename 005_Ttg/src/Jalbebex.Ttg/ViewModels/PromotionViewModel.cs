@@ -164,7 +164,7 @@ namespace Jalbebex.Ttg.ViewModels
                     "\n" +
                     excludedClassString,
                     "Versetzen",
-                    "Nicht versetzen") != Dialog.Choice.First)
+                    "Nicht versetzen") != DialogResult.Positive)
                 {
                     return;
                 }
@@ -176,7 +176,7 @@ namespace Jalbebex.Ttg.ViewModels
                     "Die Klassenbezeichnungen werden automatisch ermittelt, die Abgangsklassen bleiben dabei erhalten " +
                     "und bekommen einen speziellen Vermerk.",
                     "Versetzen",
-                    "Nicht versetzen") != Dialog.Choice.First)
+                    "Nicht versetzen") != DialogResult.Positive)
                 {
                     return;
                 }
@@ -376,7 +376,7 @@ namespace Jalbebex.Ttg.ViewModels
 
             var message = $"Neue Klasse anlegen (Jahrgang {targetClassYear})";
 
-            if (parameter != null || Dialog.InputBox(message, "Klassenbezeichnung", ref className) == Dialog.Choice.First)
+            if (parameter != null || Dialog.InputBox(message, "Klassenbezeichnung", ref className) == DialogResult.Positive)
             {
                 var targetClass = SchoolClass.Repository.FirstOrDefault(c => String.Compare(c.ClassName, className, StringComparison.OrdinalIgnoreCase) == 0);
                 if (targetClass != null)

@@ -66,7 +66,7 @@ namespace Jalbebex.Ttg.Framework
                 {
                     // At least one placeholder needs input from the user, so it's worth showing a UI.
                     var view = new FillPlaceholdersView();
-                    canceled = Dialog.Show(viewModel, view, "Einfügen", "Nicht einfügen") != Dialog.Result.Positive;
+                    canceled = Dialog.Show(viewModel, view, "Einfügen", "Nicht einfügen") != DialogResult.Positive;
                 }
 
                 viewModel.EvaluateManualPlaceholders();

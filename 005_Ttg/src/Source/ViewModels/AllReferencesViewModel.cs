@@ -864,7 +864,7 @@ namespace Jalbebex.Ttg.ViewModels
                         return false;
                     }
 
-                    if (Dialog.Show(printerViewModel, printerView, "Drucken", "Abbrechen", true, null) == ButtonType.Ok)
+                    if (Dialog.Show(printerViewModel, printerView, "Drucken", "Abbrechen", true, null) == DialogResult.Positive)
                     {
                         selectedPrinterName = printerViewModel.SelectedPrinterName;
 

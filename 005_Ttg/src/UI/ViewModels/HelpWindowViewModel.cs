@@ -289,7 +289,7 @@ namespace Jalbebex.Ttg.Engine.UI.ViewModels
 		{
 			try
 			{
-				Process.Start(path);
+				Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
 				RaiseRequestClose();
 			}
 			catch (Win32Exception exc)

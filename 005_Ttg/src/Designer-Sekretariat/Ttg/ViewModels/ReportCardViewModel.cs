@@ -1205,7 +1205,7 @@ namespace Jalbebex.Ttg.ViewModels
 			}
 			var content = $"Die Aktion wird für alle {objects} durchgeführt";
 
-			if ( Dialog.ShowProtection( title, content, "Ausführen", "Nicht ausführen" ) != DialogButton.Primary )
+			if ( Dialog.ShowProtection( title, content, "Ausführen", "Nicht ausführen" ) != DialogResult.Positive )
 				return;
 
 			try
@@ -1521,7 +1521,7 @@ namespace Jalbebex.Ttg.ViewModels
 												 if ( !PrepressViewModel.HasPrinterInstalled() )
 													 return false;
 
-												 if ( Dialog.Show( choosePrinterViewModel, choosePrinterView, "Drucken", "Abbrechen", true ) == DialogButton.Primary )
+												 if ( Dialog.Show( choosePrinterViewModel, choosePrinterView, "Drucken", "Abbrechen", true ) == DialogResult.Positive )
 												 {
 													 selectedPrinterName = choosePrinterViewModel.SelectedPrinterName;
 													 if ( selectedPrinterName != defaultPrinterName )

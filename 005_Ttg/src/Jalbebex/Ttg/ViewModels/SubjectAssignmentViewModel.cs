@@ -327,7 +327,7 @@ namespace Jalbebex.Ttg.ViewModels
             var result = Dialog.ShowProtection("Markiertes Fach entfernen", "Das markierte Fach inklusive der zugehörigen Bewertungen jedes Schülers in diesem Fach werden entfernt.", "Entfernen", "Nicht entfernen");
             if (result == Result.Yes)
             {
-                using (new WaitDialog("Das markierte Fach wird entfernt...", (string[])null, true))
+                using (new WaitDialog("Das markierte Fach wird entfernt...", null, true))
                 {
                     // Remove subject from database
                     try

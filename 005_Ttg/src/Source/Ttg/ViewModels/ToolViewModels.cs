@@ -175,7 +175,7 @@ namespace Jalbebex.Ttg.ViewModels
         {
             OptionsView optionsView = new OptionsView();
 
-            if (Engine.UI.Dialog.Show(optionsViewModel, optionsView, "Übernehmen", "Nicht übernehmen", true) == Answer.Primary)
+            if (Engine.UI.Dialog.Show(optionsViewModel, optionsView, "Übernehmen", "Nicht übernehmen", true) == DialogResult.Positive)
             {
                 optionsViewModel.Save(); // interne Settings
 

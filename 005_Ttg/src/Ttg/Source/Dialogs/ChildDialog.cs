@@ -48,7 +48,7 @@ namespace Jalbebex.Ttg.Engine.Dialogs
                     };
 
                     var childWindow = new ChildWindow(viewModel, view, proceedButtonText, abortButtonText, callback);
-                    childWindow.ShowModal();
+                    if (!childWindow.ShowModal()) callback(false);
                 }));
                 waitHandle.WaitOne();
                 waitHandle.Close();

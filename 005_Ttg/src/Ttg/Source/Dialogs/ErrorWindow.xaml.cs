@@ -96,7 +96,7 @@ namespace Jalbebex.Ttg.Engine.Dialogs
             HelpLink.IsEnabled = false;
             try
             {
-                System.Diagnostics.Process.Start("http://www.vendor.example/kontakt");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.vendor.example/kontakt") { UseShellExecute = true });
             }
             catch (System.ComponentModel.Win32Exception)
             {

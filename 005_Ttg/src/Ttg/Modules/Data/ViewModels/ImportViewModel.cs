@@ -603,7 +603,7 @@ namespace Jalbebex.Ttg.ViewModels
 
 			if (parameter == null)
 			{
-				waitDialog = new WaitDialog("Eine Notfallsicherung wird angelegt...", (string[])null, true);
+				waitDialog = new WaitDialog("Eine Notfallsicherung wird angelegt...", null, true);
 			}
 
 			if (this.IsNoonImport == false)
