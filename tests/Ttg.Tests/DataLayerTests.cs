@@ -181,6 +181,8 @@ namespace Jalbebex.Ttg.Tests
             Assert.True(student.IsTagSet("HS"));
             Assert.True(student.HasInclusionTag);
 
+            Assert.Equal(new object[] { "RIK", "HS" }, student.TagList.Cast<object>().ToList());
+
             Assert.True(student.ClearTag("HS"));
             Assert.False(student.ClearTag("HS"));
             student.Save();

@@ -73,7 +73,7 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
             {
                 if (value != null && !ReferenceEquals(value, TagList))
                 {
-                    var newTags = value.ToList();
+                    var newTags = value.Cast<string>().ToArray();
                     ClearAllTags();
                     foreach (var tag in newTags)
                     {

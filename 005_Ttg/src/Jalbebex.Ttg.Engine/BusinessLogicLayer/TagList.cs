@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
 {
-    public sealed class TagList : List<string>, IEnumerable
+    public sealed class TagList : List<string>, IEnumerable<string>, IEnumerable
     {
         private readonly BusinessObject businessObject;
 
