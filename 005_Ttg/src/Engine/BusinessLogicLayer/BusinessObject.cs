@@ -59,6 +59,7 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
                     this.tags = value;
                     OnPropertyChanged("Tags");
                     OnPropertyChanged("TagList");
+                    OnPropertyChanged("ReadableTags");
                 }
             }
         }
@@ -81,6 +82,14 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
                     }
                 }
             }
+        }
+
+        /// <summary>
+        /// Gets the tags as the user reads them, separated by commas.
+        /// </summary>
+        public string ReadableTags
+        {
+            get { return string.Join(", ", GetAllTags()); }
         }
 
         /// <summary>

@@ -1622,7 +1622,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
       return minValue.Add(timeSpan).Year - 1;
     }
 
-    public decimal GetWeightedAverage(int classYear, int term, bool isHistory)
+    public decimal GetWeightedAverage(int classYear, int term, bool isHistory = false)
     {
       var source = Ratings.Where(r => r.Subject.IsGrade.GetValueOrDefault() && r.Subject.GetVisibility(classYear, this));
       var num1 = 0.0M;

@@ -73,7 +73,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.VirtualModels
                         value = value.TrimEnd('+', '-');
                         if (!int.TryParse(value, out var grade))
                         {
-                            value = decimal.TryParse(value, out var d) ? Math.Round(d, 0).ToString(CultureInfo.InvariantCulture) : s;
+                            value = decimal.TryParse(value, out var d) ? Math.Round(d, 0, MidpointRounding.AwayFromZero).ToString(CultureInfo.InvariantCulture) : s;
                         }
                     }
 
@@ -175,7 +175,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.VirtualModels
                                         value = value.TrimEnd('+', '-');
                                         if (!int.TryParse(value, out var grade))
                                         {
-                                            value = decimal.TryParse(value, out var d) ? Math.Round(d, 0).ToString(CultureInfo.InvariantCulture) : s;
+                                            value = decimal.TryParse(value, out var d) ? Math.Round(d, 0, MidpointRounding.AwayFromZero).ToString(CultureInfo.InvariantCulture) : s;
                                         }
                                     }
 
