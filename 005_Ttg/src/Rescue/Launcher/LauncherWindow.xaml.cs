@@ -175,7 +175,7 @@ namespace Jalbebex.Launcher
             string fileName1 = Path.Combine(str, fileName);
             try
             {
-                Process.Start(fileName1);
+                Process.Start(new ProcessStartInfo(fileName1) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -187,7 +187,7 @@ namespace Jalbebex.Launcher
         {
             try
             {
-                Process.Start(address);
+                Process.Start(new ProcessStartInfo(address) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
