@@ -1,7 +1,6 @@
 namespace Jalbebex.Rescue.Services
 {
     using Jalbebex.Ttg.Engine.Core;
-    using Jalbebex.Ttg.Engine.Mvvm.Services;
     using Jalbebex.Ttg.Engine.Services;
 
     /// <summary>
