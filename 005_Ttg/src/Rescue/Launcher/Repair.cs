@@ -380,6 +380,7 @@ namespace Jalbebex.Launcher
                     {
                         byte[] binData = await DownloadBinAsync(name, cultureInfo, version.ToString());
                         var (assemblyBytes, pdbBytes) = DecodeBin(binData);
+                        Directory.CreateDirectory(assemblyDirectory);
                         File.WriteAllBytes(assemblyPath, assemblyBytes);
                         if (pdbBytes.Length != 0)
                             File.WriteAllBytes(pdbPath, pdbBytes);
