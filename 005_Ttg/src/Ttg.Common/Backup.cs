@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -8,20 +9,24 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using Microsoft.Win32;
+using Jalbebex.Ttg.DataAccessLayer;
+using Jalbebex.Ttg.Engine.DataAccessLayer;
 using Jalbebex.Ttg.Engine.Framework;
 using Jalbebex.Ttg.Engine.IO;
 
 namespace Jalbebex.Rescue
 {
     /// <summary>
-    /// Sichert den Datenordner in eine Datei und liest sie wieder ein: Datensicherungen, die der Benutzer ablegt
-    /// (auf Wunsch verschlüsselt), und Notfallsicherungen vor jedem Vorgang, der viele Daten ändert.
+    /// Sichert den Datenordner und die Tabellen der MySQL-Datenbank in eine Datei und liest sie wieder ein:
+    /// Datensicherungen, die der Benutzer ablegt (auf Wunsch verschlüsselt), und Notfallsicherungen vor jedem Vorgang,
+    /// der viele Daten ändert. Eine Access-Datenbank liegt im Datenordner und wird mit ihm gesichert.
     /// </summary>
     public static class Backup
     {
         public const string Extension = ".ttgbak";
 
         private const string Filter = "TLH to Go Datensicherung (*.ttgbak)|*.ttgbak";
+        private const string DatabaseEntryName = "Datenbank.xml";
         private const string EmergencyBackupName = "Notfallsicherung {0:yyyy-MM-dd HH-mm-ss-fff}" + Extension;
 
         /// <summary>
@@ -44,7 +49,7 @@ namespace Jalbebex.Rescue
                 Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                CreateEmergencyBackup(Folder.DynamicData, Folder.DynamicBackups);
+                CreateEmergencyBackup(Folder.DynamicData, Folder.DynamicBackups, DataAccessManager.Provider as MySqlProvider);
             }
             finally
             {
@@ -53,10 +58,10 @@ namespace Jalbebex.Rescue
             }
         }
 
-        public static FileInfo CreateEmergencyBackup(string dataFolder, string backupFolder)
+        public static FileInfo CreateEmergencyBackup(string dataFolder, string backupFolder, DatabaseProvider database)
         {
             string path = Path.Combine(backupFolder, string.Format(EmergencyBackupName, DateTime.Now));
-            Create(dataFolder, path, false);
+            Create(dataFolder, path, false, database);
             return new FileInfo(path);
         }
 
@@ -94,7 +99,7 @@ namespace Jalbebex.Rescue
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                Create(Folder.DynamicData, dialog.FileName, encrypted);
+                Create(Folder.DynamicData, dialog.FileName, encrypted, DataAccessManager.Provider as MySqlProvider);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
@@ -136,10 +141,11 @@ namespace Jalbebex.Rescue
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                CreateEmergencyBackup(Folder.DynamicData, Folder.DynamicBackups);
-                Restore(path, Folder.DynamicData);
+                var database = DataAccessManager.Provider as MySqlProvider;
+                CreateEmergencyBackup(Folder.DynamicData, Folder.DynamicBackups, database);
+                Restore(path, Folder.DynamicData, database);
             }
-            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is CryptographicException)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is CryptographicException || ex is DataException || ex is System.Data.Common.DbException)
             {
                 Mouse.OverrideCursor = null;
                 MessageBox.Show("Die Sicherung konnte nicht eingelesen werden.\n\nMeldung:\n" + ex.Message, "TLH to Go", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -155,15 +161,16 @@ namespace Jalbebex.Rescue
         }
 
         /// <summary>
-        /// Packt den Datenordner in eine ZIP-Datei, die auf Wunsch mit AES verschlüsselt wird.
+        /// Packt den Datenordner und die Tabellen der Datenbank in eine ZIP-Datei, die auf Wunsch mit AES verschlüsselt wird.
         /// </summary>
-        public static void Create(string dataFolder, string path, bool encrypted)
+        /// <param name="database">Die Datenbank, deren Tabellen gesichert werden, oder <b>null</b>.</param>
+        public static void Create(string dataFolder, string path, bool encrypted, DatabaseProvider database)
         {
             using (FileStream file = File.Create(path))
             {
                 if (!encrypted)
                 {
-                    ZipFile.CreateFromDirectory(dataFolder, file);
+                    WriteArchive(file, dataFolder, database);
                     return;
                 }
 
@@ -175,17 +182,17 @@ namespace Jalbebex.Rescue
                     file.Write(aes.IV);
                     using (var cryptoStream = new CryptoStream(file, aes.CreateEncryptor(), CryptoStreamMode.Write))
                     {
-                        ZipFile.CreateFromDirectory(dataFolder, cryptoStream);
+                        WriteArchive(cryptoStream, dataFolder, database);
                     }
                 }
             }
         }
 
         /// <summary>
-        /// Ersetzt den Inhalt des Datenordners durch den Inhalt der Sicherung.
+        /// Ersetzt den Inhalt des Datenordners und die Zeilen der Datenbank durch den Inhalt der Sicherung.
         /// </summary>
         /// <exception cref="InvalidDataException">Die Datei ist keine Sicherung.</exception>
-        public static void Restore(string path, string dataFolder)
+        public static void Restore(string path, string dataFolder, DatabaseProvider database)
         {
             using (FileStream file = File.OpenRead(path))
             {
@@ -210,12 +217,116 @@ namespace Jalbebex.Rescue
                 stream.Position = 0;
                 using (var archive = new ZipArchive(stream, ZipArchiveMode.Read))
                 {
+                    ZipArchiveEntry databaseEntry = archive.GetEntry(DatabaseEntryName);
+                    if (database != null && databaseEntry != null)
+                    {
+                        using (Stream entryStream = databaseEntry.Open())
+                            WriteDatabase(database, entryStream);
+                    }
+
                     foreach (string directory in Directory.GetDirectories(dataFolder))
                         Directory.Delete(directory, true);
                     foreach (string fileName in Directory.GetFiles(dataFolder))
                         File.Delete(fileName);
-                    archive.ExtractToDirectory(dataFolder);
+                    foreach (ZipArchiveEntry entry in archive.Entries.Where(e => e != databaseEntry))
+                    {
+                        string target = Path.Combine(dataFolder, entry.FullName);
+                        Directory.CreateDirectory(Path.GetDirectoryName(target));
+                        entry.ExtractToFile(target);
+                    }
                 }
+            }
+        }
+
+        private static void WriteArchive(Stream stream, string dataFolder, DatabaseProvider database)
+        {
+            using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
+            {
+                foreach (string fileName in Directory.GetFiles(dataFolder, "*", SearchOption.AllDirectories))
+                    archive.CreateEntryFromFile(fileName, Path.GetRelativePath(dataFolder, fileName).Replace('\\', '/'));
+
+                if (database != null)
+                {
+                    using (Stream entryStream = archive.CreateEntry(DatabaseEntryName).Open())
+                        ReadDatabase(database).WriteXml(entryStream, XmlWriteMode.WriteSchema);
+                }
+            }
+        }
+
+        private static DataSet ReadDatabase(DatabaseProvider database)
+        {
+            var dataSet = new DataSet("Datenbank");
+            database.OpenConnection(false);
+            foreach (string table in GetTables(database))
+            {
+                using (IDbCommand command = database.Connection.CreateCommand())
+                {
+                    command.CommandText = $"SELECT * FROM `{table}`";
+                    using (IDataReader reader = command.ExecuteReader())
+                        dataSet.Tables.Add(table).Load(reader);
+                }
+            }
+
+            return dataSet;
+        }
+
+        /// <summary>
+        /// Ersetzt in einer Transaktion die Zeilen aller Tabellen durch die Zeilen der Sicherung.
+        /// </summary>
+        private static void WriteDatabase(DatabaseProvider database, Stream xml)
+        {
+            var dataSet = new DataSet();
+            dataSet.ReadXml(xml, XmlReadMode.ReadSchema);
+            database.OpenConnection(false);
+            List<string> tables = GetTables(database);
+            using (IDbTransaction transaction = database.Connection.BeginTransaction())
+            {
+                Execute(database, transaction, "SET FOREIGN_KEY_CHECKS = 0");
+                foreach (string table in tables)
+                    Execute(database, transaction, $"DELETE FROM `{table}`");
+                foreach (DataTable table in dataSet.Tables)
+                {
+                    DataColumn[] columns = table.Columns.Cast<DataColumn>().ToArray();
+                    string commandText = $"INSERT INTO `{table.TableName}` ({string.Join(", ", columns.Select(c => $"`{c.ColumnName}`"))}) " +
+                                         $"VALUES ({string.Join(", ", columns.Select(c => "@p" + c.Ordinal))})";
+                    foreach (DataRow row in table.Rows)
+                        Execute(database, transaction, commandText, row.ItemArray);
+                }
+
+                Execute(database, transaction, "SET FOREIGN_KEY_CHECKS = 1");
+                transaction.Commit();
+            }
+        }
+
+        private static List<string> GetTables(DatabaseProvider database)
+        {
+            var tables = new List<string>();
+            using (IDbCommand command = database.Connection.CreateCommand())
+            {
+                command.CommandText = "SHOW TABLES";
+                using (IDataReader reader = command.ExecuteReader())
+                    while (reader.Read())
+                        tables.Add(reader.GetString(0));
+            }
+
+            return tables;
+        }
+
+        private static void Execute(DatabaseProvider database, IDbTransaction transaction, string commandText, params object[] values)
+        {
+            using (IDbCommand command = database.Connection.CreateCommand())
+            {
+                command.Transaction = transaction;
+                command.CommandText = commandText;
+                for (int i = 0; i < values.Length; i++)
+                {
+                    IDbDataParameter parameter = command.CreateParameter();
+                    parameter.ParameterName = "@p" + i;
+                    parameter.Value = values[i];
+                    command.Parameters.Add(parameter);
+                }
+
+                command.ExecuteNonQuery();
             }
         }
 
