@@ -81,6 +81,13 @@ namespace Launcher.Tests
                 Query("SELECT GROUP_CONCAT(CONCAT_WS('|', Name, Absence, IFNULL(DATE(Birthday), '-'), IsActive) ORDER BY Name SEPARATOR ';') FROM Student"));
             Assert.Equal(2L, Convert.ToInt64(Query("SELECT Grade FROM Rating WHERE StudentId = '7c9e6679-7425-40de-944b-e07fc1f90ae7'")));
             Assert.False(File.Exists(Path.Combine(data, "Datenbank.xml")));
+
+            // A table of the backup that the database no longer has: nothing is replaced.
+            Query("DROP TABLE Rating; UPDATE Student SET Name = 'geändert';");
+            File.WriteAllText(Path.Combine(data, "Neu.txt"), "neu");
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => Backup.Restore(path, data, database));
+            Assert.Equal(2L, Convert.ToInt64(Query("SELECT COUNT(*) FROM Student WHERE Name = 'geändert'")));
+            Assert.True(File.Exists(Path.Combine(data, "Neu.txt")));
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace Jalbebex.Rescue
         private const string Password = "TLH to Go Datensicherung";
 
         /// <summary>
-        /// Legt eine Notfallsicherung des Datenordners an.
+        /// Legt eine Notfallsicherung des Datenordners und der Datenbank an.
         /// </summary>
         /// <param name="showWaitCursor">Zeigt während der Sicherung den Wartecursor, wenn der Aufrufer keinen eigenen Hinweis zeigt.</param>
         public static void CreateEmergencyBackup(bool showWaitCursor = true)
@@ -279,22 +279,28 @@ namespace Jalbebex.Rescue
             dataSet.ReadXml(xml, XmlReadMode.ReadSchema);
             database.OpenConnection(false);
             List<string> tables = GetTables(database);
-            using (IDbTransaction transaction = database.Connection.BeginTransaction())
+            Execute(database, null, "SET FOREIGN_KEY_CHECKS = 0");
+            try
             {
-                Execute(database, transaction, "SET FOREIGN_KEY_CHECKS = 0");
-                foreach (string table in tables)
-                    Execute(database, transaction, $"DELETE FROM `{table}`");
-                foreach (DataTable table in dataSet.Tables)
+                using (IDbTransaction transaction = database.Connection.BeginTransaction())
                 {
-                    DataColumn[] columns = table.Columns.Cast<DataColumn>().ToArray();
-                    string commandText = $"INSERT INTO `{table.TableName}` ({string.Join(", ", columns.Select(c => $"`{c.ColumnName}`"))}) " +
-                                         $"VALUES ({string.Join(", ", columns.Select(c => "@p" + c.Ordinal))})";
-                    foreach (DataRow row in table.Rows)
-                        Execute(database, transaction, commandText, row.ItemArray);
-                }
+                    foreach (string table in tables)
+                        Execute(database, transaction, $"DELETE FROM `{table}`");
+                    foreach (DataTable table in dataSet.Tables)
+                    {
+                        DataColumn[] columns = table.Columns.Cast<DataColumn>().ToArray();
+                        string commandText = $"INSERT INTO `{table.TableName}` ({string.Join(", ", columns.Select(c => $"`{c.ColumnName}`"))}) " +
+                                             $"VALUES ({string.Join(", ", columns.Select(c => "@p" + c.Ordinal))})";
+                        foreach (DataRow row in table.Rows)
+                            Execute(database, transaction, commandText, row.ItemArray);
+                    }
 
-                Execute(database, transaction, "SET FOREIGN_KEY_CHECKS = 1");
-                transaction.Commit();
+                    transaction.Commit();
+                }
+            }
+            finally
+            {
+                Execute(database, null, "SET FOREIGN_KEY_CHECKS = 1");
             }
         }
 
