@@ -54,8 +54,8 @@ namespace Jalbebex.Ttg.Engine.UI
       ((Grid)this.childWindowView.Content).MaxWidth = maxWindowWidth;
       ((Grid)this.childWindowView.Content).MaxHeight = mainWindowHeight;
 
-      var dx = (mainWindowWidth - width.Value) / 2.0;
-      var dy = (mainWindowHeight - height.Value) / 2.0;
+      var dx = (double?)AppConfig.GetValue(viewModel.GetType().Name + ".X") ?? (mainWindowWidth - width.Value) / 2.0;
+      var dy = (double?)AppConfig.GetValue(viewModel.GetType().Name + ".Y") ?? (mainWindowHeight - height.Value) / 2.0;
       ((Grid)this.childWindowView.Content).RenderTransform = new MatrixTransform(1.0, 0.0, 0.0, 1.0, dx, dy);
 
       this.childWindowView.GotFocus += (s, e) =>
