@@ -91,8 +91,10 @@ namespace Launcher.Tests
             string bin = NewFolder();
             var errors = new List<string>();
 
-            await new Repair(bin, new Uri(server).AbsoluteUri, LauncherVersion, errors.Add).RunAsync();
+            var failed = new Repair(bin, new Uri(server).AbsoluteUri, LauncherVersion, errors.Add);
+            await failed.RunAsync();
             Assert.Single(errors);
+            Assert.False(failed.IsNoRepairRequired);
 
             string listFolder = Path.Combine(server, "TLH to Go starten", LauncherVersion.ToString());
             Directory.CreateDirectory(listFolder);

@@ -283,6 +283,7 @@ namespace Jalbebex.Launcher
             catch
             {
                 showError("Die Reparatur konnte nicht durchgeführt werden. Bitte überprüfen Sie Ihre Internetverbindung und versuchen Sie es anschließend erneut.");
+                IsCanceled = true;
                 return;
             }
 
@@ -294,6 +295,7 @@ namespace Jalbebex.Launcher
             catch
             {
                 showError("Die Reparatur konnte nicht durchgeführt werden. Bitte wenden Sie sich an den Support.");
+                IsCanceled = true;
                 return;
             }
 
