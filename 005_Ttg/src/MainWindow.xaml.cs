@@ -128,7 +128,9 @@ namespace Jalbebex.Ttg
 
         private void HelpExecuted(object sender, ExecutedRoutedEventArgs e)
         {
-            var helpId = (DataContext as ViewModelBase)?.HelpId;
+            // Die Hilfe des aktiven Arbeitsbereichs, sonst die des Hauptfensters.
+            var workspace = DataContext == null ? null : ((dynamic)DataContext).ActiveWorkspaceViewModel as ViewModelBase;
+            var helpId = workspace?.HelpId ?? (DataContext as ViewModelBase)?.HelpId;
             if (!string.IsNullOrEmpty(helpId)) Engine.Help.Help.Show(helpId);
         }
     }

@@ -1,8 +1,5 @@
 using DevExpress.XtraReports.UI;
-using Gizmo.Security;
 using Microsoft.Win32;
-using MySql.Data.MySqlClient;
-using NDbfReader;
 using Newtonsoft.Json;
 using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
@@ -36,12 +33,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
-using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using ConfigurationManager = Jalbebex.Ttg.Engine.Core.ConfigurationManager;
-using ITask = Jalbebex.Ttg.Data.ITask;
 
 
 namespace Jalbebex.Ttg.ViewModels
