@@ -1,14 +1,9 @@
 using System;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using Jalbebex.Ttg.Dialogs.ViewModels;
-using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.IO;
-using Jalbebex.Ttg.Engine.UI;
-using Jalbebex.Ttg.Text.Resources;
 using Jalbebex.Ttg.ViewModels;
 
 namespace Jalbebex.Ttg
@@ -16,8 +11,8 @@ namespace Jalbebex.Ttg
     public static partial class Program
     {
         /// <summary>
-        /// Startet TLH to Go. Der Starter übergibt "/e" (Notfallsicherung einlesen), "/m" (Datensicherung einlesen)
-        /// oder "/sync" (die Daten der mobilen Installation übernehmen).
+        /// Startet TLH to Go. Mit "/sync" übernimmt es die Daten der mobilen Installation; Sicherungen ("/e", "/m")
+        /// liest der Starter mit Rescue ein.
         /// </summary>
         [STAThread]
         public static int Main(string[] args)
@@ -35,10 +30,6 @@ namespace Jalbebex.Ttg
                 if (commandLine.Contains("/sync"))
                 {
                     await ImportSyncFileAsync(viewModel);
-                }
-                else if (commandLine.Contains("/m") || commandLine.Contains("/e"))
-                {
-                    new ChildWindow(new BackupViewModel(), new BackupView(), Strings.Close).ShowModal();
                 }
             };
 
