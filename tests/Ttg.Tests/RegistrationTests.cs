@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Framework;
+using Jalbebex.Ttg.ViewModels;
 using Xunit;
 
 namespace Jalbebex.Ttg.Tests
@@ -74,7 +75,7 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
-        public void ModuleGates_AndStudentHash_FollowTheCurrentLicense()
+        public void ModuleGates_RegistrationPage_AndStudentHash_FollowTheCurrentLicense()
         {
             var schoolClass = SchoolClass.CreateNew(true);
             var student = Student.CreateNew(schoolClass, true);
@@ -89,12 +90,19 @@ namespace Jalbebex.Ttg.Tests
             try
             {
                 Assert.Equal(Hash("MusterMaxm09.03.2014"), student.GetSha256());
+                var page = new OrderViewModel();
+                page.Load();
+                Assert.False(page.IsAnyModuleRegistred);
 
                 Registration.SetCurrentLicense(new License { SchoolNumber = "123456", SchoolName = "Grundschule Am Hang", HasReportModule = true, IsSubscription = true, Timestamp = DateTime.Today.AddDays(1).Ticks });
                 Assert.Equal(Hash("123456MusterMaxm09.03.2014"), student.GetSha256());
                 Assert.True(Registration.VerifyReportModule());
                 Assert.False(Registration.VerifyReferenceModule());
                 Assert.Equal("123456", AppConfig.GetValue("License.SchoolNumber"));
+                page = new OrderViewModel();
+                page.Load();
+                Assert.True(page.IsReportModuleRegistred && page.IsSubscription);
+                Assert.False(page.IsReferenceModuleRegistred || page.IsDocumentationModuleRegistred);
 
                 // An expired subscription grants no module.
                 Registration.SetCurrentLicense(new License { SchoolNumber = "123456", HasReportModule = true, IsSubscription = true, Timestamp = DateTime.Today.AddDays(-1).Ticks });

@@ -711,6 +711,8 @@ namespace Jalbebex.Ttg.ViewModels
 
         public ICommand ExportAllCommand => CreateOrGetCommand(ExportAll, null, "ExportAllCommand");
 
+        public ICommand ShowRegistrationCommand => CreateOrGetCommand(ShowRegistration, null, "ShowRegistrationCommand");
+
         public WorkspaceViewModel ActiveWorkspaceViewModel
         {
             get { return activeWorkspaceViewModel; }
@@ -1763,6 +1765,15 @@ namespace Jalbebex.Ttg.ViewModels
             AboutViewModel viewModel = new AboutViewModel();
             AboutView view = new AboutView();
             var window = new ChildWindow(viewModel, view, Strings.Ok);
+            window.ShowModal();
+        }
+
+        private void ShowRegistration(object parameter)
+        {
+            OrderViewModel viewModel = new OrderViewModel();
+            viewModel.Load();
+            OrderView view = new OrderView();
+            ChildWindow window = new ChildWindow(viewModel, view, Strings.Close, null, result => viewModel.Save());
             window.ShowModal();
         }
 

@@ -1,0 +1,10 @@
+namespace Jalbebex.Ttg.Views
+{
+    public partial class OrderView
+    {
+        public OrderView()
+        {
+            InitializeComponent();
+        }
+    }
+}
