@@ -61,6 +61,7 @@ namespace Jalbebex.Ttg.Tests
             student.Gender = "m";
             student.Birthday = new DateTime(2014, 5, 17);
             student.Picture = new byte[] { 0xFF, 0xD8, 0x00, 0x27, 0x42 };
+            student.Note = @"Zeugnis in C:\Schule\neu";
             student.Save();
 
             var subject = Subject.CreateNew(true);
@@ -77,6 +78,7 @@ namespace Jalbebex.Ttg.Tests
             Assert.Same(schoolClass, loadedStudent.SchoolClass);
             Assert.Equal("O'Neill", loadedStudent.LastName);
             Assert.Equal(student.Picture, loadedStudent.Picture);
+            Assert.Equal(student.Note, loadedStudent.Note);
             Assert.Equal(new DateTime(2014, 5, 17), loadedStudent.Birthday);
             Assert.False(loadedStudent.IsNew);
             Assert.False(loadedStudent.HasChanged);
@@ -94,6 +96,18 @@ namespace Jalbebex.Ttg.Tests
             Assert.True(student.HasChanged);
             student.Save();
             Assert.Equal("Fiona", DatabaseFixture.Reload(student).FirstName);
+        }
+
+        [Fact]
+        public void LoadingAnInclusionStudent_StoresTheInclusionTag()
+        {
+            var student = CreateStudent(CreateSchoolClass("4a Inklusion", 4), "Inklusiv");
+            DatabaseFixture.Execute($"UPDATE Students SET IsInclusion = 1, Tags = '' WHERE Id = '{student.Id}'");
+
+            var loaded = DatabaseFixture.Reload(student);
+
+            Assert.True(loaded.HasInclusionTag);
+            Assert.Equal(1L, DatabaseFixture.Count("Students", $"Id = '{student.Id}' AND IsInclusion = 0 AND Tags = 'RIK'"));
         }
 
         [Fact]
