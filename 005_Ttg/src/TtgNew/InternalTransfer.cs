@@ -37,9 +37,10 @@ namespace Jalbebex.Ttg.Data
             int textModulesResult;
             IList<TextModule> transferTextModules;
 
+            int badStudentCount;
+
             try
             {
-                int badStudentCount;
                 result = LoadStudents(out loadSchoolClasses, out loadStudents, out badStudentCount);
 
                 int badTextModuleCount;
@@ -57,7 +58,7 @@ namespace Jalbebex.Ttg.Data
                 {
                     DataAccessManager.Provider.OpenConnection(true);
 
-                    int addedStudents, updatedStudents;
+                    int addedStudents, ignoredStudents;
                     var chooseImportDataViewModel = new ChooseImportDataViewModel(HasLayout);
                     var chooseImportDataView = new ChooseImportDataView();
 
@@ -65,7 +66,8 @@ namespace Jalbebex.Ttg.Data
 
                     if (chooseImportDataViewModel.IsStudentImportEnabled)
                     {
-                        ImportStudents(loadSchoolClasses, loadStudents, out addedStudents, out updatedStudents);
+                        ImportStudents(loadSchoolClasses, loadStudents, out addedStudents, out ignoredStudents);
+                        transferResult = new TransferResult(addedStudents, 0, ignoredStudents, badStudentCount);
                     }
 
                     if (chooseImportDataViewModel.IsTextModuleImportEnabled)

@@ -77,7 +77,7 @@ namespace Jalbebex.Ttg.Data
             Release.Validate<ArgumentNullException>(source != null);
             Release.Validate<ArgumentNullException>(target != null);
 
-            foreach (PropertyInfo propertyInfo in typeof(Student).GetProperties()) 
+            foreach (PropertyInfo propertyInfo in source.GetType().GetProperties()) 
             {
                 if (propertyInfo.GetCustomAttributes(typeof(PersistentAttribute), true).FirstOrDefault() != null)
                 {

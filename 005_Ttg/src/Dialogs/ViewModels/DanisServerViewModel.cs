@@ -4,6 +4,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 	using System.Windows.Input;
 	using MySql.Data.MySqlClient;
 	using Jalbebex.Ttg.BusinessLogicLayer.Models;
+	using Jalbebex.Ttg.Engine.Core;
 	using Jalbebex.Ttg.Engine.UI;
 	using Jalbebex.Ttg.Engine.Diagnostics;
 	using Jalbebex.Ttg.Text.Resources;

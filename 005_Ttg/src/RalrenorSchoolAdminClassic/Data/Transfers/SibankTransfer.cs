@@ -150,6 +150,13 @@ namespace Jalbebex.Ttg.Data.Transfers
                             student.PrimaryContactTelephone = student.Telephone;
                         }
 
+                        var place = row["ORTSTEIL"] as string;
+
+                        if (!string.IsNullOrWhiteSpace(place))
+                        {
+                            student.Place = string.IsNullOrWhiteSpace(student.Place) ? place : string.Format("{0} - {1}", student.Place, place);
+                        }
+
                         student.PrimaryContactAddress = (!string.IsNullOrWhiteSpace(student.Street) ? student.Street : string.Empty);
 
                         if (!string.IsNullOrWhiteSpace(student.ZipCode))
@@ -159,13 +166,6 @@ namespace Jalbebex.Ttg.Data.Transfers
                         if (!string.IsNullOrWhiteSpace(student.Place))
                         {
                             student.PrimaryContactAddress += (string.IsNullOrWhiteSpace(student.ZipCode) ? "\r\n" : " ") + student.Place;
-                        }
-
-                        var place = row["ORTSTEIL"] as string;
-
-                        if (!string.IsNullOrWhiteSpace(place))
-                        {
-                            student.Place = string.IsNullOrWhiteSpace(student.Place) ? place : string.Format("{0} - {1}", student.Place, place);
                         }
 
                         students.Add(student);

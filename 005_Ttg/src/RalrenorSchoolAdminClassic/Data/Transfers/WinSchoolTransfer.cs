@@ -129,7 +129,7 @@ namespace Jalbebex.Ttg.Data.Transfers
                         student.PrimaryContactLastName = row["E_NAME"] as string ?? string.Empty;
                         student.PrimaryContactFirstName = row["E_VORNAME"] as string ?? string.Empty;
 
-                        if (!string.IsNullOrWhiteSpace(student.Telephone))
+                        if (string.IsNullOrWhiteSpace(student.PrimaryContactTelephone) && !string.IsNullOrWhiteSpace(student.Telephone))
                         {
                             student.PrimaryContactTelephone = student.Telephone;
                         }
@@ -185,7 +185,7 @@ namespace Jalbebex.Ttg.Data.Transfers
                 { "S_PLZ", "ZipCode" },
                 { "S_ORT", "Place" },
                 { "S_TELEFON", "Telephone" },
-                { "E_TELEFON", "ParentTelephone" }
+                { "E_TELEFON", "PrimaryContactTelephone" }
             };
 
             var properties = typeof(Student).GetProperties();

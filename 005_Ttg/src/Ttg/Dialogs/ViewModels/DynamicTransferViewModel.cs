@@ -1,4 +1,3 @@
-using Jalbebex.Ttg.BusinessLogicLayer.Utils;
 using Jalbebex.Ttg.Data;
 using Jalbebex.Ttg.Data.Transfers.DynamicDatabases;
 using Jalbebex.Ttg.Engine;
@@ -47,6 +46,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 
 			databaseFormats.Add(new DbaseDatabase());
 			databaseFormats.Add(new ExcelDatabase());
+			databaseFormats.Add(new Excel2007Database());
 			databaseFormats.Add(new TextDatabase());
 
 			string filter = GetFilterString().Replace(";", ", ");
