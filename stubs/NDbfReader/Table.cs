@@ -12,7 +12,7 @@ namespace NDbfReader
   public sealed class Table : IDisposable
   {
     private readonly Stream stream;
-    private readonly List<(string Name, char Type, int Length, int Decimals)> columns = new List<(string, char, int, int)>();
+    private readonly List<(byte[] Name, char Type, int Length, int Decimals)> columns = new List<(byte[], char, int, int)>();
     private int recordCount;
     private int headerLength;
     private int recordLength;
@@ -33,12 +33,12 @@ namespace NDbfReader
       stream.Dispose();
     }
 
-    /// <summary>Reads all records into a DataTable: character fields as strings, numbers as decimals, dates and logicals typed.</summary>
+    /// <summary>Reads all records into a DataTable: field names and character fields in the given encoding, numbers as decimals, dates and logicals typed.</summary>
     public DataTable AsDataTable(Encoding encoding)
     {
       var table = new DataTable();
       foreach (var column in columns)
-        table.Columns.Add(column.Name, GetColumnType(column.Type));
+        table.Columns.Add(encoding.GetString(column.Name).TrimEnd('\0', ' '), GetColumnType(column.Type));
 
       var record = new byte[recordLength];
       stream.Position = headerLength;
@@ -78,7 +78,9 @@ namespace NDbfReader
         byte[] descriptor = reader.ReadBytes(32);
         if (descriptor.Length == 0 || descriptor[0] == 0x0D)
           break;
-        string name = Encoding.ASCII.GetString(descriptor, 0, 11).TrimEnd('\0', ' ');
+        int nameLength = Array.IndexOf(descriptor, (byte)0, 0, 11);
+        byte[] name = new byte[nameLength < 0 ? 11 : nameLength];
+        Array.Copy(descriptor, name, name.Length);
         columns.Add((name, (char)descriptor[11], descriptor[16], descriptor[17]));
       }
     }

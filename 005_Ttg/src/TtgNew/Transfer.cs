@@ -30,6 +30,9 @@ namespace Jalbebex.Ttg.Data
         static Transfer()
         {
             ClassYearRequests = new Dictionary<string, int>();
+
+            // dBASE-Dateien der Schulverwaltungen sind in Codepage 858 geschrieben.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         }
 
         protected Transfer()

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Text;
 using Jalbebex.Ttg.Engine.Diagnostics;
 
 
@@ -10,6 +11,12 @@ namespace Jalbebex.Ttg.Data
       public abstract bool Load(string path, out DataTable table);
 
       #region Constructors
+
+      static DatabaseFormat()
+      {
+         // dBASE-Dateien sind in Codepage 858 geschrieben.
+         Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+      }
 
       protected DatabaseFormat(string title, string filter)
       {
