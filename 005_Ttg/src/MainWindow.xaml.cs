@@ -126,6 +126,16 @@ namespace Jalbebex.Ttg
             if (entry != null && entry.Command.CanExecute(null)) entry.Command.Execute(null);
         }
 
+        private void TransferClick(object sender, RoutedEventArgs e)
+        {
+            Dialogs.ViewModels.TransferViewModel.ShowDialog();
+        }
+
+        private void BackupClick(object sender, RoutedEventArgs e)
+        {
+            Dialog.Show(new Dialogs.ViewModels.BackupViewModel(), new Dialogs.Views.BackupView(), "Schließen");
+        }
+
         private void HelpExecuted(object sender, ExecutedRoutedEventArgs e)
         {
             // Die Hilfe des aktiven Arbeitsbereichs, sonst die des Hauptfensters.
