@@ -225,7 +225,7 @@ namespace Jalbebex.Ttg.ViewModels
           }
         }
 
-        if (importMode == ImportMode.Create || importMode == ImportMode.Update)
+        if (importMode == ImportMode.New || importMode == ImportMode.Update)
         {
           // Derive lists of new students and school classes
           var newStudents = studentRepository.Where(newStudent => !Student.Repository.Any(existingStudent => existingStudent.Equals(newStudent))).ToList();
