@@ -386,19 +386,13 @@ namespace Jalbebex.Ttg.Data
                     {
                         if (path.EndsWith("Temp\\Sync.ttgexp"))
                         {
-                            MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                Dialog.ShowInfo("Die Synchronisation ist fehlgeschlagen",
+                            ShowInfoLater("Die Synchronisation ist fehlgeschlagen",
                                 "TLH to Go v2.0.0 kann nicht mit v1.1.3 oder älter synchronisiert werden. Bitte aktualisieren Sie das mobile TLH to Go und versuchen Sie es anschließend erneut.");
-                            }));
                         }
                         else
                         {
-                            MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                Dialog.ShowInfo("Die Datei kann nicht eingelesen werden",
+                            ShowInfoLater("Die Datei kann nicht eingelesen werden",
                                 "Die ausgewählte Datei stammt aus TLH to Go v1.1.3 oder älter. Bitte aktualisieren Sie das TLH to Go mit dem diese Datei erstellt wurde und versuchen Sie es anschließend erneut.");
-                            }));
                         }
                     }
                     return false;
@@ -412,19 +406,13 @@ namespace Jalbebex.Ttg.Data
                     {
                         if (path.EndsWith("Temp\\Sync.ttgexp"))
                         {
-                            MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                Dialog.ShowInfo("Die Synchronisation ist fehlgeschlagen",
+                            ShowInfoLater("Die Synchronisation ist fehlgeschlagen",
                                 "Das mobile TLH to Go hat eine höhere Programmversion als das stationäre. Bitte bringen Sie die stationäre Installation auf den neusten Stand und versuchen Sie es anschließend erneut.");
-                            }));
                         }
                         else
                         {
-                            MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
-                            {
-                                Dialog.ShowInfo("Die Datei kann nicht eingelesen werden",
+                            ShowInfoLater("Die Datei kann nicht eingelesen werden",
                                 "Die ausgewählte Datei stammt aus einer höheren Programmversion. Bitte bringen Sie TLH to Go auf den neusten Stand und versuchen Sie es anschließend erneut.");
-                            }));
                         }
                     }
                     return false;
@@ -438,7 +426,7 @@ namespace Jalbebex.Ttg.Data
 
                 if (jalbebexArchiveInfo?.Element("Note") != null)
                 {
-                    exportNote = jalbebexArchiveInfo.Element("Note").Value;
+                    exportNote = Encoding.UTF8.GetString(Convert.FromBase64String(jalbebexArchiveInfo.Element("Note").Value));
                 }
 
                 formatCorrect = archive.FileExists(DatabaseFileName);
@@ -447,12 +435,9 @@ namespace Jalbebex.Ttg.Data
                 {
                     if (!hideUi)
                     {
-                        MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() =>
-                        {
-                            Dialog.ShowInfo("Die Datei kann nicht eingelesen werden",
+                        ShowInfoLater("Die Datei kann nicht eingelesen werden",
                             "Bei der ausgewählten Datei handelt es sich vermutlich um eine Datensicherung und nicht um eine Datenweitergabe. " +
                             "Bitte lesen Sie Datensicherungen über das Menü Hilfe -> Datensicherung ein.");
-                        }));
                     }
                     return false;
                 }
@@ -471,7 +456,16 @@ namespace Jalbebex.Ttg.Data
                                 inputStream.Write(buffer, 0, num);
                                 num = sr.Read(buffer, 0, buffer.Length);
                             }
-                            byte[] data = Cipher.DecryptData<System.Security.Cryptography.AesManaged>(inputStream.ToArray(), EditorViewModel.GetDefaultPassword());
+                            byte[] data;
+                            try
+                            {
+                                data = Cipher.DecryptData<System.Security.Cryptography.AesManaged>(inputStream.ToArray(), EditorViewModel.GetDefaultPassword());
+                            }
+                            catch (System.Security.Cryptography.CryptographicException e)
+                            {
+                                // Die Daten sind beschädigt oder mit einem anderen Kennwort verschlüsselt.
+                                throw new InvalidFileFormatException(path, e);
+                            }
                             byte[] uncompressedData = null;
                             if (exportVersion == "1")
                             {
@@ -685,8 +679,9 @@ namespace Jalbebex.Ttg.Data
             
             IList<Student> existingStudents = Student.Repository.Where(n => schoolClassesIntersection.Contains(n.SchoolClass)).ToList();
 
-            IList<Student> studentsIntersection = newStudents.Intersect(existingStudents).ToList();
-            List<Student> studentsToDelete = existingStudents.Except(newStudents).ToList();
+            // New: vorhandene Schüler bleiben unverändert; Update: sie werden aktualisiert; Full: fehlende Schüler der Klassen werden gelöscht.
+            IList<Student> studentsIntersection = importMode == ImportMode.New ? new List<Student>() : newStudents.Intersect(existingStudents).ToList();
+            List<Student> studentsToDelete = importMode == ImportMode.Full ? existingStudents.Except(newStudents).ToList() : new List<Student>();
 
             IList<Student> studentsNewWithoutExisting = newStudents.Except(existingStudents).ToList();
 
@@ -728,18 +723,18 @@ namespace Jalbebex.Ttg.Data
             
             IList<Rating> existingRatings = Rating.Repository.Where(n => studentsIntersection.Contains(n.Student) || studentsNewWithoutExisting.Contains(n.Student)).ToList();
 
-            Dictionary<Int32, IList<Rating>> allSchoolClassExistingRatings = new Dictionary<int, IList<Rating>>();
+            Dictionary<SchoolClass, IList<Rating>> allSchoolClassExistingRatings = new Dictionary<SchoolClass, IList<Rating>>();
 
             foreach (SchoolClass schoolClass in newSchoolClasses.Union(schoolClassesIntersection).ToList())
             {
                 SchoolClass schoolClassLinq = schoolClass;
-                allSchoolClassExistingRatings.Add(schoolClass.GetHashCode(), existingRatings.Where(r => r.Student.SchoolClass.Equals(schoolClassLinq)).ToList());
+                allSchoolClassExistingRatings.Add(schoolClass, existingRatings.Where(r => r.Student.SchoolClass.Equals(schoolClassLinq)).ToList());
             }
 
             foreach (Rating newRating in newRatings)
             {
                 Rating newRatingLinq = newRating;
-                Rating existingRating = allSchoolClassExistingRatings[newRating.Student.SchoolClass.GetHashCode()].FirstOrDefault(e => e.Equals(newRatingLinq));
+                Rating existingRating = allSchoolClassExistingRatings[newRating.Student.SchoolClass].FirstOrDefault(e => e.Equals(newRatingLinq));
                 
                 if (existingRating != null)
                 {
@@ -857,6 +852,14 @@ namespace Jalbebex.Ttg.Data
             }
             rowElement.Add(columnsElement);
             return rowElement;
+        }
+
+        /// <summary>
+        /// Zeigt den Hinweis, sobald das Hauptfenster frei ist.
+        /// </summary>
+        private static void ShowInfoLater(string title, string text)
+        {
+            MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() => Dialog.ShowInfo(title, text)));
         }
 
         private static string RemoveInvalidChars(string text)
