@@ -13,6 +13,8 @@ namespace Jalbebex.Ttg.Views
 		    InitializeComponent();
 		    Loaded += (s, a) =>
 		    {
+			    // Die Zusatzoptionen stehen in der Auswahl, gebunden bleiben sie an diesen Arbeitsbereich.
+			    ExtraContentGrid.DataContext = DataContext;
 			    ParentGrid.Children.Remove(ExtraContentGrid);
 			    ((ImportViewModel)DataContext).SelectionViewModel.ExtraContent = ExtraContentGrid;
 			    ExtraContentGrid.Visibility = Visibility.Visible;
