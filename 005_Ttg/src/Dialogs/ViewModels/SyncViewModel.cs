@@ -10,7 +10,6 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 	using Jalbebex.Ttg.Engine.Core;
 	using Jalbebex.Ttg.Engine.Diagnostics;
 	using Jalbebex.Ttg.Engine.UI;
-	using Jalbebex.Ttg.Engine.UI.Extensions;
 	using Jalbebex.Ttg.ViewModels;
 
 	public sealed class SyncViewModel : ViewModelBase, IClosable

@@ -6,7 +6,7 @@ namespace Jalbebex.Ttg.Engine.Xaml
 {
   public static class VisualTreeHelperExtensions
   {
-    public static T FindAncestor<T>(DependencyObject dependencyObject) where T : class
+    public static T FindAncestor<T>(this DependencyObject dependencyObject) where T : class
     {
       DependencyObject parent = dependencyObject;
       do
