@@ -12,13 +12,23 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Web.Script.Serialization;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Noon.Engine.Exceptions;
+using Newtonsoft.Json;
 
 namespace Jalbebex.Ttg.Noon.Engine.Core {
     public sealed class NoonServer {
-        private const string ServerAddress = "https://service.example/ttg/Noon/Noon.php";
+        /// <summary>Der Schlüssel der Adresse des Teamwork-Servers in der AppConfig.</summary>
+        public const string ServerAddressKey = "Noon.ServerAddress";
+        private const string DefaultServerAddress = "https://service.example/ttg/Noon/Noon.php";
         private const string ServerAddressDebug = "https://service.example/ttg/Noon/NoonDebug.php";
+
+        private static string ServerAddress {
+            get {
+                string address = AppConfig.GetValue(ServerAddressKey) as string;
+                return string.IsNullOrWhiteSpace(address) ? DefaultServerAddress : address;
+            }
+        }
 
         public Task<NoonServerResponse<bool>> IsServiceAvailableAsync() {
             return Task.Run(() => IsServiceAvailable());
@@ -294,11 +304,10 @@ namespace Jalbebex.Ttg.Noon.Engine.Core {
                 if (response == "[]")
                     return new NoonServerResponse<IDictionary<string, string>>(new Dictionary<string, string>());
 
-                JavaScriptSerializer serializer = new JavaScriptSerializer();
                 try {
-                    return new NoonServerResponse<IDictionary<string, string>>(serializer.Deserialize<IDictionary<string, string>>(response).ToDictionary(p => p.Key, p => { return Encoding.UTF8.GetString(Convert.FromBase64String(p.Value)); }));
+                    return new NoonServerResponse<IDictionary<string, string>>(JsonConvert.DeserializeObject<IDictionary<string, string>>(response).ToDictionary(p => p.Key, p => { return Encoding.UTF8.GetString(Convert.FromBase64String(p.Value)); }));
                 }
-                catch (ArgumentException) {
+                catch (Exception exception) when (exception is ArgumentException || exception is JsonException) {
                     return new NoonServerResponse<IDictionary<string, string>>(NoonServerResponseCode.BadResponse);
                 }
             }
@@ -308,8 +317,7 @@ namespace Jalbebex.Ttg.Noon.Engine.Core {
         }
 
         private async Task<NoonServerResponse<bool>> UploadFile(string schoolNumber, string registrationKey, byte[] sourcePublicKey, IEnumerable<KeyValuePair<byte[], byte[]>> targetPublicAndSessionKeys, string path, IProgress<int> progress) {
-            JavaScriptSerializer serializer = new JavaScriptSerializer();
-            string keysJson = serializer.Serialize(targetPublicAndSessionKeys.ToDictionary(t => { return Convert.ToBase64String(t.Key); }, t => { return Convert.ToBase64String(t.Value); }));
+            string keysJson = JsonConvert.SerializeObject(targetPublicAndSessionKeys.ToDictionary(t => { return Convert.ToBase64String(t.Key); }, t => { return Convert.ToBase64String(t.Value); }));
 
             NameValueCollection parameters = new NameValueCollection { { "Command", "UploadFile" }, { "SchoolNumber", schoolNumber }, { "RegistrationKey", registrationKey }, { "SourcePublicKey", Convert.ToBase64String(sourcePublicKey) }, { "TargetPublicAndSessionKeys", Convert.ToBase64String(Encoding.ASCII.GetBytes(keysJson)) } };
             AddValidatiosParameters(parameters);
@@ -344,11 +352,10 @@ namespace Jalbebex.Ttg.Noon.Engine.Core {
                 if (response == "[]")
                     return new NoonServerResponse<IDictionary<string, byte[][]>>(new Dictionary<string, byte[][]>());
 
-                JavaScriptSerializer serializer = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue };
                 try {
-                    return new NoonServerResponse<IDictionary<string, byte[][]>>(serializer.Deserialize<IDictionary<string, string[]>>(response).ToDictionary(p => { return p.Key; }, p => { return new[] { Convert.FromBase64String(p.Value[0]), Convert.FromBase64String(p.Value[1]), Convert.FromBase64String(p.Value[2]), Convert.FromBase64String(p.Value[3]) }; }));
+                    return new NoonServerResponse<IDictionary<string, byte[][]>>(JsonConvert.DeserializeObject<IDictionary<string, string[]>>(response).ToDictionary(p => { return p.Key; }, p => { return new[] { Convert.FromBase64String(p.Value[0]), Convert.FromBase64String(p.Value[1]), Convert.FromBase64String(p.Value[2]), Convert.FromBase64String(p.Value[3]) }; }));
                 }
-                catch (ArgumentException) {
+                catch (Exception exception) when (exception is ArgumentException || exception is JsonException) {
                     return new NoonServerResponse<IDictionary<string, byte[][]>>(NoonServerResponseCode.BadResponse);
                 }
                 catch (InvalidOperationException) {
@@ -500,7 +507,7 @@ namespace Jalbebex.Ttg.Noon.Engine.Core {
             }
 
             byte[] data = Encoding.UTF8.GetBytes(validator.ToString());
-            SHA512Cng sha512 = new SHA512Cng();
+            SHA512 sha512 = SHA512.Create();
             string signature = ByteArrayToHexString(sha512.ComputeHash(data));
             parameters.Add("Signature", signature);
             parameters.Add("Complete", "True");

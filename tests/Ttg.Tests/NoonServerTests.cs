@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security;
+using System.Text;
+using System.Threading.Tasks;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Noon.Engine.Core;
+using Jalbebex.Ttg.Noon.Engine.Encryption;
+using Xunit;
+
+namespace Jalbebex.Ttg.Tests
+{
+    /// <summary>
+    /// Teamwork through the client (NoonServer, the identities, Cipher) against the server stand-in that
+    /// .ci/start-noon.sh starts (NOON_SERVER_URL). Each test uses a school of its own.
+    /// </summary>
+    [Collection("Database")]
+    public class NoonServerTests : IDisposable
+    {
+        private const string RegistrationKey = "ABCD-EFGH-IJKL";
+        private readonly string schoolNumber = new Random().Next(100000, 999999).ToString() + Guid.NewGuid().ToString("N").Substring(0, 4);
+        private readonly string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+        private readonly NoonServer server = new NoonServer();
+
+        public NoonServerTests()
+        {
+            var address = Environment.GetEnvironmentVariable("NOON_SERVER_URL");
+            Assert.False(string.IsNullOrEmpty(address), "NOON_SERVER_URL is not set (.ci/start-noon.sh).");
+            AppConfig.SetValue(NoonServer.ServerAddressKey, address);
+        }
+
+        public void Dispose()
+        {
+            AppConfig.RemoveKey(NoonServer.ServerAddressKey);
+            Directory.Delete(folder, true);
+        }
+
+        internal static SecureString Secure(string text)
+        {
+            var secure = new SecureString();
+            foreach (var c in text)
+                secure.AppendChar(c);
+            return secure;
+        }
+
+        private async Task<NoonPrivateIdentity> CreateAccountAsync(string name)
+        {
+            var path = Path.Combine(folder, name + ".Identity");
+            var identity = await NoonPrivateIdentity.CreateNewAsync(path);
+            var response = await server.CreateAccountAsync(schoolNumber, RegistrationKey, name, identity.GetPublicBlob());
+            Assert.Equal(NoonServerResponseCode.OK, response.Code);
+            Assert.True(response.Result);
+
+            // The key on disk is the account's key.
+            Assert.Equal(identity.GetPublicBlob(), NoonPrivateIdentity.LoadFromFile(path).GetPublicBlob());
+            return identity;
+        }
+
+        private async Task UnlockAsync(string adminPassword)
+        {
+            Assert.False((await server.IsSchoolUnlockedAsync(schoolNumber, RegistrationKey)).Result);
+            var unlocked = await server.UnlockSchoolAsync(schoolNumber, RegistrationKey, adminPassword);
+            Assert.Equal(NoonServerResponseCode.Success, unlocked.Code);
+            Assert.True(unlocked.Result);
+            Assert.True((await server.IsSchoolUnlockedAsync(schoolNumber, RegistrationKey)).Result);
+        }
+
+        private static int ErrorCode<T>(NoonServerResponse<T> response)
+        {
+            Assert.Equal(NoonServerResponseCode.InternalError, response.Code);
+            var line = response.Exception.Message.Split('\n').Single(l => l.StartsWith("Code: "));
+            return int.Parse(line.Substring("Code: ".Length));
+        }
+
+        [Fact]
+        public async Task Teamwork_UnlockAccountsUploadAndDownload_DeliversTheExportToTheRecipientOnly()
+        {
+            Assert.True((await server.IsServiceAvailableAsync()).Result);
+            Assert.Equal(NoonServerResponseCode.OK, (await server.GetMinimumRequiredVersionAsync()).Code);
+
+            await UnlockAsync("Sonne, Mond und Sterne 7");
+            // A second unlock is answered with False: the admin password stays.
+            var again = await server.UnlockSchoolAsync(schoolNumber, RegistrationKey, "anders");
+            Assert.Equal(NoonServerResponseCode.OK, again.Code);
+            Assert.False(again.Result);
+
+            var sender = await CreateAccountAsync("Frau Müller");
+            var recipient = await CreateAccountAsync("Herr Schäfer");
+
+            var accounts = (await server.GetAccountsAsync(schoolNumber, RegistrationKey)).Result;
+            Assert.Equal(2, accounts.Count);
+            Assert.Equal("Frau Müller", accounts[Convert.ToBase64String(sender.GetPublicBlob())]);
+            Assert.Equal("Herr Schäfer", accounts[Convert.ToBase64String(recipient.GetPublicBlob())]);
+            Assert.True((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
+
+            // As the export does it: the file encrypted once, the session key wrapped for each recipient.
+            var export = Encoding.UTF8.GetBytes("PK Weitergabe: Schüler, Fächer, Noten " + new string('x', 5000));
+            var sessionKey = Cipher.GenerateSessionKey();
+            var path = Path.Combine(folder, "Teamwork.ttgexp");
+            File.WriteAllBytes(path, Cipher.AesEncrypt(export, sessionKey));
+            var recipients = new Dictionary<byte[], byte[]> { { recipient.GetPublicBlob(), new NoonPublicIdentity(recipient.GetPublicBlob()).Encrypt(sessionKey) } };
+
+            Assert.Equal(0, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
+            var upload = await server.UploadFileAsync(schoolNumber, RegistrationKey, sender.GetPublicBlob(), recipients, path, null);
+            Assert.Equal(NoonServerResponseCode.OK, upload.Code);
+            Assert.True(upload.Result);
+            Assert.Equal(1, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
+            Assert.Equal(0, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, sender.GetPublicBlob())).Result);
+
+            // [0] sender key, [1] wrapped session key, [2] upload time, [3] the encrypted file.
+            var download = await server.DownloadFirstFileAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob(), null);
+            Assert.Equal(NoonServerResponseCode.OK, download.Code);
+            var file = Assert.Single(download.Result).Value;
+            Assert.Equal(sender.GetPublicBlob(), file[0]);
+            var uploaded = DateTimeOffset.FromUnixTimeSeconds(int.Parse(Encoding.ASCII.GetString(file[2])));
+            Assert.InRange(uploaded, DateTimeOffset.UtcNow.AddMinutes(-5), DateTimeOffset.UtcNow.AddMinutes(1));
+            Assert.Equal(export, Cipher.AesDecrypt(file[3], recipient.Decrypt(file[1])));
+
+            Assert.Equal(0, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
+            Assert.Empty((await server.DownloadFirstFileAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob(), null)).Result);
+        }
+
+        [Fact]
+        public async Task Administration_PasswordCheckChangeAndAccountDeletion_NeedTheAdminPassword()
+        {
+            await UnlockAsync("Erstes Passwort 1");
+            var account = await CreateAccountAsync("Frau Weber");
+
+            Assert.True((await server.IsValidAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("Erstes Passwort 1"))).Result);
+            Assert.False((await server.IsValidAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("falsch"))).Result);
+
+            Assert.Equal(-102, ErrorCode(await server.ChangeAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("falsch"), Secure("Neu 2"))));
+            Assert.True((await server.ChangeAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("Erstes Passwort 1"), Secure("Zweites Passwort 2"))).Result);
+            Assert.False((await server.IsValidAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("Erstes Passwort 1"))).Result);
+
+            Assert.Equal(-102, ErrorCode(await server.DeleteAccountAsync(schoolNumber, RegistrationKey, account.GetPublicBlob(), Secure("Erstes Passwort 1"))));
+            Assert.True((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, account.GetPublicBlob())).Result);
+            Assert.True((await server.DeleteAccountAsync(schoolNumber, RegistrationKey, account.GetPublicBlob(), Secure("Zweites Passwort 2"))).Result);
+            Assert.False((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, account.GetPublicBlob())).Result);
+            Assert.Empty((await server.GetAccountsAsync(schoolNumber, RegistrationKey)).Result);
+        }
+
+        [Fact]
+        public async Task Errors_DuplicateNameWrongKeyAndServiceDown_AreMappedToTheirCodes()
+        {
+            await UnlockAsync("Passwort 3");
+            await CreateAccountAsync("Herr Klein");
+
+            var identity = await NoonPrivateIdentity.CreateNewAsync(Path.Combine(folder, "zweites.Identity"));
+            Assert.Equal(-1001, ErrorCode(await server.CreateAccountAsync(schoolNumber, RegistrationKey, "Herr Klein", identity.GetPublicBlob())));
+            Assert.Equal(-11, ErrorCode(await server.GetAccountsAsync(schoolNumber, "ZZZZ-ZZZZ-ZZZZ")));
+
+            // Another path on the same server answers 404: the service counts as down.
+            AppConfig.SetValue(NoonServer.ServerAddressKey, new Uri(new Uri(Environment.GetEnvironmentVariable("NOON_SERVER_URL")), "/ttg/Noon/Wartung.php").ToString());
+            var down = await server.IsServiceAvailableAsync();
+            Assert.Equal(NoonServerResponseCode.ServiceUnavailable, down.Code);
+            Assert.False(down.Result);
+        }
+
+        [Fact]
+        public async Task License_IsRefusedByTheServer_AndNotAskedForWithoutActiveSubscription()
+        {
+            await UnlockAsync("Passwort 4");
+
+            var asked = await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: true);
+            Assert.Equal(NoonServerResponseCode.OK, asked.Code);
+            Assert.False(asked.Result.Item1);
+
+            // Without an active subscription the client answers itself, even with the server down.
+            AppConfig.SetValue(NoonServer.ServerAddressKey, "http://127.0.0.1:1/ttg/Noon/Noon.php");
+            var local = await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: false);
+            Assert.Equal(NoonServerResponseCode.OK, local.Code);
+            Assert.Equal(Tuple.Create(false, false), local.Result);
+            Assert.Null(Framework.Registration.GetCurrentLicense());
+        }
+    }
+}
