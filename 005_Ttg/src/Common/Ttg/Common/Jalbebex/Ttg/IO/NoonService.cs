@@ -65,7 +65,7 @@ namespace Jalbebex.Ttg.Framework
 				MainWindow.EndProgress();
 			}
 
-			var viewModel = new NoonUnlockSchoolViewModel(isPreviousPasswordRequired: false);
+			var viewModel = new NoonUnlockSchoolViewModel(isPasswordChangingMode: false);
 			var view = new NoonUnlockSchoolView();
 			if (await ChildDialog.ShowAsync(viewModel, view, "Freischalten", "Nicht freischalten"))
 			{
@@ -78,7 +78,7 @@ namespace Jalbebex.Ttg.Framework
 						HandleFailure(unlockResponse);
 						return false;
 					}
-					return true;
+					return unlockResponse.Result;
 				}
 				finally
 				{
