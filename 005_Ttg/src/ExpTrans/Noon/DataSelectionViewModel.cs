@@ -210,10 +210,10 @@ namespace Jalbebex.Ttg.Noon
 
         private IEnumerable<FilterGroup> GetSchoolClassGroups(FilterCategory category)
         {
-            StudentFilterElement[] allStudents = students.Sort().Select(s => new StudentFilterElement(s.ToString(), s)).ToArray();
+            StudentFilterElement[] allStudents = students.AsEnumerable().Sort().Select(s => new StudentFilterElement(s.ToString(), s)).ToArray();
             var groups = new List<FilterGroup> { new FilterGroup(category, "Alle Klassen", allStudents) };
 
-            foreach (SchoolClass sc in schoolClasses.Sort())
+            foreach (SchoolClass sc in schoolClasses.AsEnumerable().Sort())
             {
                 SchoolClass s = sc;
                 FilterElement[] scStudents = allStudents.Where(st => st.Element.SchoolClass.Equals(s)).ToArray();
@@ -226,8 +226,8 @@ namespace Jalbebex.Ttg.Noon
 
         private IEnumerable<FilterGroup> GetSubjectGroups(FilterCategory category)
         {
-            SubjectFilterElement[] allSubjects = subjects.Sort()
-                .Where(s => Enumerable.Range(0, 13).Any(r => s.GetVisibility(r) || s.HasAnyTag || s.Position == 8888))
+            SubjectFilterElement[] allSubjects = subjects.AsEnumerable().Sort()
+                .Where(s => Enumerable.Range(0, 14).Any(r => s.GetVisibility(r, null) || s.HasAnyTag || s.Position == 8888))
                 .Select(s => new SubjectFilterElement(s.Title, s))
                 .OrderBy(s => s.IsExistingSubject)
                 .ToArray();
@@ -243,7 +243,7 @@ namespace Jalbebex.Ttg.Noon
 
         private IEnumerable<FilterGroup> GetTextModuleGroups(FilterCategory category)
         {
-            TextModuleFilterElement[] allTextModules = textModules.Sort()
+            TextModuleFilterElement[] allTextModules = textModules.AsEnumerable().Sort()
                 .Select(t => new TextModuleFilterElement(t.ToString(), t))
                 .ToArray();
 
@@ -278,15 +278,15 @@ namespace Jalbebex.Ttg.Noon
             return new List<FilterGroup>
                    {
                        new FilterGroup(category, "Alle Vorlagen", allTemplates.ToArray()),
-                       new FilterGroup(category, "Zeugnis Kopfbereiche", allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicReportHeaderTemplates )).ToArray()),
-                       new FilterGroup(category, "Zeugnis Notenblöcke",  allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicReportGradesBlockTemplates )).ToArray()),
-                       new FilterGroup(category, "Zeugnis Hauptbereiche",allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicReportTemplates )).ToArray()),
-                       new FilterGroup(category, "Zeugnis Fußbereiche",  allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicReportFooterTemplates )).ToArray()),
-                       new FilterGroup(category, "Ankreuzzeugnisse",     allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicCheckedReportTemplates )).ToArray()),
-                       new FilterGroup(category, "Laufbahn",             allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicReferenceTemplates )).ToArray()),
-                       new FilterGroup(category, "Dokumentation",        allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicDocumentationTemplates )).ToArray()),
-                       new FilterGroup(category, "Listen",               allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicListTemplates )).ToArray()),
-                       new FilterGroup(category, "Berichte",             allTemplates.Where(t => t.Element.Path.StartsWith( Engine.IO.Folder.DynamicLabelTemplates )).ToArray())
+                       new FilterGroup(category, "Zeugnis Kopfbereiche", allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicReportHeaderTemplates )).ToArray()),
+                       new FilterGroup(category, "Zeugnis Notenblöcke",  allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicReportGradesBlockTemplates )).ToArray()),
+                       new FilterGroup(category, "Zeugnis Hauptbereiche",allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicReportTemplates )).ToArray()),
+                       new FilterGroup(category, "Zeugnis Fußbereiche",  allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicReportFooterTemplates )).ToArray()),
+                       new FilterGroup(category, "Ankreuzzeugnisse",     allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicCheckedReportTemplates )).ToArray()),
+                       new FilterGroup(category, "Laufbahn",             allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicReferenceTemplates )).ToArray()),
+                       new FilterGroup(category, "Dokumentation",        allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicDocumentationTemplates )).ToArray()),
+                       new FilterGroup(category, "Listen",               allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicListTemplates )).ToArray()),
+                       new FilterGroup(category, "Berichte",             allTemplates.Where(t => t.Element.Path.StartsWith( Ttg.Engine.IO.Folder.DynamicLabelTemplates )).ToArray())
                    }.Where(g => g.ElementCount > 0).ToArray();
         }
 

@@ -241,7 +241,7 @@ namespace Jalbebex.Ttg.Noon.Activities
 			}
 			finally
 			{
-				Jalbebex.Ttg.Engine.UI.MainWindow.EndProgress();
+				MainWindow.EndProgress();
 			}
 
 			if (locked > 0)

@@ -2,6 +2,7 @@ namespace Jalbebex.Ttg.Noon.Stages {
     using System.Collections.ObjectModel;
     using System.Linq;
 
+    using Jalbebex.Ttg.Engine.Core;
     using Jalbebex.Ttg.Engine.UI;
     using Jalbebex.Ttg.Noon.Activities;
 

@@ -474,7 +474,7 @@ namespace Jalbebex.Ttg.Noon {
 				var registrationKey = Setting.Get( "School.RegistrationKey" ) as string ?? string.Empty;
 				var response = await noonServer.UnlockSchoolAsync( schoolNumber, registrationKey, adminPassword );
 
-				return response.Code == NoonServerResponseCode.OK ? true : new bool?( );
+				return response.Code == NoonServerResponseCode.OK ? response.Result : new bool?( );
 			}
 			finally {
 				IsResponsePending = false;
@@ -560,7 +560,11 @@ namespace Jalbebex.Ttg.Noon {
 					return null;
 				}
 
-				var pair = response.Result.First( e => Convert.FromBase64String( e.Key ).SequenceEqual( publicBlob ) );
+				var pair = response.Result.FirstOrDefault( e => Convert.FromBase64String( e.Key ).SequenceEqual( publicBlob ) );
+				if (pair.Key == null) {
+					Dialog.ShowInfo( "Ihr Teamwork-Konto existiert nicht mehr", "Ihr Konto wurde in der Verwaltung von Teamwork gelöscht. Beim nächsten Start von Teamwork können Sie ein neues Konto erstellen." );
+					return null;
+				}
 				currentUser = new UserViewModel( pair.Value, Convert.FromBase64String( pair.Key ) );
 
 				return (from e in response.Result where !Convert.FromBase64String( e.Key ).SequenceEqual( publicBlob ) select e).ToDictionary( k => k.Value, k => Convert.FromBase64String( k.Key ) );
@@ -601,16 +605,15 @@ namespace Jalbebex.Ttg.Noon {
 
 					foreach (var publicKey in downloadFileResponse.Result.Keys) {
 						var data = downloadFileResponse.Result[ publicKey ];
-						byte[] encryptedData = data[ 0 ];
+						byte[] senderPublicKey = data[ 0 ];
 						var encryptedSessionKey = data[ 1 ];
-						var extension = int.Parse( Encoding.ASCII.GetString( data[ 2 ] ) );
-						var iv = data[ 3 ];
+						var uploadTime = int.Parse( Encoding.ASCII.GetString( data[ 2 ] ) );
+						var encryptedData = data[ 3 ];
 
 						var sessionKey = identity.Decrypt( encryptedSessionKey );
-						var decryptedData = Cipher.AesDecrypt( iv, sessionKey );
+						var decryptedData = Cipher.AesDecrypt( encryptedData, sessionKey );
 
-						var sha = new MD5Cng( );
-						var filePath = Subject.ByteArrayToHexString( sha.ComputeHash( encryptedData ) ).ToLower( ) + "." + extension + ".ttgexp";
+						var filePath = NoonFile.GetSenderHash( senderPublicKey ) + "." + uploadTime + ".ttgexp";
 						File.WriteAllBytes( Path.Combine( Folder.Noon, filePath ), decryptedData );
 					}
 				}
@@ -753,8 +756,13 @@ namespace Jalbebex.Ttg.Noon {
 				var users = await GetUsersAsync( false );
 				if (users != null) {
 					var userList = new List<UserViewModel>( );
-					foreach (var pair in users)
-						userList.Add( new UserViewModel( pair.Key, pair.Value ) );
+					foreach (var pair in users) {
+						var previous = this.users.FirstOrDefault( u => u.Title == pair.Key );
+						userList.Add( new UserViewModel( pair.Key, pair.Value ) {
+							IsFavorite = previous != null && previous.IsFavorite,
+							Group = previous != null ? previous.Group : (int)RecipientFolderGroup.Group_1
+						} );
+					}
 					this.users.Fill( userList );
 
 					//update user list in export activity 

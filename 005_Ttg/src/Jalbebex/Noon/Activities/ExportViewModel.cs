@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -19,7 +20,7 @@ using Jalbebex.Ttg.Noon.Engine.Encryption;
 using Jalbebex.Ttg.Noon.Transfer;
 
 namespace Jalbebex.Ttg.Noon.Activities {
-	public sealed class ExportViewModel : ActivityViewModel, Ttg.Engine.UI.IPersistent {
+	public sealed class ExportViewModel : ActivityViewModel, Ttg.Engine.Core.IPersistent {
 
 		public ExportViewModel(NoonViewModel parent, IEnumerable<UserViewModel> users) {
 			this.parent = parent;
@@ -37,11 +38,7 @@ namespace Jalbebex.Ttg.Noon.Activities {
 			Users = new ReadOnlyObservableCollection<UserViewModel>(this.users);
 
 			foreach (var u in this.users) {
-				u.PropertyChanged += (s, a) => {
-					if (a.PropertyName == "IsFavorite") {
-						this.users.Fill(this.users.OrderBy(u2 => u2.IsFavorite == false).ThenBy(u2 => u2.Group).ThenBy(u2 => u2.Title).ToArray());
-					}
-				};
+				u.PropertyChanged += UserPropertyChanged;
 			}
 
 			IsSelectAllVisible = true;
@@ -187,8 +184,18 @@ namespace Jalbebex.Ttg.Noon.Activities {
 			return true;
 		}
 
+		private void UserPropertyChanged(object sender, PropertyChangedEventArgs a) {
+			if (a.PropertyName == "IsFavorite") {
+				this.users.Fill(this.users.OrderBy(u2 => u2.IsFavorite == false).ThenBy(u2 => u2.Group).ThenBy(u2 => u2.Title).ToArray());
+			}
+		}
+
 		public void UpdateUserList(IEnumerable<UserViewModel> updatedUsers) {
-			users.Fill(updatedUsers.OrderBy(u => u.IsFavorite == false).ThenBy(u => u.Title).ToArray());
+			users.Fill(updatedUsers.OrderBy(u => u.IsFavorite == false).ThenBy(u => u.Group).ThenBy(u => u.Title).ToArray());
+			foreach (var u in users) {
+				u.PropertyChanged -= UserPropertyChanged;
+				u.PropertyChanged += UserPropertyChanged;
+			}
 			RaisePropertyChanged(nameof(IsAnyTargetAvailable));
 		}
 
@@ -353,7 +360,8 @@ namespace Jalbebex.Ttg.Noon.Activities {
 					}
 				}
 
-				await parent.UploadFileAsync(filePath, recipients);
+				if (!await parent.UploadFileAsync(filePath, recipients))
+					return;
 
 				SaveSelection();
 

@@ -3,11 +3,8 @@ using System.Windows.Input;
 
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.UI;
-using Jalbebex.Ttg.Messages.Noon;
 using Jalbebex.Ttg.Noon.Actions;
 using Jalbebex.Ttg.Noon.Transfer;
-using Jalbebex.Ttg.Resources;
-using Jalbebex.Ttg.Resources.Noon.Stable;
 
 namespace Jalbebex.Ttg.Noon.Activities
 {

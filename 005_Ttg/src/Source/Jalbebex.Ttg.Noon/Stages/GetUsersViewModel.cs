@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Windows.Input;
 
 using Jalbebex.Ttg.Engine.UI;
-using Jalbebex.Ttg.Messages.Noon;
 
 namespace Jalbebex.Ttg.Noon.Stages
 {

@@ -5,7 +5,6 @@ using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Engine.BusinessLogicLayer;
 using Jalbebex.Ttg.Engine.UI;
-using Jalbebex.Ttg.Models.Kernel;
 using Jalbebex.Ttg.Noon.Details;
 using Jalbebex.Ttg.Noon.Transfer;
 using Jalbebex.Ttg.ViewModels;

@@ -1568,7 +1568,7 @@ namespace Jalbebex.Ttg.ViewModels
 
                     NoonServer server = new NoonServer();
                     NoonServerResponse<int> countResponse = await server.GetFileCountAsync(schoolNumber, registrationKey, identity.GetPublicBlob());
-                    if (countResponse.Code != NoonStatusCode.Ok)
+                    if (countResponse.Code != NoonServerResponseCode.OK)
                     {
                         NoonService.HandleFailure(countResponse);
                         return;
@@ -1581,7 +1581,7 @@ namespace Jalbebex.Ttg.ViewModels
                         MainWindow.BeginProgress($"Datei {fileIndex + 1} von {fileCount} wird synchronisiert...", 100);
 
                         NoonServerResponse<IDictionary<string, byte[][]>> fileResponse = await server.DownloadFirstFileAsync(schoolNumber, registrationKey, identity.GetPublicBlob(), new Progress<int>(ShowDownloadProgress));
-                        if (fileResponse.Code != NoonStatusCode.Ok)
+                        if (fileResponse.Code != NoonServerResponseCode.OK)
                         {
                             NoonService.HandleFailure(fileResponse);
                             return;
@@ -1592,10 +1592,10 @@ namespace Jalbebex.Ttg.ViewModels
                             byte[][] fileData = fileResponse.Result[identifier];
                             byte[] foreignPublicKey = fileData[0];
                             byte[] foreignKey = fileData[1];
-                            byte[] foreignIv = fileData[2];
+                            byte[] foreignData = fileData[3];
 
                             byte[] key = identity.Decrypt(foreignKey);
-                            byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignIv, key);
+                            byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignData, key);
 
                             string accountName = selectAccountsViewModel.Accounts.Where((k) => k.Object.Value.SequenceEqual(foreignPublicKey)).Select((k) => k.Object.Key).FirstOrDefault();
                             string fileName = Path.Combine(Folder.Noon, CleanFileName(accountName) + ".ttgexp");
