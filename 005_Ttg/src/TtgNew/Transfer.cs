@@ -30,6 +30,9 @@ namespace Jalbebex.Ttg.Data
         static Transfer()
         {
             ClassYearRequests = new Dictionary<string, int>();
+
+            // dBASE-Dateien der Schulverwaltungen sind in Codepage 858 geschrieben.
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         }
 
         protected Transfer()
@@ -77,7 +80,7 @@ namespace Jalbebex.Ttg.Data
             Release.Validate<ArgumentNullException>(source != null);
             Release.Validate<ArgumentNullException>(target != null);
 
-            foreach (PropertyInfo propertyInfo in typeof(Student).GetProperties()) 
+            foreach (PropertyInfo propertyInfo in source.GetType().GetProperties()) 
             {
                 if (propertyInfo.GetCustomAttributes(typeof(PersistentAttribute), true).FirstOrDefault() != null)
                 {
