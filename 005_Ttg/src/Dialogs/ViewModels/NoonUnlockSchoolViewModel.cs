@@ -192,6 +192,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 				memoryStream.WriteByte((byte)byteValue);
 			}
 
+			memoryStream.Position = 0;
 			return memoryStream;
 		}
 

@@ -349,6 +349,9 @@ namespace Jalbebex.Ttg.ViewModels
                             return;
                         }
 
+                        if (!response.Result)
+                            return;
+
                         Dialog.ShowInfo("Die Weitergabe der Daten ist abgeschlossen", receipients.ToString());
                     }
                     finally
