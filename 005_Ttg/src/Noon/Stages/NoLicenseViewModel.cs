@@ -117,7 +117,7 @@ namespace Jalbebex.Ttg.Noon.Stages {
         #region OpenWebsite
         private void OpenWebsite(object parameter) {
             try {
-                Process.Start("http://shop.vendor.example");
+                Process.Start(new ProcessStartInfo("http://shop.vendor.example") { UseShellExecute = true });
             } catch (Win32Exception e) {
                 Dialog.ShowError(
                     "Der Browser konnte nicht gestartet werden",
