@@ -2,6 +2,7 @@ namespace Jalbebex.Ttg.ViewModels
 {
 	using Jalbebex.Ttg.BusinessLogicLayer.Models;
 	using Jalbebex.Ttg.Data;
+	using Jalbebex.Ttg.Engine.Core;
 	using Jalbebex.Ttg.Engine.UI;
 	using Jalbebex.Ttg.Framework;
 	using Jalbebex.Ttg.Views;

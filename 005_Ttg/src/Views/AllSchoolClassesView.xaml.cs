@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DevExpress.Xpf.Grid;
-using Jalbebex.Ttg.Engine.Common;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Framework;
 

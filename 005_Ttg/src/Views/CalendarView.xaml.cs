@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using Jalbebex.Ttg.ViewModels;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using DevExpress.Xpf.Scheduler;
+using DevExpress.XtraScheduler;
 
 namespace Jalbebex.Ttg.Views
 {
@@ -17,11 +18,31 @@ namespace Jalbebex.Ttg.Views
                 {
                     var viewModel = (CalendarViewModel)DataContext;
                     viewModel.SelectedInterval = MainSchedulerControl.SelectedInterval;
+                    MainSchedulerControl.Storage.AppointmentsSource = viewModel.Appointments;
                     MainDateNavigator.SelectedDatesChanged += delegate { viewModel.SelectedInterval = MainSchedulerControl.SelectedInterval; };
                     MainSchedulerControl.Storage.AppointmentsChanged += StorageAppointmentChanged;
                     MainSchedulerControl.Storage.AppointmentsInserted += StorageAppointmentInserted;
                     MainSchedulerControl.Storage.AppointmentDeleting += StorageAppointmentDeleting;
                 };
+        }
+
+        private static void StorageAppointmentChanged(object sender, PersistentObjectsEventArgs e)
+        {
+            foreach (Appointment appointment in e.Objects)
+            {
+                CorrectNullValues(appointment);
+                appointment.Save();
+            }
+        }
+
+        private static void StorageAppointmentInserted(object sender, PersistentObjectsEventArgs e)
+        {
+            StorageAppointmentChanged(sender, e);
+        }
+
+        private static void StorageAppointmentDeleting(object sender, PersistentObjectCancelEventArgs e)
+        {
+            ((Appointment)e.Object).Delete();
         }
 
         private static void CorrectNullValues(Appointment appointment)

@@ -48,6 +48,14 @@ namespace Jalbebex.Ttg.Engine.UI
             set { Invoke(() => { viewModel.Value = value; viewModel.IsIndeterminate = false; }); }
         }
 
+        /// <summary>
+        /// Stellt den normalen Mauszeiger wieder her, während das Wartefenster offen ist.
+        /// </summary>
+        public void RestoreCursor()
+        {
+            System.Windows.Input.Mouse.OverrideCursor = null;
+        }
+
         public void Dispose()
         {
             if (isDisposed) return;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
+using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.Data;
 using Jalbebex.Ttg.DataAccessLayer;

@@ -33,6 +33,10 @@ namespace DevExpress.Xpf.Grid
 
         public int VisibleIndex { get; set; } = -1;
 
+        public int GroupIndex { get; set; } = -1;
+
+        public DefaultBoolean AllowColumnFiltering { get; set; } = DefaultBoolean.Default;
+
         public DefaultBoolean AllowResizing { get; set; } = DefaultBoolean.Default;
 
         public DefaultBoolean AllowEditing { get; set; } = DefaultBoolean.Default;

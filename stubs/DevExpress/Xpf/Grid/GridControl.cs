@@ -84,6 +84,32 @@ namespace DevExpress.Xpf.Grid
             get { return updateLevel > 0; }
         }
 
+        public IList SelectedItems { get; } = new ArrayList();
+
+        public void SelectAll()
+        {
+            SelectedItems.Clear();
+            foreach (var item in Items)
+                SelectedItems.Add(item);
+        }
+
+        public void ClearGrouping()
+        {
+            foreach (var column in Columns)
+                column.GroupIndex = -1;
+        }
+
+        // Groups are not drawn here; all rows stay visible.
+        public void ExpandAllGroups()
+        {
+        }
+
+        public void ClearColumnFilter(GridColumn column)
+        {
+            if (column != null && FilterString.Contains("[" + column.FieldName + "]"))
+                FilterString = string.Empty;
+        }
+
         public void BeginDataUpdate()
         {
             updateLevel++;

@@ -1,4 +1,5 @@
 // Stand-in for DevExpress.Xpf.Grid (DevExpress.Xpf.Grid.v18.2): a table view of a grid: format conditions, summary and selection settings.
+using System;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
@@ -12,7 +13,11 @@ namespace DevExpress.Xpf.Grid
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
 
+        public event EventHandler FocusedRowHandleChanged;
+
         public event CellValueChangedEventHandler CellValueChanged;
+
+        public event CellValueChangedEventHandler CellValueChanging;
 
         public event ShowingEditorEventHandler ShowingEditor;
 
@@ -39,6 +44,7 @@ namespace DevExpress.Xpf.Grid
             var oldRow = Grid?.GetRow(FocusedRowHandle);
             FocusedRowHandle = rowHandle;
             FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, Grid?.GetRow(rowHandle)));
+            FocusedRowHandleChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public TableViewHitInfo CalcHitInfo(DependencyObject element)

@@ -4,6 +4,7 @@ namespace DevExpress.Xpf.Grid
     public enum TableViewHitTest
     {
         None,
+        EmptyArea,
         RowIndicator,
         RowCell,
         ColumnHeader

@@ -181,7 +181,7 @@ namespace Jalbebex.Ttg.ViewModels
 
 		private void DeleteView(object parameter)
 		{
-			if (Dialog.ShowQuestion(String.Format("Möchten Sie die Ansicht \"{0}\" wirklich löschen?", CurrentView), details: null, yesButtonContent: "Löschen", noButtonContent: "Nicht löschen")) {
+			if (Dialog.ShowQuestion(String.Format("Möchten Sie die Ansicht \"{0}\" wirklich löschen?", CurrentView), null, "Löschen", "Nicht löschen")) {
 				var viewName = CurrentView;
 				CurrentView = "Standard";
 

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Jalbebex.Ttg.Framework;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Text.Resources;
 using Jalbebex.Ttg.ViewModels;
