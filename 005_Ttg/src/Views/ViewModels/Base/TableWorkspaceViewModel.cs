@@ -63,7 +63,7 @@ namespace Jalbebex.Ttg.ViewModels
 
 					// Ordner anlegen und voll befüllen
 					Directory.CreateDirectory(typeViews);
-					MainData.CopyDirectory(staticViews,Folder.DynamicData,true);
+					MainData.CopyDirectory(staticViews,typeViews,true);
 				}
 
 				// Benutzeransichten bereitstellen

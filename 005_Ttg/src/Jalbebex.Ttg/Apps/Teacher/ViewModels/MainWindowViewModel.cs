@@ -665,7 +665,7 @@ namespace Jalbebex.Ttg.ViewModels
         private static DataSet ReadAllTablesFromAccessMdb(string databasePath)
         {
             DataSet dataSet = new DataSet();
-            var connection = (OleDbConnection)DataAccessManager.Provider.Connection;
+            var connection = new OleDbConnection($@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source={databasePath};User Id=admin;Password=;");
 
             try
             {
@@ -1196,10 +1196,10 @@ namespace Jalbebex.Ttg.ViewModels
                 viewModels.Add(viewModel);
             }
 
-            if (!Framework.Registration.VerifyReferenceModule())
+            if (!Framework.Registration.VerifyDocumentationModule())
             {
-                string message = "Die Laufbahn wurde bisher nicht registriert und läuft daher als Demoversion.";
-                Dialog.ShowInfoTopMost("Sie arbeiten mit einer Demoversion der Laufbahn", message);
+                string message = "Das Beratungsprotokoll wurde bisher nicht registriert und läuft daher als Demoversion.";
+                Dialog.ShowInfoTopMost("Sie arbeiten mit einer Demoversion des Beratungsprotokolls", message);
             }
 
             await ShowWorkspaceAsync(viewModel);
