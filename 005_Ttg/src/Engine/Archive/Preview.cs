@@ -69,7 +69,7 @@ namespace Jalbebex.Ttg.Engine.IO
             {
                 PdfExportOptions options = new PdfExportOptions();
                 options.DocumentOptions.Application = EntryAssembly.Product + " v" + EntryAssembly.InformationalVersion;
-                options.DocumentOptions.Author = Text.Resources.Strings.Company;
+                options.DocumentOptions.Author = Ttg.Text.Resources.Strings.Company;
                 options.DocumentOptions.Title = Path.GetFileNameWithoutExtension(targetPath);
 
                 try

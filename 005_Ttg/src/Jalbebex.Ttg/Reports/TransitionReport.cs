@@ -49,7 +49,7 @@ namespace Jalbebex.Ttg
                 }
             }
 
-            DataSource = new StudentDataCollection(new VirtualModels.StudentData(student, null, null, null, true));
+            DataSource = new StudentDataCollection(new BusinessLogicLayer.VirtualModels.StudentData(student, null, null, null, true));
         }
 
         public void Save()

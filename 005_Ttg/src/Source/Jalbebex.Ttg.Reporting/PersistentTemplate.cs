@@ -322,7 +322,7 @@ namespace Jalbebex.Ttg.Reporting
                 }
 				Ttg.Engine.UI.PrintPreviewWindow.ShowPreview(report, null);
 				return true;
-			}, null, null);
+			});
 			job.Execute("Die Druckvorschau wird erstellt...");
 		}
 

@@ -16,6 +16,7 @@ namespace Jalbebex.Ttg.Framework
 		public const int SentenceVariant = 10;
 		public const int PlaceholderSubVariant = 11;
 		public const int NoVariant = 0;
+		public const int TablePer10Cm = 1;
 
 		#endregion Fields
 

@@ -2,6 +2,8 @@ using System;
 
 namespace Jalbebex.Ttg.Framework
 {
+	public delegate void GenericEventHandler<T>(object sender, GenericEventArgs<T> args);
+
 	public sealed class GenericEventArgs<T> : EventArgs
 	{
 

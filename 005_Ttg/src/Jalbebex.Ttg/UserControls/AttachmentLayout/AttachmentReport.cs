@@ -12,8 +12,6 @@ using Jalbebex.Ttg.Engine.IO;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Reporting;
-using Jalbebex.Ttg.Reporting.ReportingData;
-using Jalbebex.Ttg.Reporting.Formatting;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Newtonsoft.Json;
 

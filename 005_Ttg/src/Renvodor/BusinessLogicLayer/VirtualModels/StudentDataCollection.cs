@@ -9,6 +9,9 @@ namespace Jalbebex.Ttg.BusinessLogicLayer {
     public StudentDataCollection(System.Collections.Generic.IEnumerable<StudentData> students = null)
       : base(students) {}
 
+    public StudentDataCollection(params StudentData[] students)
+      : base(students) {}
+
     public string GetTranslatedFieldName(string propertyName) {
       return GetPropertyNameAlias(propertyName) ?? base.GetPropertyNameAlias(propertyName);
     }

@@ -1,0 +1,12 @@
+namespace Jalbebex.Ttg.Reporting
+{
+	/// <summary>
+	/// Eine Vorlage oder ein Bericht, der seinen Inhalt selbst erzeugt.
+	/// </summary>
+	public interface ICreatable
+	{
+		bool IsCreated { get; }
+
+		void Create();
+	}
+}

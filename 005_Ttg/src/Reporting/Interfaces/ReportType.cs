@@ -1,0 +1,8 @@
+namespace Jalbebex.Ttg.Reporting
+{
+	public enum ReportType
+	{
+		List,
+		Label
+	}
+}
