@@ -39,6 +39,14 @@ namespace Jalbebex.Ttg.Framework {
 
 		public bool IsLoaded { get; private set; }
 
+		/// <summary>
+		/// Setzt die Legende, die beim Speichern in den Berichtsfuß geschrieben wird.
+		/// </summary>
+		public void SetLegend(string legend, CheckedReportLegendStyle style) {
+			this.Legend = legend;
+			this.legendStyle = style;
+		}
+
 		public bool Load() {
 			this.Style.Load();
 			this.Entries.Clear();
@@ -347,6 +355,21 @@ namespace Jalbebex.Ttg.Framework {
 				if (!this.Entries.Any(e => pageBreak.Name.Contains(e.Id.ToString("N")))) {
 					detailBand.Controls.Remove(pageBreak);
 				}
+			}
+
+			var reportFooter = report.Bands[DevExpress.XtraReports.UI.BandKind.ReportFooter];
+			var xrLegend = reportFooter?.Controls.Cast<DevExpress.XtraReports.UI.XRControl>().FirstOrDefault(c => c.Name == "CheckedReportLegend") as DevExpress.XtraReports.UI.XRLabel;
+			if (xrLegend == null && !string.IsNullOrEmpty(this.Legend)) {
+				if (reportFooter == null) {
+					reportFooter = new DevExpress.XtraReports.UI.ReportFooterBand();
+					report.Bands.Add(reportFooter);
+				}
+				xrLegend = new DevExpress.XtraReports.UI.XRLabel { Name = "CheckedReportLegend", Multiline = true, WidthF = width, HeightF = 50.8f };
+				reportFooter.Controls.Add(xrLegend);
+			}
+			if (xrLegend != null) {
+				xrLegend.Text = this.Legend ?? string.Empty;
+				xrLegend.Tag = this.legendStyle.ToString();
 			}
 
 			var lastControl = detailBand.AllControls<DevExpress.XtraReports.UI.XRControl>().OrderBy(c => c.TopF + c.HeightF).LastOrDefault();

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 
 using Jalbebex.Ttg.BusinessLogicLayer;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Framework;
 

@@ -29,6 +29,11 @@ namespace DevExpress.XtraRichEdit
             set { Document.Unit = value; }
         }
 
+        public void CreateNewDocument(bool raiseInvalidOperation)
+        {
+            CreateNewDocument();
+        }
+
         public void CreateNewDocument()
         {
             Document = new Document { Unit = Document.Unit };

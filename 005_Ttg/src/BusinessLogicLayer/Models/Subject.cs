@@ -535,7 +535,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
         /// <summary>
         /// Returns visibility based on a student's visibility, schoolform or class year.
         /// </summary>
-        public bool GetVisibility(int? classYear, Student student)
+        public bool GetVisibility(int? classYear, Student student = null)
         {
             if(student != null)
             {

@@ -1,5 +1,6 @@
 using System.Windows;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;
 using Color = System.Windows.Media.Color;
 

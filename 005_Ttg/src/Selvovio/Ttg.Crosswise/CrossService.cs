@@ -3,7 +3,6 @@ using Newtonsoft.Json.Linq;
 using Jalbebex.Ttg.Crosswise.Models;
 using Jalbebex.Ttg.Crosswise.ViewModels;
 using Jalbebex.Ttg.Crosswise.Views;
-using Jalbebex.Ttg.Engine.Models;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.Smithy.Core;
@@ -496,9 +495,9 @@ namespace Jalbebex.Ttg.Crosswise
 
                         var sentenceViewModels = CreateViewModels(subtitle.Sentences).OfType<CrossSentenceViewModel>();
 
-                        foreach (var sentenceViewModel in sentenceViewModels)
+                        foreach (var childViewModel in sentenceViewModels)
                         {
-                            subtitleViewModel.AddSentence(sentenceViewModel);
+                            subtitleViewModel.AddSentence(childViewModel);
                         }
 
                         var legendViewModels = CreateViewModels(subtitle.Legend).OfType<CrossLegendViewModel>();

@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using Jalbebex.Ttg.Smithy.Core;
 
 namespace Jalbebex.Ttg.Smithy.Models
 {

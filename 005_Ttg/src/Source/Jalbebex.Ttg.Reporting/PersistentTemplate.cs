@@ -225,6 +225,29 @@ namespace Jalbebex.Ttg.Reporting
 		}
 
 		[SuppressMessage("Microsoft.Interoperability", "CA1401:PInvokesShouldNotBeVisible")]
+		[DllImport("winspool.drv", CharSet = CharSet.Auto, SetLastError = true)]
+		static extern bool SetDefaultPrinter(string printerName);
+
+		/// <summary>
+		/// Der Standarddrucker von Windows, auf dem gedruckt wird.
+		/// </summary>
+		public static string GetCurrentPrinter()
+		{
+			return GetDefaultPrinter();
+		}
+
+		/// <summary>
+		/// Macht einen Drucker zum Standarddrucker von Windows; ein Fehler wird auf Wunsch protokolliert.
+		/// </summary>
+		public static bool SetCurrentPrinter(string printerName, bool logFailure)
+		{
+			var isSet = SetDefaultPrinter(printerName);
+			if (!isSet && logFailure)
+				Event.LogException(new System.ComponentModel.Win32Exception(Marshal.GetLastWin32Error()), true);
+			return isSet;
+		}
+
+		[SuppressMessage("Microsoft.Interoperability", "CA1401:PInvokesShouldNotBeVisible")]
 		[DllImport("gdi32.dll", SetLastError=true)]
 		static extern IntPtr CreateDC(string lpszDriver, string lpszDevice, string lpszOutput, IntPtr  lpInitData);
 

@@ -1,11 +1,11 @@
 // Stand-in for DevExpress.Xpf.Editors (DevExpress.Xpf.Core.v18.2): an editor with a popup that can be opened and closed.
-using System;
+using System.Windows;
 
 namespace DevExpress.Xpf.Editors
 {
     public class PopupBaseEdit : BaseEdit
     {
-        public event EventHandler PopupOpened;
+        public event RoutedEventHandler PopupOpened;
 
         public bool IsPopupOpen { get; private set; }
 
@@ -14,7 +14,7 @@ namespace DevExpress.Xpf.Editors
         public void ShowPopup()
         {
             IsPopupOpen = true;
-            PopupOpened?.Invoke(this, EventArgs.Empty);
+            PopupOpened?.Invoke(this, new RoutedEventArgs());
         }
 
         public void ClosePopup()

@@ -554,6 +554,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             viewModel.LegendStyle = this.underlyingReport.LegendStyle;
             Action<bool?> onClosed = result =>
             {
+                this.underlyingReport.SetLegend(viewModel.Legend, viewModel.LegendStyle);
                 this.underlyingReport.Save();
                 this.underlyingReport.Reload(this.underlyingReport.Path);
                 this.hasChanged = false;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Framework;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Jalbebex.Ttg.Engine;
 using Jalbebex.Ttg.Engine.UI;
+using Jalbebex.Ttg.Reporting;
 
 namespace Jalbebex.Ttg.Dialogs.ViewModels
 {

@@ -1,4 +1,5 @@
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;
 using System.Linq;
 
@@ -13,9 +14,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 			StudentSelection = new StudentSelectionViewModel();
 			SubjectSelection = new SubjectSelectionViewModel(
 				StudentSelection.SelectedSchoolClass == null ? 4 : StudentSelection.SelectedSchoolClass.ClassYear.Value,
-				showLanguages: true,
-				showElectives: false,
-				showMax: false);
+				onlyEnabledSubjects: true,
+				showGrades: true);
 
 			StudentSelection.PropertyChanged += (s, a) =>
 			{

@@ -16,7 +16,6 @@ using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UI;
 using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
-using Jalbebex.Ttg.BusinessLogicLayer.Reports;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.Diagnostics;

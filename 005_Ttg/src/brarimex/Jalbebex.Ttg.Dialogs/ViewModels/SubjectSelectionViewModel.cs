@@ -11,6 +11,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
   using BusinessLogicLayer;
   using BusinessLogicLayer.Models;
 
+  using Engine.Core;
   using Engine.UI;
 
   using Extensions;

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Jalbebex.Ttg.Dialogs.Views
+{
+    public partial class TemplateSelectionView : UserControl
+    {
+        public TemplateSelectionView()
+        {
+            InitializeComponent();
+        }
+    }
+}

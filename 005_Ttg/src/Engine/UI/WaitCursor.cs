@@ -1,0 +1,24 @@
+using System;
+using System.Windows.Input;
+
+namespace Jalbebex.Ttg.Engine.UI
+{
+    /// <summary>
+    /// Zeigt die Sanduhr, bis das Objekt freigegeben wird.
+    /// </summary>
+    public sealed class WaitCursor : IDisposable
+    {
+        private readonly Cursor previousCursor;
+
+        public WaitCursor()
+        {
+            previousCursor = Mouse.OverrideCursor;
+            Mouse.OverrideCursor = Cursors.Wait;
+        }
+
+        public void Dispose()
+        {
+            Mouse.OverrideCursor = previousCursor;
+        }
+    }
+}
