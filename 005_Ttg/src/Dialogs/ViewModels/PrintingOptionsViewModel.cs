@@ -270,6 +270,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             EndOfTextSymbol = (string)Setting.Get("EndOfTextSymbol") ?? "-/-";
 
             MemoTextAlignment = (TextAlignment?)Setting.Get("MemoTextAlignment") ?? TextAlignment.Left;
+            MemoFontSize = (float?)Setting.Get("MemoFontSize");
             
             GradeBackground = (Color?)Setting.Get("GradeBackground") ?? Color.FromArgb(255, 192, 192, 192);
 
@@ -304,6 +305,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                 Setting.Set("EndOfTextSymbol", EndOfTextSymbol);
             if (MemoTextAlignment.HasValue)
                 Setting.Set("MemoTextAlignment", MemoTextAlignment);
+            if (MemoFontSize.HasValue)
+                Setting.Set("MemoFontSize", MemoFontSize);
             if (GradeBackground.HasValue)
                 Setting.Set("GradeBackground", GradeBackground);
             Setting.Set("JudgementFontSize", JudgementFontSizeIndex);

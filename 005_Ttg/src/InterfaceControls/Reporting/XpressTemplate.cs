@@ -47,6 +47,7 @@ namespace Jalbebex.Ttg.Reporting
                     tempStream,
                     new ImageExportOptions(ImageFormat.Jpeg)
                 );
+                tempStream.Position = 0;
 
                 JpegBitmapDecoder decoder = new JpegBitmapDecoder(
                     tempStream,

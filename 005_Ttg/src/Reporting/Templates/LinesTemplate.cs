@@ -97,7 +97,7 @@ namespace Jalbebex.Ttg.Reporting
                     line.LineWidth = 1;
                     line.Width = 1;
                     line.Height = height;
-                    line.LineDirection = LineDirection.BackSlant;
+                    line.LineDirection = LineDirection.Vertical;
                 }
             }
 

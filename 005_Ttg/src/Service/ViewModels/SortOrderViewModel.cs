@@ -41,7 +41,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 
 		public bool Save()
 		{
-			AppConfig.SetValue("Student.SortMethodIndex", this.SelectedSortMethodIndex);
+			if (this.SelectedSortMethodIndex >= 0)
+				AppConfig.SetValue("Student.SortMethodIndex", this.SelectedSortMethodIndex);
 
 			return true;
 		}

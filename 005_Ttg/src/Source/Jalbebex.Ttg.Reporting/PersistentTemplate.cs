@@ -343,7 +343,7 @@ namespace Jalbebex.Ttg.Reporting
 			        report.PrintingSystem.Watermark.TextTransparency = 0;
                     report.PrintingSystem.Watermark.ShowBehind = false;
                 }
-				Ttg.Engine.UI.PrintPreviewWindow.ShowPreview(report, null);
+				Ttg.Engine.UI.PrintPreviewWindow.ShowPreview(report, null, onPreviewClosed);
 				return true;
 			});
 			job.Execute("Die Druckvorschau wird erstellt...");

@@ -51,7 +51,7 @@ namespace Jalbebex.Ttg.Reporting
             var cachePath = default(string);
 
             var theresTemplates = this.HeaderFirstPageTemplate != null
-                && this.DefaultFooterTemplate != null
+                && this.DefaultHeaderTemplate != null
                 && this.GradesBlockTemplate != null
                 && this.DetailTemplate != null
                 && this.DefaultFooterTemplate != null
@@ -184,8 +184,8 @@ namespace Jalbebex.Ttg.Reporting
 
                 CopyTemplateToBand((XpressTemplate)this.GradesBlockTemplate, gradingBlockGroupHeaderBand);
 
-                this.CorrectMargins(orgRightMargin);
                 this.underlyingReport.Margins.Right = 50;
+                this.CorrectMargins(orgRightMargin);
 
                 ((XRControl)this.underlyingReport.Report).Name = "Report";
 
@@ -314,7 +314,7 @@ namespace Jalbebex.Ttg.Reporting
                 {
                     var sourceGroupHeaderBand = (GroupHeaderBand)groupHeaderBands[i];
                     GroupHeaderBand destGroupHeaderBand;
-                    if (i < oldGroupHeaderBands.Length - 1)
+                    if (i < oldGroupHeaderBands.Length)
                     {
                         destGroupHeaderBand = (GroupHeaderBand)oldGroupHeaderBands[i];
                     }
@@ -348,7 +348,7 @@ namespace Jalbebex.Ttg.Reporting
                 {
                     var sourceGroupFooterBand = (GroupFooterBand)groupFooterBands[i];
                     GroupFooterBand destGroupFooterBand;
-                    if (i < oldGroupFooterBands.Length - 1)
+                    if (i < oldGroupFooterBands.Length)
                     {
                         destGroupFooterBand = (GroupFooterBand)oldGroupFooterBands[i];
                     }

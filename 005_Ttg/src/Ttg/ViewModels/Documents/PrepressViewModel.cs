@@ -560,7 +560,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             var selectedSchoolClass = this.StudentSelection.SelectedSchoolClass;
             if (selectedSchoolClass != null)
             {
-                var category = "Reports.ClassYear" + selectedSchoolClass.ClassYear;
+                var category = this.Category == "Reports" || this.Category == "CheckedReports" ? this.Category + ".ClassYear" + selectedSchoolClass.GetClassYear() : this.Category;
                 var term = (int?)Setting.Get("Term") ?? Promotion.GetCorrectTerm();
                 if (this.Category == "CheckedReports")
                     category += ".Term" + selectedSchoolClass.GetClassTerm();
@@ -766,6 +766,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             SaveValue(category + ".IsPageBreakEnabled", this.IsPageBreakEnabled);
             SaveValue(category + ".IsPrintSecondaryContactEnabled", this.IsPrintSecondaryContactEnabled);
             SaveValue(category + ".Duplex.IsEnabled", this.IsDuplexEnabled);
+            SaveValue(category + ".Duplex.PageOrder", this.DuplexPageOrder);
 
             if (this.ReportIssueDate.HasValue)
             {

@@ -1,7 +1,7 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -10,7 +10,9 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Microsoft.CSharp;
+using Microsoft.CodeAnalysis;
+using Microsoft.CodeAnalysis.CSharp;
+using Microsoft.CodeAnalysis.CSharp.Syntax;
 
 using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
@@ -450,35 +452,34 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                     
                     var code = CodePreamble + token.Text.Substring(2, token.Text.Length - 4) + CodeEpilogue;
 
-                    var codeSettings = new Dictionary<string, string> { { "CompilerVersion", "v3.5" } };
-                    var codeProvider = new CSharpCodeProvider(codeSettings);
+                    // Compiled with everything the program itself can reference (its own assembly included).
+                    var references = ((string)AppContext.GetData("TRUSTED_PLATFORM_ASSEMBLIES")).Split(Path.PathSeparator)
+                        .Select(path => MetadataReference.CreateFromFile(path));
+                    var tree = CSharpSyntaxTree.ParseText(code);
+                    var compilation = CSharpCompilation.Create("CodePlaceholder", new[] { tree }, references, new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
 
-                    var parameters = new CompilerParameters();
+                    // Namespaces of the preamble that this machine lacks (Windows Forms without the Windows desktop) are left out.
+                    var missingUsings = compilation.GetDiagnostics().Where(d => d.Id == "CS0234" || d.Id == "CS0246")
+                        .Select(d => tree.GetRoot().FindNode(d.Location.SourceSpan).FirstAncestorOrSelf<UsingDirectiveSyntax>()).Where(u => u != null).ToList();
+                    if (missingUsings.Count > 0)
+                        compilation = compilation.ReplaceSyntaxTree(tree, tree.GetRoot().RemoveNodes(missingUsings, SyntaxRemoveOptions.KeepNoTrivia).SyntaxTree);
 
-                    // to self
-                    parameters.ReferencedAssemblies.Add("System.dll");
-                    parameters.ReferencedAssemblies.Add("System.Core.dll");
-                    parameters.ReferencedAssemblies.Add("System.Drawing.dll");
-                    parameters.ReferencedAssemblies.Add("System.Windows.Forms.dll");
-                    parameters.ReferencedAssemblies.Add("Ttg.exe");
-                    parameters.ReferencedAssemblies.Add("Engine.dll");
-
-                    parameters.GenerateInMemory = true;
-                    parameters.GenerateExecutable = false;
-
-                    var results = codeProvider.CompileAssemblyFromSource(parameters, code);
-                    if (results.Errors.HasErrors)
-                        textMiddleReplacement = "<! Error: " +results.Errors[0].ErrorText + " !>";
-                    else
+                    using (var assemblyStream = new MemoryStream())
                     {
-                        var method = results.CompiledAssembly.GetType("CodePlaceholder.Program").GetMethod("Run");
-                        try
+                        var results = compilation.Emit(assemblyStream);
+                        if (!results.Success)
+                            textMiddleReplacement = "<! Error: " + results.Diagnostics.First(d => d.Severity == DiagnosticSeverity.Error).GetMessage() + " !>";
+                        else
                         {
-                            textMiddleReplacement = method.Invoke(null, null)?.ToString() ?? string.Empty;
-                        }
-                        catch (Exception e)
-                        {
-                            textMiddleReplacement = "<! Exception: " + e.Message + " !>";
+                            var method = Assembly.Load(assemblyStream.ToArray()).GetType("CodePlaceholder.Program").GetMethod("Run");
+                            try
+                            {
+                                textMiddleReplacement = method.Invoke(null, null)?.ToString() ?? string.Empty;
+                            }
+                            catch (Exception e)
+                            {
+                                textMiddleReplacement = "<! Exception: " + e.Message + " !>";
+                            }
                         }
                     }
                 }
