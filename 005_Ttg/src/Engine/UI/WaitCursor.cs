@@ -4,7 +4,7 @@ using System.Windows.Input;
 namespace Jalbebex.Ttg.Engine.UI
 {
     /// <summary>
-    /// Zeigt die Sanduhr, bis das Objekt freigegeben wird.
+    /// Zeigt den Wartecursor an, solange das Objekt nicht freigegeben ist.
     /// </summary>
     public sealed class WaitCursor : IDisposable
     {
