@@ -56,7 +56,7 @@ namespace Jalbebex.Ttg.Framework
             textBox.CaretIndex = caretIndex + evaluatedText.Length;
         }
 
-        public static string Evaluate(string textModuleText, Student student, out bool canceled, bool allowUserInteraction = true)
+        public static string Evaluate(this string textModuleText, Student student, out bool canceled, bool allowUserInteraction = true)
         {
             var viewModel = new FillPlaceholdersViewModel(textModuleText, student);
             canceled = false;
@@ -75,7 +75,7 @@ namespace Jalbebex.Ttg.Framework
             return viewModel.TextModuleText;
         }
 
-        public static string Evaluate(string textModuleText, Student student, bool allowUserInteraction = true) => Evaluate(textModuleText, student, out bool canceled, allowUserInteraction);
+        public static string Evaluate(this string textModuleText, Student student, bool allowUserInteraction = true) => Evaluate(textModuleText, student, out bool canceled, allowUserInteraction);
 
         public static string Evaluate(this TextModule textModule, Student student, bool allowUserInteraction = true) => Evaluate(textModule.Text, student, out bool canceled, allowUserInteraction);
     }
