@@ -19,7 +19,7 @@ namespace DevExpress.Xpf.Diagram {
 		public static readonly DependencyProperty LayoutKindProperty = DependencyProperty.Register("LayoutKind", typeof(DiagramLayoutKind), typeof(DiagramDataBindingBehavior),
 			new PropertyMetadata(DiagramLayoutKind.None, (d, e) => { ((DiagramDataBindingBehavior)d).Refresh(); }));
 		static readonly object DiagramConnectorAddingEvent = new object();
-		DataBindingController controller { get { return (DataBindingController)im; } }
+		DataBindingController controller { get { return (DataBindingController)controllerCore; } }
 		public DiagramDataBindingBehavior() : base() { }
 		internal override DataBindingControllerBase CreateController() {
 			return new DataBindingController(this);

@@ -1,0 +1,28 @@
+// Stand-in for the DevExpress class DevExpress.Xpf.Diagram.DiagramContainerBase.
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Diagram.Core;
+using DevExpress.Diagram.Core.Native;
+using DevExpress.Mvvm.UI.Interactivity;
+using DevExpress.Xpf.Diagram.Native;
+
+namespace DevExpress.Xpf.Diagram {
+	public abstract class DiagramContainerBase : DiagramItem, IDiagramContainerBase {
+		public static readonly DependencyProperty LayoutProperty = DependencyProperty.Register("Layout", typeof(ContainerLayout), typeof(DiagramContainerBase), new PropertyMetadata(ContainerLayout.None));
+		protected DiagramContainerBase() {
+			Items = new DiagramItemCollection(this);
+		}
+		public DiagramItemCollection Items { get; private set; }
+		public ContainerLayout Layout { get { return (ContainerLayout)GetValue(LayoutProperty); } set { SetValue(LayoutProperty, value); } }
+		protected virtual Canvas CreateItemsPanel() {
+			return new Canvas();
+		}
+		protected static void HideAreSubordinatesVisibleProperty<T>() where T : DiagramContainerBase {
+			AreSubordinatesVisibleProperty.OverrideMetadata(typeof(T), new PropertyMetadata(true));
+		}
+		protected virtual void AddCollectionItem(string propertyName, DevExpress.Utils.Serializing.XtraSetItemIndexEventArgs e) {
+			if(e.Item.Value is DiagramItem item)
+				Items.Add(item);
+		}
+	}
+}

@@ -1,0 +1,168 @@
+// Stand-in for the DevExpress class DevExpress.Xpf.Diagram.DiagramControl.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using DevExpress.Diagram.Core;
+using DevExpress.Diagram.Core.Native;
+using DevExpress.Mvvm.UI.Interactivity;
+using DevExpress.Xpf.Diagram.Native;
+
+namespace DevExpress.Xpf.Diagram {
+	public class DiagramControl : Control, IDiagramControl {
+		public static readonly DependencyProperty ThemeProperty = DependencyProperty.Register("Theme", typeof(DiagramTheme), typeof(DiagramControl), new PropertyMetadata(null));
+		public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(DiagramControl), new PropertyMetadata(null));
+		public static readonly DependencyProperty PageSizeProperty = DependencyProperty.Register("PageSize", typeof(Size), typeof(DiagramControl), new PropertyMetadata(new Size(800, 600)));
+		public static readonly DependencyProperty PageMarginProperty = DependencyProperty.Register("PageMargin", typeof(Thickness), typeof(DiagramControl), new PropertyMetadata(new Thickness()));
+		public static readonly DependencyProperty ZoomFactorProperty = DependencyProperty.Register("ZoomFactor", typeof(double), typeof(DiagramControl), new PropertyMetadata(1d, (d, e) => ((DiagramControl)d).ZoomFactorChanged?.Invoke(d, new DiagramZoomFactorChangedEventArgs((double)e.OldValue, (double)e.NewValue))));
+		public static readonly DependencyProperty DiagramProperty = DependencyProperty.RegisterAttached("Diagram", typeof(DiagramControl), typeof(DiagramControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
+		readonly List<DiagramItem> selectedItems = new List<DiagramItem>();
+		internal LayersHost layersHost;
+		public DiagramControl() {
+			RootItem = new DiagramRoot(this);
+			Controller = new DiagramController(this);
+		}
+		public DiagramTheme Theme { get { return (DiagramTheme)GetValue(ThemeProperty); } set { SetValue(ThemeProperty, value); } }
+		public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
+		public Size PageSize { get { return (Size)GetValue(PageSizeProperty); } set { SetValue(PageSizeProperty, value); } }
+		public Thickness PageMargin { get { return (Thickness)GetValue(PageMarginProperty); } set { SetValue(PageMarginProperty, value); } }
+		public double ZoomFactor { get { return (double)GetValue(ZoomFactorProperty); } set { SetValue(ZoomFactorProperty, value); } }
+		public bool AllowZoom { get; set; } = true;
+		public object LayoutSettings { get; set; }
+		public DiagramTool ActiveTool { get; set; }
+		DiagramCommands commands;
+		public DiagramCommands Commands { get { return commands ?? (commands = new DiagramCommands(this)); } }
+		public DiagramRoot RootItem { get; private set; }
+		public DiagramItemCollection Items { get { return RootItem.Items; } }
+		public DiagramController Controller { get; private set; }
+		public IEnumerable<DiagramItem> SelectedItems { get { return selectedItems; } }
+		public DiagramItem PrimarySelection { get { return selectedItems.FirstOrDefault(); } }
+		public void SelectItems(IEnumerable<DiagramItem> items) {
+			selectedItems.Clear();
+			selectedItems.AddRange(items);
+			SelectionChanged?.Invoke(this, new DiagramSelectionChangedEventArgs());
+		}
+		public T GetFirstItemIfAllValuesEqual<T>(Func<T, T, bool> comparer) where T : class {
+			var items = SelectedItems.OfType<T>().ToArray();
+			return items.Length > 0 && items.All(x => comparer(items[0], x)) ? items[0] : null;
+		}
+		public static DiagramControl GetDiagram(DependencyObject d) {
+			return (DiagramControl)d.GetValue(DiagramProperty);
+		}
+		public static void SetDiagram(DependencyObject d, DiagramControl value) {
+			d.SetValue(DiagramProperty, value);
+		}
+		internal Window AttachedWindow { get; private set; }
+		public void AttachToWindow() {
+			AttachedWindow = Window.GetWindow(this);
+		}
+		public void DetachFromWindow() {
+			AttachedWindow = null;
+		}
+		public event EventHandler<DiagramSelectionChangedEventArgs> SelectionChanged;
+		public event EventHandler<DiagramZoomFactorChangedEventArgs> ZoomFactorChanged;
+		public event EventHandler<DiagramCanvasBoundsChangedEventArgs> CanvasBoundsChanged;
+		public event EventHandler<DiagramCustomLoadImageEventArgs> CustomLoadImage;
+		public event EventHandler<DiagramDocumentLoadedEventArgs> DocumentLoaded;
+		public event EventHandler<DiagramShowingEditorEventArgs> ShowingEditor;
+		public event EventHandler<DiagramItemsChangedEventArgs> ItemsChanged;
+		public event EventHandler<DiagramAddingNewItemEventArgs> AddingNewItem;
+		public event EventHandler<DiagramBeforeAddItemsEventArgs> BeforeAddItems;
+		public event EventHandler<DiagramItemsDeletingInternalEventArgs> ItemsDeletingInternal;
+		public event EventHandler<DiagramCustomItemAdornersEventArgs> CustomItemAdorners;
+		public event EventHandler<DiagramCustomMouseMoveFeedbackEventArgs> CustomMouseMoveFeedback;
+		public event EventHandler<DiagramContainerShowHeaderChangedEventArgs> ContainerShowHeaderChanged;
+		public event EventHandler<DiagramHasChangesChangedInternalEventArgs> HasChangesChangedInternal;
+		public event EventHandler<DiagramCustomGetCollapseButtonStateEventArgs> CustomGetCollapseButtonState;
+		public event EventHandler<DiagramSubordinatesHidingEventArgs> SubordinatesHiding;
+		public event EventHandler<DiagramSubordinatesHiddenInternalEventArgs> SubordinatesHiddenInternal;
+		public event EventHandler<DiagramSubordinatesShowingInternalEventArgs> SubordinatesShowingInternal;
+		public event EventHandler<DiagramSubordinatesShownInternalEventArgs> SubordinatesShownInternal;
+		public event EventHandler<DiagramQueryConnectionPointsInternalEventArgs> QueryConnectionPointsInternal;
+		public event EventHandler<DiagramConnectionChangingInternalEventArgs> ConnectionChangingInternal;
+		public event EventHandler<DiagramConnectionChangedInternalEventArgs> ConnectionChangedInternal;
+		public event EventHandler<DiagramCloneItemsEventArgs> CloneItems;
+		public event EventHandler<DiagramCustomGetEditableItemPropertiesCacheKeyEventArgs> CustomGetEditableItemPropertiesCacheKey;
+		public event EventHandler<DiagramCustomGetSerializableItemPropertiesEventArgs> CustomGetSerializableItemProperties;
+		public event EventHandler<DiagramCustomGetEditableItemPropertiesEventArgs> CustomGetEditableItemProperties;
+	}
+
+	public class DiagramSelectionChangedEventArgs : EventArgs {
+	}
+
+	public class DiagramZoomFactorChangedEventArgs : EventArgs {
+		public DiagramZoomFactorChangedEventArgs(double oldValue, double newValue) {
+			OldValue = oldValue;
+			NewValue = newValue;
+		}
+		public double OldValue { get; private set; }
+		public double NewValue { get; private set; }
+	}
+
+	public class DiagramCanvasBoundsChangedEventArgs : EventArgs {
+	}
+
+	public class DiagramCustomLoadImageEventArgs : EventArgs, IDiagramCustomLoadImageEventArgs {
+	}
+
+	public class DiagramDocumentLoadedEventArgs : EventArgs, IDiagramDocumentLoadedEventArgs {
+	}
+
+	public class DiagramShowingEditorEventArgs : EventArgs, IDiagramShowingEditorEventArgs {
+	}
+
+	public class DiagramItemsChangedEventArgs : EventArgs, IDiagramItemsChangedEventArgs {
+	}
+
+	public class DiagramAddingNewItemEventArgs : EventArgs, IDiagramAddingNewItemEventArgs {
+	}
+
+	public class DiagramBeforeAddItemsEventArgs : EventArgs, IDiagramBeforeAddItemsEventArgs {
+	}
+
+	public class DiagramItemsDeletingInternalEventArgs : EventArgs, IDiagramItemsDeletingInternalEventArgs {
+	}
+
+	public class DiagramCustomItemAdornersEventArgs : EventArgs, IDiagramCustomItemAdornersEventArgs {
+	}
+
+	public class DiagramCustomMouseMoveFeedbackEventArgs : EventArgs, IDiagramCustomMouseMoveFeedbackEventArgs {
+	}
+
+	public class DiagramContainerShowHeaderChangedEventArgs : EventArgs, IDiagramContainerShowHeaderChangedEventArgs {
+	}
+
+	public class DiagramHasChangesChangedInternalEventArgs : EventArgs, IDiagramHasChangesChangedInternalEventArgs {
+	}
+
+	public class DiagramCustomGetCollapseButtonStateEventArgs : EventArgs, IDiagramCustomGetCollapseButtonStateEventArgs {
+	}
+
+	public class DiagramSubordinatesHidingEventArgs : EventArgs, IDiagramSubordinatesHidingEventArgs {
+	}
+
+	public class DiagramSubordinatesHiddenInternalEventArgs : EventArgs, IDiagramSubordinatesHiddenInternalEventArgs {
+	}
+
+	public class DiagramSubordinatesShowingInternalEventArgs : EventArgs, IDiagramSubordinatesShowingInternalEventArgs {
+	}
+
+	public class DiagramSubordinatesShownInternalEventArgs : EventArgs, IDiagramSubordinatesShownInternalEventArgs {
+	}
+
+	public class DiagramQueryConnectionPointsInternalEventArgs : EventArgs, IDiagramQueryConnectionPointsInternalEventArgs {
+	}
+
+	public class DiagramConnectionChangingInternalEventArgs : EventArgs, IDiagramConnectionChangingInternalEventArgs {
+	}
+
+	public class DiagramConnectionChangedInternalEventArgs : EventArgs, IDiagramConnectionChangedInternalEventArgs {
+	}
+
+	public class DiagramCloneItemsEventArgs : EventArgs, IDiagramCloneItemsEventArgs {
+	}
+
+	public class DiagramCustomGetEditableItemPropertiesCacheKeyEventArgs : EventArgs, IDiagramCustomGetEditableItemPropertiesCacheKeyEventArgs {
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the DevExpress enum DevExpress.Diagram.Core.CancelEventResult.
+namespace DevExpress.Diagram.Core {
+	public enum CancelEventResult {
+		Continue,
+		Cancel
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for the DevExpress class DevExpress.Mvvm.BindableBase.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq.Expressions;
+
+namespace DevExpress.Mvvm {
+	public abstract class BindableBase : INotifyPropertyChanged {
+		readonly Dictionary<string, object> propertyBag = new Dictionary<string, object>();
+		public event PropertyChangedEventHandler PropertyChanged;
+		protected T GetProperty<T>(Expression<Func<T>> expression) {
+			object value;
+			return propertyBag.TryGetValue(GetPropertyName(expression), out value) ? (T)value : default(T);
+		}
+		protected bool SetProperty<T>(Expression<Func<T>> expression, T value) {
+			var name = GetPropertyName(expression);
+			if(Equals(GetProperty(expression), value))
+				return false;
+			propertyBag[name] = value;
+			RaisePropertyChanged(name);
+			return true;
+		}
+		protected bool SetProperty<T>(ref T storage, T value, string propertyName) {
+			if(Equals(storage, value))
+				return false;
+			storage = value;
+			RaisePropertyChanged(propertyName);
+			return true;
+		}
+		protected void RaisePropertyChanged(string propertyName) {
+			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+		}
+		protected void RaisePropertyChanged<T>(Expression<Func<T>> expression) {
+			RaisePropertyChanged(GetPropertyName(expression));
+		}
+		public static string GetPropertyName<T>(Expression<Func<T>> expression) {
+			return ((MemberExpression)expression.Body).Member.Name;
+		}
+	}
+}

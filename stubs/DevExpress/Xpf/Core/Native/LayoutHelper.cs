@@ -1,0 +1,17 @@
+// Stand-in for the DevExpress class DevExpress.Xpf.Core.Native.LayoutHelper.
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using DevExpress.Diagram.Core;
+using DevExpress.Diagram.Core.Native;
+
+namespace DevExpress.Xpf.Core.Native {
+	public static class LayoutHelper {
+		public static T FindLayoutOrVisualParentObject<T>(DependencyObject child, bool useLogicalTree) where T : DependencyObject {
+			for(var current = child; current != null; current = (useLogicalTree ? LogicalTreeHelper.GetParent(current) : null) ?? (current is Visual ? VisualTreeHelper.GetParent(current) : null))
+				if(current is T)
+					return (T)current;
+			return null;
+		}
+	}
+}
