@@ -31,6 +31,7 @@ namespace DevExpress.Xpf.Diagram {
 		public bool AllowZoom { get; set; } = true;
 		public object LayoutSettings { get; set; }
 		public DiagramTool ActiveTool { get; set; }
+		public SelectionToolsModel SelectionToolsModel { get; } = new SelectionToolsModel();
 		DiagramCommands commands;
 		public DiagramCommands Commands { get { return commands ?? (commands = new DiagramCommands(this)); } }
 		public DiagramRoot RootItem { get; private set; }

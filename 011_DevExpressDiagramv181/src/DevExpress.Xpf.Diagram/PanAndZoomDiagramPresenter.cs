@@ -152,7 +152,7 @@ namespace DevExpress.Xpf.Diagram {
 			frame.Clip = GetClipGeometry(frameBounds);
 		}
 		Rect GetActualFrameBounds(Rect bounds, Thickness borderThickness) {
-			var frameOffset = new Windows.Thickness(GetFrameOffset(borderThickness.Left), GetFrameOffset(borderThickness.Top), GetFrameOffset(borderThickness.Right), GetFrameOffset(borderThickness.Bottom));
+			var frameOffset = new Thickness(GetFrameOffset(borderThickness.Left), GetFrameOffset(borderThickness.Top), GetFrameOffset(borderThickness.Right), GetFrameOffset(borderThickness.Bottom));
 			return MathHelper.InflateRect(bounds, frameOffset.ToCoreThickness());
 		}
 		static double GetFrameOffset(double offset) {
@@ -219,7 +219,7 @@ namespace DevExpress.Xpf.Diagram {
 			InvalidateVisual();
 		}
 		RectangleGeometry GetClipGeometry(Rect frameBounds) {
-			return new RectangleGeometry(MathHelper.InflateRect(new Rect(MathHelper.InvertPoint(frameBounds.Location), new Windows.Size(ActualWidth, ActualHeight)), 2));
+			return new RectangleGeometry(MathHelper.InflateRect(new Rect(MathHelper.InvertPoint(frameBounds.Location), new Size(ActualWidth, ActualHeight)), 2));
 		}
 		bool IsClickOccured() {
 			return IsPressed && !DragStarted;

@@ -12,7 +12,7 @@ namespace DevExpress.Diagram.Core.Layout {
 	}
 
 	public static class DirectionExtensions {
-		public static LayoutDirection ToLayoutDirection(this Direction direction) {
+		public static LayoutDirection ToLayoutDirection(this DevExpress.Diagram.Core.Direction direction) {
 			switch(direction) {
 				case Direction.Up:
 					return LayoutDirection.BottomToTop;
