@@ -1,8 +1,10 @@
-// Stand-in for the DevExpress class DevExpress.Utils.Localization.XtraLocalizer.
-namespace DevExpress.Utils.Localization {
-	public abstract class XtraLocalizer<T> where T : struct {
-		public virtual string GetLocalizedString(T id) {
-			return id.ToString();
-		}
-	}
+// Stand-in for DevExpress.Utils.Localization (DevExpress.Data.v18.2): the active localizer of a set of user texts.
+namespace DevExpress.Utils.Localization
+{
+    public abstract class XtraLocalizer<T>
+    {
+        public static XtraLocalizer<T> Active { get; set; }
+
+        public abstract string GetLocalizedString(T id);
+    }
 }

@@ -6,13 +6,15 @@ namespace DevExpress.Diagram.Core.Localization {
 	}
 
 	public class DiagramControlLocalizer : DevExpress.Utils.Localization.XtraLocalizer<DiagramControlStringId> {
-		static DiagramControlLocalizer active = new DiagramControlLocalizer();
-		public static DevExpress.Utils.Localization.XtraLocalizer<DiagramControlStringId> Active {
-			get { return active; }
-			set { active = value as DiagramControlLocalizer ?? new DiagramControlLocalizer(); }
+		static DiagramControlLocalizer() {
+			if(Active == null)
+				Active = new DiagramControlLocalizer();
+		}
+		public override string GetLocalizedString(DiagramControlStringId id) {
+			return id.ToString();
 		}
 		public static string GetString(DiagramControlStringId id) {
-			return active.GetLocalizedString(id);
+			return Active.GetLocalizedString(id);
 		}
 	}
 }
