@@ -5,7 +5,6 @@ using DevExpress.Diagram.Core;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.DataAccess.Native.Editors;
 using DevExpress.Xpf.Diagram;
-using DevExpress.Xpf.Diagram.ExceptionHandlers;
 
 namespace DevExpress.Xpf.DataAccess.QueryBuilder {
 	public class QueryBuilderDiagramDataBindingBehavior : DiagramDataBindingBehavior {

@@ -20,6 +20,12 @@ namespace DevExpress.Xpf.Diagram {
 		protected static void HideAreSubordinatesVisibleProperty<T>() where T : DiagramContainerBase {
 			AreSubordinatesVisibleProperty.OverrideMetadata(typeof(T), new PropertyMetadata(true));
 		}
+		public static readonly DependencyProperty ShowHeaderProperty = DependencyProperty.Register("ShowHeader", typeof(bool), typeof(DiagramContainerBase), new PropertyMetadata(false));
+		public static readonly DependencyProperty CanAddItemsProperty = DependencyProperty.Register("CanAddItems", typeof(bool?), typeof(DiagramContainerBase), new PropertyMetadata(null));
+		public static readonly DependencyProperty DragModeProperty = DependencyProperty.Register("DragMode", typeof(ContainerDragMode), typeof(DiagramContainerBase), new PropertyMetadata(ContainerDragMode.ByAnyPoint));
+		public bool ShowHeader { get { return (bool)GetValue(ShowHeaderProperty); } set { SetValue(ShowHeaderProperty, value); } }
+		public bool? CanAddItems { get { return (bool?)GetValue(CanAddItemsProperty); } set { SetValue(CanAddItemsProperty, value); } }
+		public ContainerDragMode DragMode { get { return (ContainerDragMode)GetValue(DragModeProperty); } set { SetValue(DragModeProperty, value); } }
 		protected virtual void AddCollectionItem(string propertyName, DevExpress.Utils.Serializing.XtraSetItemIndexEventArgs e) {
 			if(e.Item.Value is DiagramItem item)
 				Items.Add(item);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Native;
 using DevExpress.Mvvm.UI.Interactivity;
@@ -19,9 +20,9 @@ namespace DevExpress.Xpf.Diagram {
 		public static readonly DependencyProperty DiagramProperty = DependencyProperty.RegisterAttached("Diagram", typeof(DiagramControl), typeof(DiagramControl), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.Inherits));
 		readonly List<DiagramItem> selectedItems = new List<DiagramItem>();
 		internal LayersHost layersHost;
+		DiagramController controller;
 		public DiagramControl() {
 			RootItem = new DiagramRoot(this);
-			Controller = new DiagramController(this);
 		}
 		public DiagramTheme Theme { get { return (DiagramTheme)GetValue(ThemeProperty); } set { SetValue(ThemeProperty, value); } }
 		public string Title { get { return (string)GetValue(TitleProperty); } set { SetValue(TitleProperty, value); } }
@@ -36,14 +37,68 @@ namespace DevExpress.Xpf.Diagram {
 		public DiagramCommands Commands { get { return commands ?? (commands = new DiagramCommands(this)); } }
 		public DiagramRoot RootItem { get; private set; }
 		public DiagramItemCollection Items { get { return RootItem.Items; } }
-		public DiagramController Controller { get; private set; }
-		public IEnumerable<DiagramItem> SelectedItems { get { return selectedItems; } }
+		public DiagramController Controller { get { return controller ?? (controller = CreateController()); } }
+		protected virtual DiagramController CreateController() {
+			return new DiagramController(this);
+		}
+		public IList<DiagramItem> SelectedItems { get { return selectedItems.AsReadOnly(); } }
+		IEnumerable<IDiagramItem> IDiagramControl.SelectedItems { get { return selectedItems; } }
 		public DiagramItem PrimarySelection { get { return selectedItems.FirstOrDefault(); } }
 		public void SelectItems(IEnumerable<DiagramItem> items) {
 			selectedItems.Clear();
 			selectedItems.AddRange(items);
 			SelectionChanged?.Invoke(this, new DiagramSelectionChangedEventArgs());
 		}
+		public void UnselectItem(DiagramItem item) {
+			if(selectedItems.Remove(item))
+				SelectionChanged?.Invoke(this, new DiagramSelectionChangedEventArgs());
+		}
+		public void ClearSelection() {
+			SelectItems(Enumerable.Empty<DiagramItem>());
+		}
+		public void RegisterRoutingStrategy(ConnectorType connectorType, DevExpress.Diagram.Core.Routing.DiagramRoutingStrategy strategy) {
+			Controller.RegisterRoutingStrategy(connectorType, strategy);
+		}
+		public Point ScrollOffset { get; private set; }
+		public void ScrollToPoint(Point point, HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment) {
+			ScrollOffset = point;
+		}
+		protected virtual IEnumerable<DevExpress.Xpf.Bars.IBarManagerControllerAction> CreateContextMenu() {
+			return Enumerable.Empty<DevExpress.Xpf.Bars.IBarManagerControllerAction>();
+		}
+		protected virtual IEnumerable<DevExpress.Xpf.Bars.IBarManagerControllerAction> CreateContextToolBar() {
+			return Enumerable.Empty<DevExpress.Xpf.Bars.IBarManagerControllerAction>();
+		}
+		public IEnumerable<DevExpress.Xpf.Bars.IBarManagerControllerAction> GetContextMenu() {
+			return CreateContextMenu();
+		}
+		protected virtual void OnCustomItemDrag(DiagramCustomItemDragEventArgs e) {
+			CustomItemDrag?.Invoke(this, e);
+		}
+		protected virtual void OnCustomItemGiveFeedback(DiagramCustomItemGiveFeedbackEventArgs e) {
+			CustomItemGiveFeedback?.Invoke(this, e);
+		}
+		protected virtual void OnCustomItemDragResult(DiagramCustomItemDragResultEventArgs e) {
+			CustomItemDragResult?.Invoke(this, e);
+		}
+		protected virtual void OnShowingEditor(DiagramShowingEditorEventArgs e) {
+			ShowingEditor?.Invoke(this, e);
+		}
+		public void DragItems(IList<DiagramItem> items) {
+			var drag = new DiagramCustomItemDragEventArgs(items);
+			OnCustomItemDrag(drag);
+			var feedback = new DiagramCustomItemGiveFeedbackEventArgs(items, drag.Result);
+			OnCustomItemGiveFeedback(feedback);
+			OnCustomItemDragResult(new DiagramCustomItemDragResultEventArgs(items, drag.Result, !drag.Handled));
+		}
+		public bool ShowEditor(DiagramItem item) {
+			var e = new DiagramShowingEditorEventArgs(item);
+			OnShowingEditor(e);
+			return !e.Cancel;
+		}
+		public event EventHandler<DiagramCustomItemDragEventArgs> CustomItemDrag;
+		public event EventHandler<DiagramCustomItemGiveFeedbackEventArgs> CustomItemGiveFeedback;
+		public event EventHandler<DiagramCustomItemDragResultEventArgs> CustomItemDragResult;
 		public T GetFirstItemIfAllValuesEqual<T>(Func<T, T, bool> comparer) where T : class {
 			var items = SelectedItems.OfType<T>().ToArray();
 			return items.Length > 0 && items.All(x => comparer(items[0], x)) ? items[0] : null;
@@ -92,6 +147,41 @@ namespace DevExpress.Xpf.Diagram {
 	public class DiagramSelectionChangedEventArgs : EventArgs {
 	}
 
+	public class DiagramCustomItemDragEventArgs : EventArgs {
+		public DiagramCustomItemDragEventArgs(IList<DiagramItem> items) {
+			Items = items;
+		}
+		public IList<DiagramItem> Items { get; private set; }
+		public DragDropEffects Result { get; set; }
+		public bool Handled { get; set; }
+	}
+
+	public class DiagramCustomItemGiveFeedbackEventArgs : EventArgs {
+		public DiagramCustomItemGiveFeedbackEventArgs(IList<DiagramItem> items, DragDropEffects effects) {
+			Items = items;
+			Effects = effects;
+		}
+		public IList<DiagramItem> Items { get; private set; }
+		public DragDropEffects Effects { get; private set; }
+		public DragDropCursor Cursor { get; set; }
+	}
+
+	public class DiagramCustomItemDragResultEventArgs : EventArgs {
+		public DiagramCustomItemDragResultEventArgs(IList<DiagramItem> items, DragDropEffects result, bool canceled) {
+			Items = items;
+			Result = result;
+			Canceled = canceled;
+		}
+		public IList<DiagramItem> Items { get; private set; }
+		public DragDropEffects Result { get; private set; }
+		public bool Canceled { get; private set; }
+	}
+
+	public enum DragDropCursor {
+		Default,
+		Remove
+	}
+
 	public class DiagramZoomFactorChangedEventArgs : EventArgs {
 		public DiagramZoomFactorChangedEventArgs(double oldValue, double newValue) {
 			OldValue = oldValue;
@@ -111,6 +201,11 @@ namespace DevExpress.Xpf.Diagram {
 	}
 
 	public class DiagramShowingEditorEventArgs : EventArgs, IDiagramShowingEditorEventArgs {
+		public DiagramShowingEditorEventArgs(DiagramItem item) {
+			Item = item;
+		}
+		public DiagramItem Item { get; private set; }
+		public bool Cancel { get; set; }
 	}
 
 	public class DiagramItemsChangedEventArgs : EventArgs, IDiagramItemsChangedEventArgs {

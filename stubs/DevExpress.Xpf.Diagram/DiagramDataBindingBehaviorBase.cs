@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Native;
@@ -25,6 +26,14 @@ namespace DevExpress.Xpf.Diagram {
 		}
 		protected virtual Action<IDiagramControl, IEnumerable<IDiagramItem>> GetApplyLayoutMethod() {
 			return (diagram, items) => { };
+		}
+		public event EventHandler<DiagramCustomLayoutItemsEventArgs> CustomLayoutItems;
+		protected virtual void OnItemsGenerated(DiagramItemsGeneratedEventArgs e) {
+			CustomLayoutItems?.Invoke(this, new DiagramCustomLayoutItemsEventArgs(e.Items));
+			GetApplyLayoutMethod()(AssociatedObject, e.Items);
+		}
+		public void RaiseItemsGenerated(IEnumerable<IDiagramItem> items) {
+			OnItemsGenerated(new DiagramItemsGeneratedEventArgs(items.ToArray()));
 		}
 		protected override void OnAttached() {
 			base.OnAttached();

@@ -12,6 +12,7 @@ using DevExpress.Xpf.Diagram.Native;
 namespace DevExpress.Xpf.Diagram {
 	public class DiagramItem : Control, IDiagramItem {
 		public static readonly DependencyProperty CanRotateProperty = DependencyProperty.Register("CanRotate", typeof(bool?), typeof(DiagramItem), new PropertyMetadata(null));
+		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(Point), typeof(DiagramItem), new PropertyMetadata(new Point(), (d, e) => ((DiagramItem)d).OnBoundsChanged(new DiagramItemBoundsChangedEventArgs((Point)e.NewValue, ((DiagramItem)d).RenderSize))));
 		public static readonly DependencyProperty AngleProperty = DependencyProperty.Register("Angle", typeof(double), typeof(DiagramItem), new PropertyMetadata(0d));
 		public static readonly DependencyProperty CanDeleteProperty = DependencyProperty.Register("CanDelete", typeof(bool), typeof(DiagramItem), new PropertyMetadata(true));
 		public static readonly DependencyProperty CanDeleteWithoutParentProperty = DependencyProperty.Register("CanDeleteWithoutParent", typeof(bool?), typeof(DiagramItem), new PropertyMetadata(null));
@@ -24,7 +25,6 @@ namespace DevExpress.Xpf.Diagram {
 		public static readonly DependencyProperty ConnectionPointsProperty = DependencyProperty.Register("ConnectionPoints", typeof(DiagramPointCollection), typeof(DiagramItem), new PropertyMetadata(null));
 		public static readonly DependencyProperty ActualConnectionPointsProperty = DependencyProperty.Register("ActualConnectionPoints", typeof(DiagramPointCollection), typeof(DiagramItem), new PropertyMetadata(null));
 		public static readonly DependencyProperty AdjustBoundsBehaviorProperty = DependencyProperty.Register("AdjustBoundsBehavior", typeof(AdjustBoundaryBehavior), typeof(DiagramItem), new PropertyMetadata(default(AdjustBoundaryBehavior)));
-		public static readonly DependencyProperty PositionProperty = DependencyProperty.Register("Position", typeof(Point), typeof(DiagramItem), new PropertyMetadata(new Point()));
 		public static readonly DependencyProperty CanSnapToThisItemProperty = DependencyProperty.Register("CanSnapToThisItem", typeof(bool?), typeof(DiagramItem), new PropertyMetadata(null));
 		public static readonly DependencyProperty CanSnapToOtherItemsProperty = DependencyProperty.Register("CanSnapToOtherItems", typeof(bool?), typeof(DiagramItem), new PropertyMetadata(null));
 		public static readonly DependencyProperty IsSnapScopeProperty = DependencyProperty.Register("IsSnapScope", typeof(bool), typeof(DiagramItem), new PropertyMetadata(false));
@@ -71,6 +71,33 @@ namespace DevExpress.Xpf.Diagram {
 		public DoubleCollection StrokeDashArray { get { return (DoubleCollection)GetValue(StrokeDashArrayProperty); } set { SetValue(StrokeDashArrayProperty, value); } }
 		DiagramItemController controller;
 		internal DiagramItemController ControllerCore { get { return controller ?? (controller = CreateItemController()); } }
+		DiagramItemController IDiagramItem.Controller { get { return ControllerCore; } }
+		IDiagramItem IDiagramItem.ParentItem { get { return ParentItem; } set { ParentItem = (DiagramItem)value; } }
+		public DiagramItem ParentItem { get; private set; }
+		public DiagramControl GetDiagram() {
+			for(var item = this; item != null; item = item.ParentItem)
+				if(item is DiagramRoot)
+					return ((DiagramRoot)item).diagramCore;
+			return DiagramControl.GetDiagram(this);
+		}
+		public IEnumerable<DiagramItem> GetSelfAndChildren() {
+			yield return this;
+			var container = this as DiagramContainerBase;
+			if(container != null)
+				foreach(var child in container.Items.SelectMany(x => x.GetSelfAndChildren()))
+					yield return child;
+		}
+		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo) {
+			base.OnRenderSizeChanged(sizeInfo);
+			OnBoundsChanged(new DiagramItemBoundsChangedEventArgs(Position, sizeInfo.NewSize));
+		}
+		protected virtual void OnBoundsChanged(DiagramItemBoundsChangedEventArgs e) {
+		}
+		protected virtual void OnClosedEditor(DiagramClosedEditorEventArgs e) {
+		}
+		public void CloseEditor(string oldValue, string newValue) {
+			OnClosedEditor(new DiagramClosedEditorEventArgs(oldValue, newValue));
+		}
 		protected virtual DiagramItemController CreateItemController() {
 			return new DiagramItemController(this);
 		}

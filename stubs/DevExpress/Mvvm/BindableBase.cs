@@ -27,6 +27,9 @@ namespace DevExpress.Mvvm {
 			RaisePropertyChanged(propertyName);
 			return true;
 		}
+		internal void RaisePropertyChangedByName(string propertyName) {
+			RaisePropertyChanged(propertyName);
+		}
 		protected void RaisePropertyChanged(string propertyName) {
 			PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 		}

@@ -2,7 +2,6 @@ using System.Text;
 using DevExpress.DataAccess.Native.Sql.MasterDetail;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.Native;
-using DevExpress.Xpf.Mvvm.Native;
 using LegacyEditorSettings = DevExpress.DataAccess.Native.Sql.MasterDetail.LegacyEditorSettings;
 using DevExpress.DataAccess.UI.Localization;
 

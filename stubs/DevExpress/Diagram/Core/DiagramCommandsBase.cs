@@ -1,9 +1,11 @@
 // Stand-in for the DevExpress class DevExpress.Diagram.Core.DiagramCommandsBase.
+using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 
 namespace DevExpress.Diagram.Core {
 	public class DiagramCommandsBase {
+		public static readonly DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase DeleteCommand = new DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase("Delete", null);
 		public static readonly DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase BringForwardCommand = new DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase("BringForward", null);
 		public static readonly DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase BringToFrontCommand = new DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase("BringToFront", null);
 		public static readonly DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase ChangeConnectorTypeCommand = new DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase("ChangeConnectorType", typeof(ConnectorType));
@@ -77,6 +79,27 @@ namespace DevExpress.Diagram.Core {
 		}
 		public void SetCommandHotkeys(DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase command, CommandHotkeys value) {
 			hotkeys[command] = value;
+		}
+		readonly Dictionary<DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase, Tuple<Action, Func<bool>>> handlers = new Dictionary<DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase, Tuple<Action, Func<bool>>>();
+		public void RegisterHandlers(Action<HandlerRegistrator> registerHandlers, bool updateCommands) {
+			registerHandlers(new HandlerRegistrator(this));
+		}
+		public bool CanExecute(DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase command) {
+			Tuple<Action, Func<bool>> handler;
+			return handlers.TryGetValue(command, out handler) && (handler.Item2 == null || handler.Item2());
+		}
+		public void Execute(DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase command) {
+			if(CanExecute(command))
+				handlers[command].Item1();
+		}
+		public class HandlerRegistrator {
+			readonly DiagramCommandsBase commands;
+			public HandlerRegistrator(DiagramCommandsBase commands) {
+				this.commands = commands;
+			}
+			public void RegisterHandler(DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase command, Action execute, Func<bool> canExecute) {
+				commands.handlers[command] = Tuple.Create(execute, canExecute);
+			}
 		}
 		public class CommandHotkeys {
 			public CommandHotkeys(Key key, ModifierKeys modifierKeys) {

@@ -1,9 +1,18 @@
 // Stand-in for the DevExpress class DevExpress.Xpf.Bars.BarItem.
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 
 namespace DevExpress.Xpf.Bars {
-	public abstract class BarItem : FrameworkContentElement {
+	public abstract class BarItem : FrameworkContentElement, IBarManagerControllerAction {
+		public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register("IsVisible", typeof(bool), typeof(BarItem), new PropertyMetadata(true));
+		public static readonly DependencyProperty KeyGestureProperty = DependencyProperty.Register("KeyGesture", typeof(KeyGesture), typeof(BarItem), new PropertyMetadata(null));
+		public bool IsVisible { get { return (bool)GetValue(IsVisibleProperty); } set { SetValue(IsVisibleProperty, value); } }
+		public KeyGesture KeyGesture { get { return (KeyGesture)GetValue(KeyGestureProperty); } set { SetValue(KeyGestureProperty, value); } }
+		public ImageSource Glyph { get; set; }
+		void IControllerAction.Execute(DependencyObject context) {
+			PerformClick();
+		}
 		public object Content { get; set; }
 		public ICommand Command { get; set; }
 		public object CommandParameter { get; set; }

@@ -16,6 +16,7 @@ using System.Windows.Media;
 using DevExpress.DataAccess.UI.Localization;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
+using ResizeMode = DevExpress.Diagram.Core.ResizeMode;
 namespace DevExpress.Xpf.DataAccess.Native.Editors {
 	public class QueryBuilderDiagramControl : DiagramControl {
 		public static readonly DependencyProperty ViewProperty;

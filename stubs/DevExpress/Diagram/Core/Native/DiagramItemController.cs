@@ -6,5 +6,6 @@ namespace DevExpress.Diagram.Core.Native {
 			Item = item;
 		}
 		public IDiagramItem Item { get; private set; }
+		public IDiagramItem ParentItem { get { return Item.ParentItem; } }
 	}
 }

@@ -20,6 +20,7 @@ namespace DevExpress.Diagram.Core.Native {
 		}
 		public void InsertItem(int index, T item, Action baseInsert) {
 			baseInsert();
+			item.ParentItem = owner;
 			host?.Insert(index, item);
 		}
 		public void MoveItem(int oldIndex, int newIndex, Action baseMove) {
@@ -27,17 +28,22 @@ namespace DevExpress.Diagram.Core.Native {
 		}
 		public void SetItem(int index, T item, Action baseSet) {
 			host?.Remove(collection[index]);
+			collection[index].ParentItem = null;
 			baseSet();
+			item.ParentItem = owner;
 			host?.Insert(index, item);
 		}
 		public void RemoveItem(int index, Action baseRemove) {
 			var item = collection[index];
 			baseRemove();
+			item.ParentItem = null;
 			host?.Remove(item);
 		}
 		public void ClearItems(Action baseClear) {
 			var items = collection.ToArray();
 			baseClear();
+			foreach(var item in items)
+				item.ParentItem = null;
 			if(host != null)
 				foreach(var item in items)
 					host.Remove(item);

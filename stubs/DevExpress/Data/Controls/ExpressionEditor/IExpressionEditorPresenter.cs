@@ -1,0 +1,8 @@
+// Stand-in for the DevExpress interface DevExpress.Data.Controls.ExpressionEditor.IExpressionEditorPresenter.
+using DevExpress.Data;
+
+namespace DevExpress.Data.Controls.ExpressionEditor {
+	public interface IExpressionEditorPresenter {
+		ExpressionEditorContext Context { get; }
+	}
+}

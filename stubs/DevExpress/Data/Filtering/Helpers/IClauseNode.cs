@@ -1,0 +1,7 @@
+// Stand-in for the DevExpress interface DevExpress.Data.Filtering.Helpers.IClauseNode.
+using DevExpress.Mvvm;
+
+namespace DevExpress.Data.Filtering.Helpers {
+	public interface IClauseNode {
+	}
+}

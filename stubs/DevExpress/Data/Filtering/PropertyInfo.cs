@@ -1,0 +1,16 @@
+// Stand-in for the DevExpress class DevExpress.Data.Filtering.PropertyInfo.
+using System;
+using DevExpress.Mvvm;
+
+namespace DevExpress.Data.Filtering {
+	public class PropertyInfo {
+		public PropertyInfo(string name, string caption, Type type) {
+			Name = name;
+			Caption = caption;
+			Type = type;
+		}
+		public string Name { get; private set; }
+		public string Caption { get; private set; }
+		public Type Type { get; private set; }
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for the DevExpress enum DevExpress.DataAccess.Sql.ConditionType.
+using System.Drawing;
+
+namespace DevExpress.DataAccess.Sql {
+	public enum ConditionType {
+		Equal,
+		NotEqual,
+		Greater,
+		GreaterOrEqual,
+		Less,
+		LessOrEqual
+	}
+}

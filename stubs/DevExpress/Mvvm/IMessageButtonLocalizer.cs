@@ -1,0 +1,6 @@
+// Stand-in for the DevExpress interface DevExpress.Mvvm.IMessageButtonLocalizer.
+namespace DevExpress.Mvvm {
+	public interface IMessageButtonLocalizer {
+		string Localize(MessageResult button);
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the DevExpress enum DevExpress.Mvvm.MessageIcon.
+namespace DevExpress.Mvvm {
+	public enum MessageIcon {
+		None,
+		Error,
+		Question,
+		Warning,
+		Information
+	}
+}

@@ -1,0 +1,5 @@
+// Stand-in for the DevExpress interface DevExpress.Xpf.Bars.IBarManagerControllerAction.
+namespace DevExpress.Xpf.Bars {
+	public interface IBarManagerControllerAction : IControllerAction {
+	}
+}

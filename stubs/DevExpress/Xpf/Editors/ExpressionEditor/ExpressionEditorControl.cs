@@ -1,0 +1,22 @@
+// Stand-in for the DevExpress class DevExpress.Xpf.Editors.ExpressionEditor.ExpressionEditorControl.
+using System.Windows.Controls;
+using DevExpress.Data;
+
+namespace DevExpress.Xpf.Editors.ExpressionEditor {
+	public class ExpressionEditorControl : Control, DevExpress.Data.ExpressionEditor.IExpressionEditor {
+		protected DevExpress.Data.ExpressionEditor.ExpressionEditorLogic fEditorLogic;
+		public ExpressionEditorControl() {
+			Loaded += (s, e) => {
+				fEditorLogic = GetExpressionEditorLogic();
+				fEditorLogic.Initialize();
+			};
+		}
+		protected virtual DevExpress.Data.ExpressionEditor.ExpressionEditorLogic GetExpressionEditorLogic() {
+			return new DevExpress.Data.ExpressionEditor.ExpressionEditorLogic(this, null);
+		}
+		public string ExpressionText { get; set; }
+		public string GetResourceString(string stringId) {
+			return stringId;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the DevExpress class DevExpress.Xpf.Editors.Filtering.PropertyInfoCollection.
+using System.Collections.ObjectModel;
+using DevExpress.Mvvm;
+
+namespace DevExpress.Xpf.Editors.Filtering {
+	public class PropertyInfoCollection : Collection<DevExpress.Data.Filtering.PropertyInfo> {
+	}
+}
