@@ -29,8 +29,13 @@ namespace DevExpress.Xpf.Diagram {
 		}
 		public event EventHandler<DiagramCustomLayoutItemsEventArgs> CustomLayoutItems;
 		protected virtual void OnItemsGenerated(DiagramItemsGeneratedEventArgs e) {
-			CustomLayoutItems?.Invoke(this, new DiagramCustomLayoutItemsEventArgs(e.Items));
-			GetApplyLayoutMethod()(AssociatedObject, e.Items);
+			var layoutArgs = new DiagramCustomLayoutItemsEventArgs(e.Items);
+			OnCustomLayoutItems(layoutArgs);
+			if(!layoutArgs.Handled)
+				GetApplyLayoutMethod()(AssociatedObject, e.Items);
+		}
+		protected virtual void OnCustomLayoutItems(DiagramCustomLayoutItemsEventArgs e) {
+			CustomLayoutItems?.Invoke(this, e);
 		}
 		public void RaiseItemsGenerated(IEnumerable<IDiagramItem> items) {
 			OnItemsGenerated(new DiagramItemsGeneratedEventArgs(items.ToArray()));

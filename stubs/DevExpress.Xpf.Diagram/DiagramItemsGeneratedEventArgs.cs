@@ -19,5 +19,6 @@ namespace DevExpress.Xpf.Diagram {
 			Items = items;
 		}
 		public IEnumerable<IDiagramItem> Items { get; private set; }
+		public bool Handled { get; set; }
 	}
 }

@@ -17,7 +17,7 @@ using DevExpress.XtraReports.Parameters;
 namespace DevExpress.Xpf.DataAccess.Native.Editors
 {
 
-    public class FilterControlEditorEx : FilterControlEditor {
+    public class FilterControlEditorEx : DevExpress.Xpf.Editors.Filtering.FilterControlEditor {
         public static readonly DependencyProperty ParameterServiceProperty;
         public static readonly DependencyProperty OperandTypeButtonStateProperty;
         public static readonly DependencyProperty SelectedParameterProperty;

@@ -14,5 +14,8 @@ namespace DevExpress.DataAccess.Sql {
 		public string Name { get; set; }
 		public Type Type { get; set; }
 		public object Value { get; set; }
+		public static QueryParameter FromIParameter(DevExpress.Data.IParameter parameter) {
+			return new QueryParameter(parameter.Name, parameter.Type, parameter.Value);
+		}
 	}
 }

@@ -19,5 +19,7 @@ namespace DevExpress.Xpf.Grid
         public GridColumn Column { get; }
 
         public object Value { get; }
+
+        public object OldValue { get; set; }
     }
 }

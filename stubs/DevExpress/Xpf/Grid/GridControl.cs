@@ -42,6 +42,8 @@ namespace DevExpress.Xpf.Grid
 
         public event EventHandler<CustomSummaryEventArgs> CustomSummary;
 
+        public event EventHandler<CustomColumnDisplayTextEventArgs> CustomColumnDisplayText;
+
         public object ItemsSource
         {
             get { return GetValue(ItemsSourceProperty); }

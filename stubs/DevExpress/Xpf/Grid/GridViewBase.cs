@@ -12,6 +12,8 @@ namespace DevExpress.Xpf.Grid
 
         public event FilterEditorEventHandler FilterEditorCreated;
 
+        public event CellValueChangedEventHandler CellValueChanged;
+
         public GridControl Grid { get; internal set; }
 
         public void SelectAll()

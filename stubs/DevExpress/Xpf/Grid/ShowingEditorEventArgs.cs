@@ -18,5 +18,7 @@ namespace DevExpress.Xpf.Grid
         public int RowHandle { get; }
 
         public bool Cancel { get; set; }
+
+        public object Row { get; set; }
     }
 }

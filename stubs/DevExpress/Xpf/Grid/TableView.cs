@@ -12,7 +12,7 @@ namespace DevExpress.Xpf.Grid
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
 
-        public event CellValueChangedEventHandler CellValueChanged;
+        public event CellValueChangedEventHandler CellValueChanging;
 
         public event ShowingEditorEventHandler ShowingEditor;
 
@@ -32,6 +32,10 @@ namespace DevExpress.Xpf.Grid
         protected virtual DataViewBehavior CreateViewBehavior()
         {
             return new TableViewBehavior(this);
+        }
+
+        public void CommitEditing()
+        {
         }
 
         public void SelectRow(int rowHandle)

@@ -1,8 +1,9 @@
 // Stand-in for the DevExpress interface DevExpress.Data.Controls.ExpressionEditor.IExpressionEditorView.
 using DevExpress.Data;
+using DevExpress.Data.Filtering;
 
 namespace DevExpress.Data.Controls.ExpressionEditor {
-	public interface IExpressionEditorView : DevExpress.DataAccess.UI.IView<IExpressionEditorPresenter> {
+	public interface IExpressionEditorView : DevExpress.DataAccess.Wizard.Services.IView<IExpressionEditorPresenter> {
 		string ExpressionString { get; set; }
 	}
 }

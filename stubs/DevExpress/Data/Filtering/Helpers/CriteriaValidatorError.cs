@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Data;
+using DevExpress.Data.Filtering;
 
 namespace DevExpress.Data.Filtering.Helpers {
 	public class CriteriaValidatorError {
@@ -19,6 +20,9 @@ namespace DevExpress.Data.Filtering.Helpers {
 		}
 		public int Count { get { return errors.Count; } }
 		public CriteriaValidatorError this[int index] { get { return errors[index]; } }
+		public void Validate(CriteriaOperator criteria) {
+			Validate(CriteriaOperator.ToString(criteria));
+		}
 		public void Validate(string criteria) {
 			errors.Clear();
 			foreach(System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(criteria, @"\[([^\]]+)\]"))

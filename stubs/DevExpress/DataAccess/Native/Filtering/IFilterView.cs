@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Native.Filtering {
-	public interface IFilterView : DevExpress.DataAccess.UI.IView<IFilterPresenter> {
+	public interface IFilterView : DevExpress.DataAccess.Wizard.Services.IView<IFilterPresenter> {
 		string FilterString { get; set; }
 		void SetColumnsInfo(IEnumerable<FilterViewTableInfo> info);
 		void SetExistingParameters(IEnumerable<DevExpress.Data.IParameter> parameters);

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Data;
+using DevExpress.Data.Filtering;
 
 namespace DevExpress.DataAccess.Native.Sql {
 	public class QueryParameterExpressionEditorLogic : DevExpress.Data.ExpressionEditor.ExpressionEditorLogic {

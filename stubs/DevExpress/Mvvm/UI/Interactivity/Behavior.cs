@@ -1,30 +1,9 @@
 // Stand-in for the DevExpress class DevExpress.Mvvm.UI.Interactivity.Behavior.
 using System;
 using System.Windows;
-using System.Windows.Media.Animation;
 
 namespace DevExpress.Mvvm.UI.Interactivity {
-	public abstract class Behavior : Animatable {
-		public DependencyObject AssociatedObject { get; private set; }
-		protected virtual Type AssociatedType { get { return typeof(DependencyObject); } }
-		public bool IsAttached { get { return AssociatedObject != null; } }
-		public void Attach(DependencyObject obj) {
-			if(obj == AssociatedObject)
-				return;
-			AssociatedObject = obj;
-			OnAttached();
-		}
-		public void Detach() {
-			OnDetaching();
-			AssociatedObject = null;
-		}
-		protected virtual void OnAttached() {
-		}
-		protected virtual void OnDetaching() {
-		}
-		protected override Freezable CreateInstanceCore() {
-			return (Freezable)Activator.CreateInstance(GetType());
-		}
+	public abstract class Behavior : AttachableObjectBase {
 	}
 
 	public abstract class Behavior<T> : Behavior where T : DependencyObject {

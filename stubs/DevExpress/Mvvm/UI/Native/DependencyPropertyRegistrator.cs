@@ -66,6 +66,11 @@ namespace DevExpress.Mvvm.UI.Native {
 			propertyField = sourceProperty.AddOwner(typeof(T), new FrameworkPropertyMetadata(defaultValue, frameworkOptions));
 			return this;
 		}
+		public DependencyPropertyRegistrator<T> RegisterAttachedReadOnly<TOwner, TProperty>(Expression<Func<TOwner, TProperty>> getMethodName, out DependencyPropertyKey propertyFieldKey, out DependencyProperty propertyField, TProperty defaultValue, FrameworkPropertyMetadataOptions frameworkOptions = FrameworkPropertyMetadataOptions.None) {
+			propertyFieldKey = DependencyProperty.RegisterAttachedReadOnly(GetName(getMethodName), typeof(TProperty), typeof(T), new FrameworkPropertyMetadata(defaultValue, frameworkOptions));
+			propertyField = propertyFieldKey.DependencyProperty;
+			return this;
+		}
 		public DependencyPropertyRegistrator<T> OverrideMetadata<TProperty>(DependencyProperty property, TProperty defaultValue, Action<T> changedCallback) {
 			property.OverrideMetadata(typeof(T), new FrameworkPropertyMetadata(defaultValue, (d, e) => changedCallback((T)d)));
 			return this;

@@ -1,8 +1,8 @@
-// Stand-in for the DevExpress interface DevExpress.DataAccess.UI.IView.
+// Stand-in for the DevExpress interface DevExpress.DataAccess.Wizard.Services.IView.
 using System;
 using DevExpress.Mvvm;
 
-namespace DevExpress.DataAccess.UI {
+namespace DevExpress.DataAccess.Wizard.Services {
 	public interface IView<TPresenter> {
 		event EventHandler Cancel;
 		event EventHandler Ok;

@@ -1,0 +1,17 @@
+// Stand-in for the DevExpress class DevExpress.DataAccess.Native.IDataErrorInfoHelper.
+using System.ComponentModel;
+using System.Linq;
+using DevExpress.Data;
+
+namespace DevExpress.DataAccess.Native {
+	public static class IDataErrorInfoHelper {
+		public static bool HasErrors(this object owner) {
+			var info = owner as IDataErrorInfo;
+			if(info == null)
+				return false;
+			if(!string.IsNullOrEmpty(info.Error))
+				return true;
+			return TypeDescriptor.GetProperties(owner).Cast<PropertyDescriptor>().Any(x => !string.IsNullOrEmpty(info[x.Name]));
+		}
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the DevExpress interface DevExpress.DataAccess.Sql.ICustomQueryValidator.
+using System.Drawing;
+using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.Mvvm;
+
+namespace DevExpress.DataAccess.Sql {
+	public interface ICustomQueryValidator {
+		bool Validate(string sql, ref string message);
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the DevExpress interface DevExpress.DataAccess.Sql.IDBSchemaProviderEx.
+using System.Drawing;
+using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.Mvvm;
+
+namespace DevExpress.DataAccess.Sql {
+	public interface IDBSchemaProviderEx {
+		DBSchema GetSchema(SqlDataConnection connection);
+	}
+}
