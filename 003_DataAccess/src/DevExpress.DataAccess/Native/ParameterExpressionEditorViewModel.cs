@@ -16,14 +16,14 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
 
         static ParameterEditorExtensions() {
             DependencyPropertyRegistrator<ParameterEditorExtensions>.New()
-                .RegisterAttached<ParameterEditor, bool>(editor => GetGroupByQuery(editor), out GroupByQueryProperty, false, FrameworkPropertyMetadataOptions.Inherits);
+                .RegisterAttached<ParametersEditor2, bool>(editor => GetGroupByQuery(editor), out GroupByQueryProperty, false, FrameworkPropertyMetadataOptions.Inherits);
         }
 
-        public static bool GetGroupByQuery(ParameterEditor editor) {
+        public static bool GetGroupByQuery(ParametersEditor2 editor) {
             return (bool)editor.GetValue(GroupByQueryProperty);
         }
 
-        public static void SetGroupByQuery(ParameterEditor editor, bool value) {
+        public static void SetGroupByQuery(ParametersEditor2 editor, bool value) {
             editor.SetValue(GroupByQueryProperty, value);
         }
     }

@@ -14,6 +14,8 @@ namespace DevExpress.Xpf.Grid
 
         public string FieldName { get; set; }
 
+        public DevExpress.Xpf.Editors.Settings.BaseEditSettings EditSettings { get; set; }
+
         public object Header
         {
             get { return GetValue(HeaderProperty); }

@@ -8,7 +8,7 @@ namespace DevExpress.Xpf.DataAccess.DataSourceWizard.Native {
 		public DataTemplate ExpressionEditorTemplate { get; set; }
 
 		public override DataTemplate SelectTemplate(object item, DependencyObject container) {
-			var expressionEditorView = item as ExpressionEditorView;
+			var expressionEditorView = item as ExpressionEditorViewModel;
 			if(expressionEditorView == null) return null;
 			return !expressionEditorView.UseLegacyExpressionEditor ? ExpressionEditorControlTemplate : ExpressionEditorTemplate;
 		}

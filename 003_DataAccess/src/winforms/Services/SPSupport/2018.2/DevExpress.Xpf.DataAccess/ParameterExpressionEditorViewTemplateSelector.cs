@@ -11,7 +11,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
             var containerValue = item as UITypeEditorValue;
             if(containerValue == null)
                 return null;
-            var p = ParameterEditor.GetEditor((DependencyObject)containerValue.Content);
+            var p = ParametersEditor2.GetEditor((DependencyObject)containerValue.Content);
             if(p == null) return null;
             return p.UseLegacyExpressionEditor ? ExpressionEditorTemplate : ExpressionEditorControlTemplate;
         }

@@ -1,10 +1,10 @@
-// Stand-in for the DevExpress class DevExpress.Diagram.Core.Native.DiagramController.
+// Stand-in for the DevExpress class DevExpress.Diagram.Core.DiagramController.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace DevExpress.Diagram.Core.Native {
+namespace DevExpress.Diagram.Core {
 	public class DiagramController {
 		readonly Dictionary<ConnectorType, DevExpress.Diagram.Core.Routing.DiagramRoutingStrategy> routingStrategies = new Dictionary<ConnectorType, DevExpress.Diagram.Core.Routing.DiagramRoutingStrategy>();
 		public DiagramController(IDiagramControl diagram) {

@@ -1,8 +1,8 @@
-// Stand-in for the DevExpress class DevExpress.DataAccess.Native.Sql.QueryParameterInternal.
+// Stand-in for the DevExpress class DevExpress.DataAccess.Native.QueryParameterInternal.
 using System;
 using DevExpress.Data;
 
-namespace DevExpress.DataAccess.Native.Sql {
+namespace DevExpress.DataAccess.Native {
 	public class QueryParameterInternal : DevExpress.DataAccess.Sql.QueryParameter, IQueryParameter {
 		public QueryParameterInternal(string queryName, string name, Type type, object value) : base(name, type, value) {
 			QueryName = queryName;

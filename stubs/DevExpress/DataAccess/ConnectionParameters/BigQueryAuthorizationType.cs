@@ -1,0 +1,7 @@
+// Stand-in for the DevExpress enum DevExpress.DataAccess.ConnectionParameters.BigQueryAuthorizationType.
+namespace DevExpress.DataAccess.ConnectionParameters {
+	public enum BigQueryAuthorizationType {
+		OAuth,
+		PrivateKeyFile
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the DevExpress enum DevExpress.DataAccess.ConnectionParameters.MsSqlAuthorizationType.
+namespace DevExpress.DataAccess.ConnectionParameters {
+	public enum MsSqlAuthorizationType {
+		Windows,
+		SqlServer
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for the DevExpress enum DevExpress.DataAccess.ConnectionParameters.MySqlSslMode.
+namespace DevExpress.DataAccess.ConnectionParameters {
+	public enum MySqlSslMode {
+		Default,
+		None
+	}
+}
