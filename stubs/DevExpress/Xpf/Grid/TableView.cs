@@ -21,6 +21,8 @@ namespace DevExpress.Xpf.Grid
 
         public event ShowingEditorEventHandler ShowingEditor;
 
+        public event System.EventHandler<EditorEventArgs> ShownEditor;
+
         public ObservableCollection<FormatCondition> FormatConditions { get; } = new ObservableCollection<FormatCondition>();
 
         public bool ShowTotalSummary { get; set; }
@@ -37,6 +39,14 @@ namespace DevExpress.Xpf.Grid
         protected virtual DataViewBehavior CreateViewBehavior()
         {
             return new TableViewBehavior(this);
+        }
+
+        public void CommitEditing()
+        {
+        }
+
+        public void PostEditor()
+        {
         }
 
         public void SelectRow(int rowHandle)
