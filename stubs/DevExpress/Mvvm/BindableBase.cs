@@ -36,6 +36,10 @@ namespace DevExpress.Mvvm {
 		protected void RaisePropertyChanged<T>(Expression<Func<T>> expression) {
 			RaisePropertyChanged(GetPropertyName(expression));
 		}
+		protected void RaisePropertiesChanged<T1, T2>(Expression<Func<T1>> expression1, Expression<Func<T2>> expression2) {
+			RaisePropertyChanged(expression1);
+			RaisePropertyChanged(expression2);
+		}
 		public static string GetPropertyName<T>(Expression<Func<T>> expression) {
 			return ((MemberExpression)expression.Body).Member.Name;
 		}

@@ -16,6 +16,8 @@ namespace DevExpress.Xpf.Grid
 
         public event ShowingEditorEventHandler ShowingEditor;
 
+        public event System.EventHandler<EditorEventArgs> ShownEditor;
+
         public ObservableCollection<FormatCondition> FormatConditions { get; } = new ObservableCollection<FormatCondition>();
 
         public bool ShowTotalSummary { get; set; }

@@ -78,7 +78,7 @@ namespace DevExpress.DataAccess.UI.Localization {
 	}
 
 	public static class DataAccessUILocalizerExtensions {
-		public static string GetString(DataAccessUIStringId id) {
+		public static string GetString(this DataAccessUIStringId id) {
 			return DataAccessUILocalizer.GetString(id);
 		}
 	}
