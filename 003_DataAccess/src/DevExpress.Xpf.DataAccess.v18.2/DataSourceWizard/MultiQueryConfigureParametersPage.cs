@@ -6,7 +6,6 @@ using DevExpress.DataAccess;
 using DevExpress.DataAccess.Native;
 using DevExpress.DataAccess.Native.Filtering;
 using DevExpress.DataAccess.UI.Localization;
-using DevExpress.DataAccess.UI.Wizard.Services;
 using DevExpress.DataAccess.Wizard;
 using DevExpress.DataAccess.Wizard.Services;
 using DevExpress.DataAccess.Wizard.Views;

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using DevExpress.Data;
 using DevExpress.DataAccess.UI.Localization;
-using DevExpress.DataAccess.UI.Wizard.Services;
 using DevExpress.DataAccess.Wizard.Services;
 using DevExpress.DataAccess.Wizard.Views;
 using DevExpress.Mvvm.DataAnnotations;

@@ -6,7 +6,7 @@ using DevExpress.Data;
 
 namespace DevExpress.DataAccess.Native.Sql {
 	public abstract class DbDataConnectionControlsHelperBase {
-		protected abstract DevExpress.DataAccess.Native.Wizard.WaitFormProvider CreateWaitFormProvider(DevExpress.DataAccess.Native.Wizard.CancellationTokenHook hook);
+		protected abstract DevExpress.DataAccess.Wizard.Native.WaitFormProvider CreateWaitFormProvider(DevExpress.DataAccess.Native.Wizard.CancellationTokenHook hook);
 		protected abstract DevExpress.DataAccess.Wizard.Services.IExceptionHandler ExceptionHandler { get; }
 		protected abstract IList Databases { get; }
 		protected abstract void ShowError();

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Xpf.DataAccess.DataSourceWizard;
-using DevExpress.Xpf.DataAccess.Native.UI.SqlDataSourceWizard;
 using DevExpress.Xpf.Editors;
 using DevExpress.Xpf.Grid;
 

@@ -1,12 +1,12 @@
-// Stand-in for the DevExpress class DevExpress.DataAccess.Native.Wizard.WaitFormProvider.
+// Stand-in for the DevExpress class DevExpress.DataAccess.Wizard.Native.WaitFormProvider.
 using System;
 using System.Threading;
 using DevExpress.Data;
 
-namespace DevExpress.DataAccess.Native.Wizard {
+namespace DevExpress.DataAccess.Wizard.Native {
 	public class WaitFormProvider : IDisposable {
 		readonly DevExpress.DataAccess.Wizard.Services.IWaitFormActivator activator;
-		public WaitFormProvider(DevExpress.DataAccess.Wizard.Services.IWaitFormActivator activator, CancellationTokenHook hook, string caption) {
+		public WaitFormProvider(DevExpress.DataAccess.Wizard.Services.IWaitFormActivator activator, DevExpress.DataAccess.Native.Wizard.CancellationTokenHook hook, string caption) {
 			this.activator = activator;
 			Hook = hook;
 			if(activator != null) {
@@ -14,7 +14,7 @@ namespace DevExpress.DataAccess.Native.Wizard {
 				activator.SetWaitFormCaption(caption);
 			}
 		}
-		public CancellationTokenHook Hook { get; private set; }
+		public DevExpress.DataAccess.Native.Wizard.CancellationTokenHook Hook { get; private set; }
 		public void Dispose() {
 			if(activator != null)
 				activator.CloseWaitForm();
