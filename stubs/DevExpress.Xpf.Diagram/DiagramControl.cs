@@ -91,6 +91,9 @@ namespace DevExpress.Xpf.Diagram {
 			OnCustomItemGiveFeedback(feedback);
 			OnCustomItemDragResult(new DiagramCustomItemDragResultEventArgs(items, drag.Result, !drag.Handled));
 		}
+		public bool ShowEditor() {
+			return PrimarySelection != null && ShowEditor(PrimarySelection);
+		}
 		public bool ShowEditor(DiagramItem item) {
 			var e = new DiagramShowingEditorEventArgs(item);
 			OnShowingEditor(e);

@@ -5,6 +5,6 @@ using DevExpress.Mvvm;
 
 namespace DevExpress.Xpf.DataAccess.Native {
 	public interface IOkCancelCommandManager {
-		IEnumerable<UICommand> GenerateCommands(Action<System.ComponentModel.CancelEventArgs> okCallback, Action<System.ComponentModel.CancelEventArgs> cancelCallback);
+		IEnumerable<UICommand> GenerateCommands(Action<System.ComponentModel.CancelEventArgs> okCallback, Action<System.ComponentModel.CancelEventArgs> cancelCallback = null);
 	}
 }

@@ -3,7 +3,7 @@ using System;
 using System.Windows.Input;
 
 namespace DevExpress.Mvvm {
-	public class DelegateCommand<T> : ICommand {
+	public class DelegateCommand<T> : ICommand<T> {
 		readonly Action<T> execute;
 		readonly Func<T, bool> canExecute;
 		public DelegateCommand(Action<T> executeMethod) : this(executeMethod, null) {

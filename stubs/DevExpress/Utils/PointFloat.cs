@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress struct DevExpress.Utils.PointFloat.
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.Utils {
 	public struct PointFloat {

@@ -22,9 +22,9 @@ namespace DevExpress.Xpf.DataAccess.Native
 
             switch(sslMode.Value) {
                 case MySqlSslMode.Default:
-                    return DataAccessUILocalizerExtensions.GetString(UI.Localization.DataAccessUIStringId.ConnectionProperties_SslModeDefault);
+                    return DevExpress.DataAccess.UI.Localization.DataAccessUILocalizerExtensions.GetString(DevExpress.DataAccess.UI.Localization.DataAccessUIStringId.ConnectionProperties_SslModeDefault);
                 default:
-                    return DataAccessUILocalizerExtensions.GetString(UI.Localization.DataAccessUIStringId.ConnectionProperties_SslModeNone);
+                    return DevExpress.DataAccess.UI.Localization.DataAccessUILocalizerExtensions.GetString(DevExpress.DataAccess.UI.Localization.DataAccessUIStringId.ConnectionProperties_SslModeNone);
             }
         }
 

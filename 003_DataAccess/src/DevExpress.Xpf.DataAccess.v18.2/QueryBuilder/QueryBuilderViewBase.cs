@@ -159,7 +159,7 @@ namespace DevExpress.Xpf.DataAccess.QueryBuilder
         protected virtual IJoinEditorView CreateJoinEditorView()
         {
             var displayNameProvider = GetDisplayNameProvider();
-            return new Native.Editors.JoinEditorView(QueryBuilderUI.JoinEditorDialogAccessor, displayNameProvider)
+            return new DevExpress.Xpf.DataAccess.Native.Editors.JoinEditorView(QueryBuilderUI.JoinEditorDialogAccessor, displayNameProvider)
             {
                 AllowAddItems = true,
                 AllowRemoveItems = true
@@ -169,7 +169,7 @@ namespace DevExpress.Xpf.DataAccess.QueryBuilder
         protected virtual IJoinEditorView CreateRelationEditorView()
         {
             var displayNameProvider = GetDisplayNameProvider();
-            return new Native.Editors.JoinEditorView(QueryBuilderUI.JoinEditorDialogAccessor, displayNameProvider)
+            return new DevExpress.Xpf.DataAccess.Native.Editors.JoinEditorView(QueryBuilderUI.JoinEditorDialogAccessor, displayNameProvider)
             {
                 AllowAddItems = false,
                 AllowRemoveItems = false

@@ -17,6 +17,7 @@ using DevExpress.Mvvm.Native;
 using DevExpress.Mvvm.UI.Native;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.Filtering;
+using Expression = DevExpress.DataAccess.Expression;
 
 namespace DevExpress.Xpf.DataAccess.Native.Editors {
     public class QueryBuilderFilterControlEditor : FilterControlEditorEx {

@@ -56,7 +56,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
 				return false;
 			join.Type = viewModel.JoinType;
 			join.KeyColumns.Clear();
-			join.KeyColumns.AddRange(viewModel.ItemsSource.Select(x => new DevExpress.DataAccess.Native.Sql.MasterDetail.RelationColumnInfo(x.LeftColumn.ItemName, x.RightColumn.ItemName, ConditionType.Equal)));
+			join.KeyColumns.AddRange(viewModel.ItemsSource.Select(x => new RelationColumnInfo(x.LeftColumn.ItemName, x.RightColumn.ItemName, ConditionType.Equal)));
 			return true;
 		}
 	}

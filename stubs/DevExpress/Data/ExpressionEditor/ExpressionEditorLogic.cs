@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using DevExpress.Data;
+using DevExpress.Data.Controls.ExpressionEditor;
 using DevExpress.Data.Filtering;
 
 namespace DevExpress.Data.ExpressionEditor {

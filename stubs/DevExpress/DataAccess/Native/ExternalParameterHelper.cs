@@ -5,7 +5,7 @@ using DevExpress.Data;
 namespace DevExpress.DataAccess.Native {
 	public static class ExternalParameterHelper {
 		public static string GenerateParameterName(Func<string, bool> nameExists) {
-			return new PrefixNameGenerator("parameter", 1).GenerateName(nameExists);
+			return new PrefixNameGenerator("parameter", 1).GenerateName(new Predicate<string>(nameExists));
 		}
 	}
 }

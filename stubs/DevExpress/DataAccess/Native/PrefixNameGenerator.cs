@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress class DevExpress.DataAccess.Native.PrefixNameGenerator.
 using System;
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native {
 	public class PrefixNameGenerator {
@@ -14,7 +15,7 @@ namespace DevExpress.DataAccess.Native {
 			this.separator = separator;
 			this.startIndex = startIndex;
 		}
-		public string GenerateName(Func<string, bool> nameExists) {
+		public string GenerateName(Predicate<string> nameExists) {
 			for(int i = startIndex; ; i++) {
 				var name = prefix + separator + i;
 				if(!nameExists(name))

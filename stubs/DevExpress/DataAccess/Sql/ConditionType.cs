@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress enum DevExpress.DataAccess.Sql.ConditionType.
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Sql {
 	public enum ConditionType {

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.DataAccess.Sql;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Sql {

@@ -1,7 +1,7 @@
 // Stand-in for the DevExpress enum DevExpress.DataAccess.Wizard.SqlWizardOptions.
 using System;
 using System.Drawing;
-using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.DataAccess.Sql;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Wizard {

@@ -12,6 +12,7 @@ namespace DevExpress.Diagram.Core {
 		}
 		public IDiagramControl Diagram { get; private set; }
 		public IEnumerable<IDiagramItem> SelectedItems { get { return Diagram.SelectedItems; } }
+		public DevExpress.Diagram.Core.Native.LayersHostController LayersHost { get; } = new DevExpress.Diagram.Core.Native.LayersHostController();
 		public void RegisterRoutingStrategy(ConnectorType connectorType, DevExpress.Diagram.Core.Routing.DiagramRoutingStrategy strategy) {
 			routingStrategies[connectorType] = strategy;
 		}

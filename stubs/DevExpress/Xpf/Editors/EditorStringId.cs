@@ -5,9 +5,16 @@ namespace DevExpress.Xpf.Editors {
 		ColorEdit_ThemeColorsCaption = 52
 	}
 
-	public static class EditorLocalizer {
-		public static string GetString(EditorStringId id) {
+	public class EditorLocalizer : DevExpress.Utils.Localization.XtraLocalizer<EditorStringId> {
+		static EditorLocalizer() {
+			if(Active == null)
+				Active = new EditorLocalizer();
+		}
+		public override string GetLocalizedString(EditorStringId id) {
 			return id.ToString();
+		}
+		public static string GetString(EditorStringId id) {
+			return Active.GetLocalizedString(id);
 		}
 	}
 }

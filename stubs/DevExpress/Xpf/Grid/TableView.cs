@@ -40,6 +40,10 @@ namespace DevExpress.Xpf.Grid
         {
         }
 
+        public void PostEditor()
+        {
+        }
+
         public void SelectRow(int rowHandle)
         {
             var oldRow = Grid?.GetRow(FocusedRowHandle);

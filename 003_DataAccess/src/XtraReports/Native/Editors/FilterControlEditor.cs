@@ -19,6 +19,7 @@ using DevExpress.DataAccess.Native;
 using DevExpress.DataAccess.Sql;
 using DevExpress.DataAccess.UI.Localization;
 using DevExpress.Data.Filtering.Helpers;
+using Expression = DevExpress.DataAccess.Expression;
 
 namespace DevExpress.Xpf.DataAccess.Native.Editors {
     public class FilterControlEditor : FilterControlEditorEx {

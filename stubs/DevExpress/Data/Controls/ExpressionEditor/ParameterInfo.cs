@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using DevExpress.Data;
+using DevExpress.Data.Controls.ExpressionEditor;
 using DevExpress.Data.Filtering;
 
 namespace DevExpress.Data.Controls.ExpressionEditor {
@@ -35,20 +36,5 @@ namespace DevExpress.Data.Controls.ExpressionEditor {
 		public bool ShowFunctions { get; set; }
 		public bool ShowOperators { get; set; }
 		public bool ShowColumns { get; set; }
-	}
-
-	public static class ExpressionEditorContextHelper {
-		public static ExpressionEditorContext GetContext() {
-			return GetContext(true, true, true);
-		}
-		public static ExpressionEditorContext GetContext(bool showFunctions, bool showOperators, bool showColumns, IEnumerable<ColumnInfo> columns) {
-			var context = GetContext(showFunctions, showOperators, showColumns);
-			if(columns != null)
-				context.Columns.AddRange(columns);
-			return context;
-		}
-		public static ExpressionEditorContext GetContext(bool showFunctions, bool showOperators, bool showColumns) {
-			return new ExpressionEditorContext { ShowFunctions = showFunctions, ShowOperators = showOperators, ShowColumns = showColumns };
-		}
 	}
 }

@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Data;
+using DevExpress.Data.Controls.ExpressionEditor;
 using DevExpress.Data.Filtering;
 
 namespace DevExpress.DataAccess.Native.Sql {

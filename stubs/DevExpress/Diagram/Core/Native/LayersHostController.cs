@@ -3,7 +3,8 @@ using System.Windows;
 using System.Windows.Media;
 
 namespace DevExpress.Diagram.Core.Native {
-	public static class LayersHostController {
+	public class LayersHostController {
+		public Point DiagramAreaOffset { get; set; }
 		public static Matrix CreateLogicToDisplayTransform(Point offset, double zoomFactor) {
 			var matrix = Matrix.Identity;
 			matrix.Scale(zoomFactor, zoomFactor);

@@ -71,6 +71,9 @@ namespace DevExpress.Mvvm.UI.Native {
 			propertyField = propertyFieldKey.DependencyProperty;
 			return this;
 		}
+		public DependencyPropertyRegistrator<T> RegisterAttachedReadOnly<TProperty>(Expression<Func<FrameworkElement, TProperty>> getMethodName, out DependencyPropertyKey propertyFieldKey, out DependencyProperty propertyField, TProperty defaultValue, FrameworkPropertyMetadataOptions frameworkOptions = FrameworkPropertyMetadataOptions.None) {
+			return RegisterAttachedReadOnly<FrameworkElement, TProperty>(getMethodName, out propertyFieldKey, out propertyField, defaultValue, frameworkOptions);
+		}
 		public DependencyPropertyRegistrator<T> OverrideMetadata<TProperty>(DependencyProperty property, TProperty defaultValue, Action<T> changedCallback) {
 			property.OverrideMetadata(typeof(T), new FrameworkPropertyMetadata(defaultValue, (d, e) => changedCallback((T)d)));
 			return this;

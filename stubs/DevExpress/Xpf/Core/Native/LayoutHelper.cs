@@ -7,6 +7,9 @@ using DevExpress.Diagram.Core.Native;
 
 namespace DevExpress.Xpf.Core.Native {
 	public static class LayoutHelper {
+		public static T FindParentObject<T>(DependencyObject child) where T : DependencyObject {
+			return FindLayoutOrVisualParentObject<T>(child, false);
+		}
 		public static T FindLayoutOrVisualParentObject<T>(DependencyObject child, bool useLogicalTree) where T : DependencyObject {
 			for(var current = child; current != null; current = (useLogicalTree ? LogicalTreeHelper.GetParent(current) : null) ?? (current is Visual ? VisualTreeHelper.GetParent(current) : null))
 				if(current is T)

@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress class DevExpress.Xpf.Editors.ExpressionEditor.ExpressionEditorControl.
 using System.Windows.Controls;
 using DevExpress.Data;
+using DevExpress.Data.Controls.ExpressionEditor;
 using DevExpress.Data.Filtering;
 
 namespace DevExpress.Xpf.Editors.ExpressionEditor {

@@ -3,6 +3,6 @@ using System.Collections.ObjectModel;
 using DevExpress.Mvvm;
 
 namespace DevExpress.Xpf.Editors.Filtering {
-	public class PropertyInfoCollection : Collection<DevExpress.Data.Filtering.PropertyInfo> {
+	public class PropertyInfoCollection : Collection<PropertyInfo> {
 	}
 }

@@ -8,7 +8,7 @@ using DevExpress.Xpf.DataAccess.DataSourceWizard.Native;
 
 namespace DevExpress.Xpf.DataAccess.Native {
     public class OkCancelCommandManager : IOkCancelCommandManager {
-        public IEnumerable<UICommand> GenerateCommands(Action<CancelEventArgs> okCallback, Action<CancelEventArgs> cancelCallback) {
+        public IEnumerable<UICommand> GenerateCommands(Action<CancelEventArgs> okCallback, Action<CancelEventArgs> cancelCallback = null) {
             var result = UICommand.GenerateFromMessageButton(MessageButton.OKCancel, new DataAccessMessageButtonLocalizer());
             if(okCallback != null) {
                 var okCommand = result.Single(x => Equals(x.Id, MessageResult.OK));

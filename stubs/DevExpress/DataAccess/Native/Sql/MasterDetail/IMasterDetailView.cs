@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
 	public interface IMasterDetailView {

@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress enum DevExpress.DataAccess.Native.Sql.MasterDetail.LegacyEditorMode.
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
 	public enum LegacyEditorMode {

@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress class DevExpress.DataAccess.Native.Sql.MasterDetail.MasterDetailInfo.
 using System.Collections.Generic;
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
 	public class MasterDetailInfo {

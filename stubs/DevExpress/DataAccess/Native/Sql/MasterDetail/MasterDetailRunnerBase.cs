@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress class DevExpress.DataAccess.Native.Sql.MasterDetail.MasterDetailRunnerBase.
 using System.Drawing;
 using System.Linq;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
 	public abstract class MasterDetailRunnerBase : IMasterDetailRunner {

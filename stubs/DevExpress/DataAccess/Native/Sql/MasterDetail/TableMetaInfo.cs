@@ -2,6 +2,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
 	public class TableMetaInfo {

@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress enum DevExpress.DataAccess.Native.Sql.MasterDetail.WarningCode.
 using System;
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
 namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
 	public enum WarningCode {

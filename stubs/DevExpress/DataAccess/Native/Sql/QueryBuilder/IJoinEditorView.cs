@@ -1,7 +1,7 @@
 // Stand-in for the DevExpress interface DevExpress.DataAccess.Native.Sql.QueryBuilder.IJoinEditorView.
 using System.Collections.Generic;
 using System.Drawing;
-using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.DataAccess.Sql;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Native.Sql.QueryBuilder {

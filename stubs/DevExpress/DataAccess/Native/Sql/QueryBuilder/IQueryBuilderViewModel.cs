@@ -1,6 +1,6 @@
 // Stand-in for the DevExpress interface DevExpress.DataAccess.Native.Sql.QueryBuilder.IQueryBuilderViewModel.
 using System.Drawing;
-using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.DataAccess.Sql;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Native.Sql.QueryBuilder {

@@ -1,7 +1,7 @@
 // Stand-in for the DevExpress class DevExpress.DataAccess.Native.Sql.QueryBuilder.QueryBuilderDialogServiceViewModel.
 using System.ComponentModel;
 using System.Drawing;
-using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.DataAccess.Sql;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Native.Sql.QueryBuilder {

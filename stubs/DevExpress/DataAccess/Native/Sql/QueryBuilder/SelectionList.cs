@@ -2,7 +2,7 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
-using DevExpress.DataAccess.Native.Sql.MasterDetail;
+using DevExpress.DataAccess.Sql;
 using DevExpress.Mvvm;
 
 namespace DevExpress.DataAccess.Native.Sql.QueryBuilder {

@@ -1,9 +1,9 @@
-// Stand-in for the DevExpress class DevExpress.DataAccess.Native.IDataErrorInfoHelper.
+// Stand-in for the DevExpress class DevExpress.Mvvm.Native.IDataErrorInfoHelper.
 using System.ComponentModel;
 using System.Linq;
 using DevExpress.Data;
 
-namespace DevExpress.DataAccess.Native {
+namespace DevExpress.Mvvm.Native {
 	public static class IDataErrorInfoHelper {
 		public static bool HasErrors(this object owner) {
 			var info = owner as IDataErrorInfo;

@@ -1,8 +1,8 @@
-// Stand-in for the DevExpress class DevExpress.Data.Filtering.PropertyInfo.
+// Stand-in for the DevExpress class DevExpress.Xpf.Editors.Filtering.PropertyInfo.
 using System;
 using DevExpress.Mvvm;
 
-namespace DevExpress.Data.Filtering {
+namespace DevExpress.Xpf.Editors.Filtering {
 	public class PropertyInfo {
 		public PropertyInfo(string name, string caption, Type type) {
 			Name = name;

@@ -1,7 +1,8 @@
-// Stand-in for the DevExpress class DevExpress.DataAccess.Native.Sql.MasterDetail.RelationColumnInfo.
+// Stand-in for the DevExpress class DevExpress.DataAccess.Sql.RelationColumnInfo.
 using System.Drawing;
+using DevExpress.DataAccess.Sql;
 
-namespace DevExpress.DataAccess.Native.Sql.MasterDetail {
+namespace DevExpress.DataAccess.Sql {
 	public class RelationColumnInfo {
 		public RelationColumnInfo(string parentKeyColumn, string nestedKeyColumn, DevExpress.DataAccess.Sql.ConditionType conditionOperator) {
 			ParentKeyColumn = parentKeyColumn;
