@@ -1,10 +1,12 @@
 // Stand-in for the DevExpress class DevExpress.Xpf.Diagram.DiagramControl.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Native;
 using DevExpress.Mvvm.UI.Interactivity;
@@ -30,6 +32,61 @@ namespace DevExpress.Xpf.Diagram {
 		public Thickness PageMargin { get { return (Thickness)GetValue(PageMarginProperty); } set { SetValue(PageMarginProperty, value); } }
 		public double ZoomFactor { get { return (double)GetValue(ZoomFactorProperty); } set { SetValue(ZoomFactorProperty, value); } }
 		public bool AllowZoom { get; set; } = true;
+		public DataTemplate BackgroundTemplate { get; set; }
+		public DataTemplate DiagramPageBackgroundTemplate { get; set; }
+		public DataTemplateSelector DiagramPageBackgroundTemplateSelector { get; set; }
+		public DataTemplate PrintPageBackgroundTemplate { get; set; }
+		public DataTemplateSelector PrintPageBackgroundTemplateSelector { get; set; }
+		public PrintExportMode PrintExportMode { get; set; }
+		public static readonly DependencyProperty DrawingContextProperty = DependencyProperty.RegisterAttached("DrawingContext", typeof(DiagramDrawingContext), typeof(DiagramControl), new FrameworkPropertyMetadata(DiagramDrawingContext.Normal, FrameworkPropertyMetadataOptions.Inherits));
+		public static void SetDrawingContext(DependencyObject d, DiagramDrawingContext value) {
+			d.SetValue(DrawingContextProperty, value);
+		}
+		public static DiagramDrawingContext GetDrawingContext(DependencyObject d) {
+			return (DiagramDrawingContext)d.GetValue(DrawingContextProperty);
+		}
+		readonly List<UIElement> advancedItems = new List<UIElement>();
+		public IEnumerable<UIElement> AdvancedItems { get { return advancedItems; } }
+		public void AddAdvancedItem(UIElement item) {
+			advancedItems.Add(item);
+		}
+		public void RemoveAdvancedItem(UIElement item) {
+			advancedItems.Remove(item);
+		}
+		Rect ItemsBounds {
+			get {
+				var items = Items.SelectMany(x => x.GetSelfAndChildren()).ToArray();
+				if(items.Length == 0)
+					return new Rect(PageSize);
+				var bounds = Rect.Empty;
+				foreach(var item in items)
+					bounds.Union(new Rect(item.Position, item.RenderSize));
+				return bounds;
+			}
+		}
+		public Rect GetActualPanZoomBounds() {
+			var bounds = ItemsBounds;
+			bounds.Union(Controller.ActualPageBounds);
+			return bounds;
+		}
+		public Rect GetActualExportBounds() {
+			return ItemsBounds;
+		}
+		public Rect GetActualPrintBounds(ThicknessInfo pageMargin) {
+			return PrintExportMode == PrintExportMode.Content ? ItemsBounds : Controller.ActualPageBounds;
+		}
+		public Rect GetBackgroundPrintBounds(ThicknessInfo pageMargin) {
+			return MathHelper.InflateRect(GetActualPrintBounds(pageMargin), pageMargin);
+		}
+		readonly List<UIElement> adorners = new List<UIElement>();
+		public IEnumerable<UIElement> Adorners { get { return adorners; } }
+		public TInterface CreateAdornerEx<TAdorner, TInterface>(TAdorner adorner) where TAdorner : UIElement, TInterface {
+			adorners.Add(adorner);
+			return adorner;
+		}
+		public TResource FindResourceByThemeKey<TExtension, TKey, TResource>(TKey key) where TExtension : DevExpress.Xpf.Utils.Themes.ThemeKeyExtensionBase<TKey>, new() where TResource : class {
+			return TryFindResource(new TExtension { ResourceKey = key }) as TResource;
+		}
 		public object LayoutSettings { get; set; }
 		public DiagramTool ActiveTool { get; set; }
 		public SelectionToolsModel SelectionToolsModel { get; } = new SelectionToolsModel();
@@ -99,6 +156,12 @@ namespace DevExpress.Xpf.Diagram {
 			OnShowingEditor(e);
 			return !e.Cancel;
 		}
+		public event EventHandler<DiagramShowingOpenImageDialogEventArgs> ShowingOpenImageDialog;
+		public object OpenImage() {
+			var e = new DiagramShowingOpenImageDialogEventArgs();
+			ShowingOpenImageDialog?.Invoke(this, e);
+			return e.Cancel ? null : e.ImageSourceToOpen;
+		}
 		public event EventHandler<DiagramCustomItemDragEventArgs> CustomItemDrag;
 		public event EventHandler<DiagramCustomItemGiveFeedbackEventArgs> CustomItemGiveFeedback;
 		public event EventHandler<DiagramCustomItemDragResultEventArgs> CustomItemDragResult;
@@ -150,6 +213,10 @@ namespace DevExpress.Xpf.Diagram {
 	public class DiagramSelectionChangedEventArgs : EventArgs {
 	}
 
+	public class DiagramShowingOpenImageDialogEventArgs : CancelEventArgs {
+		public object ImageSourceToOpen { get; set; }
+	}
+
 	public class DiagramCustomItemDragEventArgs : EventArgs {
 		public DiagramCustomItemDragEventArgs(IList<DiagramItem> items) {
 			Items = items;
@@ -198,6 +265,11 @@ namespace DevExpress.Xpf.Diagram {
 	}
 
 	public class DiagramCustomLoadImageEventArgs : EventArgs, IDiagramCustomLoadImageEventArgs {
+		public DiagramCustomLoadImageEventArgs(object imageData) {
+			ImageData = imageData;
+		}
+		public object ImageData { get; private set; }
+		public object ImageSource { get; set; }
 	}
 
 	public class DiagramDocumentLoadedEventArgs : EventArgs, IDiagramDocumentLoadedEventArgs {

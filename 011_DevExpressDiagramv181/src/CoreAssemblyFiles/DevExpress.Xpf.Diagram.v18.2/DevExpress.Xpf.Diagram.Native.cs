@@ -16,7 +16,6 @@ using System.Windows.Media.Imaging;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using System.Windows.Xps.Serialization;
-using DevExpress.Data.Browsing;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Localization;
 using DevExpress.Diagram.Core.Native;

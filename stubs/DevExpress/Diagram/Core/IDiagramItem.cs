@@ -9,5 +9,7 @@ namespace DevExpress.Diagram.Core {
 		bool IsTabStop { get; set; }
 		object Tag { get; set; }
 		object DataContext { get; set; }
+		DiagramPointCollection ConnectionPoints { get; set; }
+		DiagramPointCollection ActualConnectionPoints { get; set; }
 	}
 }

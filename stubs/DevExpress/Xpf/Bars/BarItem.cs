@@ -10,6 +10,7 @@ namespace DevExpress.Xpf.Bars {
 		public bool IsVisible { get { return (bool)GetValue(IsVisibleProperty); } set { SetValue(IsVisibleProperty, value); } }
 		public KeyGesture KeyGesture { get { return (KeyGesture)GetValue(KeyGestureProperty); } set { SetValue(KeyGestureProperty, value); } }
 		public ImageSource Glyph { get; set; }
+		public DevExpress.Xpf.Ribbon.RibbonItemStyles RibbonStyle { get; set; }
 		void IControllerAction.Execute(DependencyObject context) {
 			PerformClick();
 		}

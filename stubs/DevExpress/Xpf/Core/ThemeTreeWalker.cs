@@ -16,6 +16,9 @@ namespace DevExpress.Xpf.Core {
 		public static void SetThemeName(DependencyObject d, string value) {
 			d.SetValue(ThemeNameProperty, value);
 		}
+		public static void SetTheme(DependencyObject d, Theme theme) {
+			SetThemeName(d, theme == null ? null : theme.Name);
+		}
 		public static string GetThemeName(DependencyObject d) {
 			return (string)d.GetValue(ThemeNameProperty);
 		}

@@ -7,7 +7,6 @@ using System.Windows.Markup;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Localization;
 using DevExpress.Diagram.Core.Native;
-using DevExpress.Diagram.Core.Native.Serialization;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.Native;
 using DevExpress.Mvvm.UI;

@@ -6,6 +6,10 @@ using System.Windows.Media;
 
 namespace DevExpress.Diagram.Core.Native {
 	public static class DiagramItemTreeExtensions {
+		public static IEnumerable<IDiagramItem> GetParentsOnly(this IEnumerable<IDiagramItem> items) {
+			var set = new HashSet<IDiagramItem>(items);
+			return set.Where(x => !x.GetParents().Any(set.Contains)).ToArray();
+		}
 		public static IDiagramItem ParentItem(this IDiagramItem item) {
 			return item.ParentItem;
 		}

@@ -15,33 +15,38 @@ namespace DevExpress.Diagram.Core.Native {
 		}
 		public Rect Bounds { get; private set; }
 		public int? Index { get; private set; }
-		public double X { get { return Bounds.X; } }
-		public double Y { get { return Bounds.Y; } }
+	}
+
+	public class DiagramPagesInfo {
+		public DiagramPagesInfo(IEnumerable<DiagramPrintPage> pages) {
+			Pages = pages.ToArray();
+		}
+		public IEnumerable<DiagramPrintPage> Pages { get; private set; }
 	}
 
 	public class DiagramPrintPages {
 		int printFrom, printTo = int.MaxValue;
-		readonly List<DiagramPrintPage> pages = new List<DiagramPrintPage>();
+		readonly List<Rect> pages = new List<Rect>();
 		public DiagramPrintPages(IDiagramControl diagram, Size pageSize, ThicknessInfo pageMargin, double scale) : this(new Rect(diagram.PageSize), pageSize, pageMargin, scale) {
 		}
 		public DiagramPrintPages(Rect area, Size pageSize, ThicknessInfo pageMargin, double scale) {
 			var width = Math.Max(1, (pageSize.Width - pageMargin.Left - pageMargin.Right) / scale);
 			var height = Math.Max(1, (pageSize.Height - pageMargin.Top - pageMargin.Bottom) / scale);
-			int index = 0;
-			for(double y = area.Top; y < area.Bottom || index == 0; y += height)
+			for(double y = area.Top; y < area.Bottom || pages.Count == 0; y += height)
 				for(double x = area.Left; x < area.Right || x == area.Left; x += width)
-					pages.Add(new DiagramPrintPage(new Rect(x, y, width, height), index++));
+					pages.Add(new Rect(x, y, width, height));
 		}
-		public IEnumerable<DiagramPrintPage> Pages { get { return pages.Where(x => x.Index >= printFrom && x.Index <= printTo); } }
+		public IEnumerable<Rect> Pages { get { return pages.Where((x, i) => i >= printFrom && i <= printTo); } }
+		public int TotalPageCount { get { return Pages.Count(); } }
 		public void SetPrintRange(int pageFrom, int pageTo) {
-			printFrom = pageFrom;
-			printTo = pageTo;
+			printFrom = Math.Max(0, pageFrom - 1);
+			printTo = pageTo - 1;
 		}
 	}
 
 	public static class DiagramPageUtils {
-		public static DiagramPrintPages CreateDiagramPrintPages(IDiagramControl diagram, Rect availableArea) {
-			return new DiagramPrintPages(availableArea, diagram.PageSize, new ThicknessInfo(0), 1d);
+		public static DiagramPagesInfo CreateDiagramPrintPages(IDiagramControl diagram, Rect availableArea) {
+			return new DiagramPagesInfo(new DiagramPrintPages(availableArea, diagram.PageSize, new ThicknessInfo(0), 1d).Pages.Select((x, i) => new DiagramPrintPage(x, i)));
 		}
 	}
 }

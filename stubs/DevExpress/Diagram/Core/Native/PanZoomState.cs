@@ -5,6 +5,9 @@ using DevExpress.Xpf.Bars;
 namespace DevExpress.Diagram.Core.Native {
 	public class PanZoomState {
 		public Point StartPoint { get; set; }
+		public Rect StartClientBounds { get; set; }
+		public double MapWidth { get; set; }
+		public double MapHeight { get; set; }
 		public PanZoomMouseAction MouseAction { get; set; }
 	}
 

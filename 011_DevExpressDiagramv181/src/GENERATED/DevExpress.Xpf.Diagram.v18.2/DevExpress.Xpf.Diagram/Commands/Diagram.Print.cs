@@ -8,11 +8,8 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using DevExpress.Utils.Serializing;
 using DevExpress.Xpf.Diagram.Native;
-using DevExpress.Xpf.Diagram.ServicesImpl;
-using DevExpress.Diagram.Core.Services;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Native;
-using DevExpress.Xpf.Diagram.Printing;
 using DxPointD = DevExpress.Diagram.Core.PointD;
 using DevExpress.Xpf.DocumentViewer;
 namespace DevExpress.Xpf.Diagram.Native {
