@@ -19,7 +19,7 @@ namespace DevExpress.Xpf.DataAccess.QueryBuilder {
         public int To { get { return to; } }
 
         public override int GetHashCode() {
-            return base.GetHashCode() ^ from.GetHashCode() ^ to.GetHashCode();
+            return from.GetHashCode() ^ to.GetHashCode();
         }
         public override bool Equals(object obj) {
             QueryBuilderColumnsConnector other = obj as QueryBuilderColumnsConnector;

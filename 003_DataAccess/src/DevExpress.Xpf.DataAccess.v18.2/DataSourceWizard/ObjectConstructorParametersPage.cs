@@ -28,7 +28,7 @@ namespace DevExpress.Xpf.DataAccess.DataSourceWizard {
 		public ObjectMemberParametersPage(IParameterService parameterService)
 			: base(parameterService) { }
 
-		public override string Description { get { return DataAccessUIStringId.WizardPageObjectConstructorParameters.GetString(); } }
+		public override string Description { get { return DataAccessUIStringId.WizardPageObjectMemberParameters.GetString(); } }
 
 		IEnumerable<IParameter> IObjectMemberParametersPageView.GetParameters() {
 			return Parameters;

@@ -5,10 +5,10 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
             this.relationName = relationName;
         }
         public string MasterName {
-            get { return MasterQuery + MasterColumn; }
+            get { return MasterQuery + "\n" + MasterColumn; }
         }
         public string DetailName {
-            get { return DetailQuery + DetailColumn; }
+            get { return DetailQuery + "\n" + DetailColumn; }
         }
         public string RelationName {
             get { return relationName; }

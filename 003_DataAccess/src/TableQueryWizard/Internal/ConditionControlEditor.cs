@@ -43,7 +43,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
         public ICommand<JoinEditorItem> RemoveCommand { get { return removeCommand; } }
 
         public IEnumerable<JoinEditorItem> ItemsSource {
-            get { return (ObservableCollection<JoinEditorItem>)GetValue(ItemsSourceProperty); }
+            get { return (IEnumerable<JoinEditorItem>)GetValue(ItemsSourceProperty); }
             set { SetValue(ItemsSourceProperty, value); }
         }
 

@@ -43,7 +43,7 @@ namespace DevExpress.Xpf.DataAccess.DataSourceWizard.Native {
 
 			var client = new DataSourceWizardUIClient<TModel>(connectionStorageService, parameterService,
 				DataSourceWizardClientHelper.GetSolutionTypesProvider(), connectionStringsProvider, null, null, null,
-				OperationMode.Both, settings, null, excelProvider, DataSourceTypes.All, customQueryValidator, null) {
+				OperationMode.Both, settings, null, excelProvider, activedataSourceTypes, customQueryValidator, null) {
 					Options = sqlOptions,
 					EFOptions = efOptions
 				};

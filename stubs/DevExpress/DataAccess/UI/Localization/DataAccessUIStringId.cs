@@ -60,6 +60,7 @@ namespace DevExpress.DataAccess.UI.Localization {
 		WizardPageConfigureEFFilters_ChooseEntityPlaceholder,
 		WizardPageConfigureParameters,
 		WizardPageObjectConstructorParameters,
+		WizardPageObjectMemberParameters,
 		WizardPageSaveConnection,
 		WizardTitleDatasource
 	}

@@ -91,7 +91,7 @@ namespace DevExpress.Xpf.DataAccess.DataSourceWizard {
                 },
             };
             var parameterService = ParameterService ?? new FakeParameterService();
-            return DataSourceWizardClientHelper.CreateClient(settings, parameterService);
+            return DataSourceWizardClientHelper.CreateClient<IDataSourceModel>(settings, parameterService);
         }
 
         protected virtual void OnWizardCompleted(IDataSourceModel dataSourceModel) {

@@ -12,7 +12,7 @@ namespace DevExpress.Xpf.Diagram.Native {
             this.registeredTypes = new HashSet<Type>();
         }
         public override object ProvideValue(IServiceProvider serviceProvider) {
-            if(!registeredTypes.Contains(EnumType) && EnumType.IsEnum)
+            if(registeredTypes.Add(EnumType) && EnumType.IsEnum)
                 EnumProcessingHelper.RegisterEnum(EnumType);
             return CriteriaOperator.Parse(CriteriaString);
         }

@@ -225,7 +225,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
             if(column == null)
                 return obj;
 
-            return column.Query.Name + column.Name;
+            return column.Query.Name + "\n" + column.Name;
         }
 
         #endregion

@@ -24,7 +24,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
             IEnumerable<ConditionStringInfo.ColumnInfo> localizedColumns = 
                 columns.Select((x) => new ConditionStringInfo.ColumnInfo(
                     displayNameProvider.GetFieldDisplayName(new string[] { x.Table }) ?? x.Table,
-                    displayNameProvider.GetFieldDisplayName(new string[] { x.Column }) ?? x.Column));
+                    displayNameProvider.GetFieldDisplayName(new string[] { x.Table, x.Column }) ?? x.Column));
             return FormatColumns(localizedColumns, conditionStringInfo.JoinType, DataAccessLocalizer.GetString(conditionStringInfo.Format));
         }
 

@@ -27,7 +27,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
             bool isLocalizationSourceModeDataSource = (bool)values[2];
             bool useDisplayNameProvider = isLocalizationSourceModeDataSource && idp != null;
             bool isFirstLevel = svm.Parent == -1;
-            var originalParentData = ((IList<SelectionItemData>)values[4]).FirstOrDefault();
+            var originalParentData = ((IList<SelectionItemData>)values[4]).FirstOrDefault(x => x.Id == svm.Parent);
             var pair = isFirstLevel || originalParentData == null ? new string[] { originalName } : new string[] { originalParentData.Name, originalName };
             if(!useDisplayNameProvider)
                 return pair.Last();
