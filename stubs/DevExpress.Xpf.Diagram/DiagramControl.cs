@@ -126,9 +126,6 @@ namespace DevExpress.Xpf.Diagram {
 		protected virtual IEnumerable<DevExpress.Xpf.Bars.IBarManagerControllerAction> CreateContextToolBar() {
 			return Enumerable.Empty<DevExpress.Xpf.Bars.IBarManagerControllerAction>();
 		}
-		public IEnumerable<DevExpress.Xpf.Bars.IBarManagerControllerAction> GetContextMenu() {
-			return CreateContextMenu();
-		}
 		protected virtual void OnCustomItemDrag(DiagramCustomItemDragEventArgs e) {
 			CustomItemDrag?.Invoke(this, e);
 		}
@@ -141,13 +138,6 @@ namespace DevExpress.Xpf.Diagram {
 		protected virtual void OnShowingEditor(DiagramShowingEditorEventArgs e) {
 			ShowingEditor?.Invoke(this, e);
 		}
-		public void DragItems(IList<DiagramItem> items) {
-			var drag = new DiagramCustomItemDragEventArgs(items);
-			OnCustomItemDrag(drag);
-			var feedback = new DiagramCustomItemGiveFeedbackEventArgs(items, drag.Result);
-			OnCustomItemGiveFeedback(feedback);
-			OnCustomItemDragResult(new DiagramCustomItemDragResultEventArgs(items, drag.Result, !drag.Handled));
-		}
 		public bool ShowEditor() {
 			return PrimarySelection != null && ShowEditor(PrimarySelection);
 		}
@@ -157,11 +147,6 @@ namespace DevExpress.Xpf.Diagram {
 			return !e.Cancel;
 		}
 		public event EventHandler<DiagramShowingOpenImageDialogEventArgs> ShowingOpenImageDialog;
-		public object OpenImage() {
-			var e = new DiagramShowingOpenImageDialogEventArgs();
-			ShowingOpenImageDialog?.Invoke(this, e);
-			return e.Cancel ? null : e.ImageSourceToOpen;
-		}
 		public event EventHandler<DiagramCustomItemDragEventArgs> CustomItemDrag;
 		public event EventHandler<DiagramCustomItemGiveFeedbackEventArgs> CustomItemGiveFeedback;
 		public event EventHandler<DiagramCustomItemDragResultEventArgs> CustomItemDragResult;

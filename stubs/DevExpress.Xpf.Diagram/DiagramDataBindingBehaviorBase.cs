@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using System.Windows;
 using DevExpress.Diagram.Core;
 using DevExpress.Diagram.Core.Native;
@@ -36,9 +35,6 @@ namespace DevExpress.Xpf.Diagram {
 		}
 		protected virtual void OnCustomLayoutItems(DiagramCustomLayoutItemsEventArgs e) {
 			CustomLayoutItems?.Invoke(this, e);
-		}
-		public void RaiseItemsGenerated(IEnumerable<IDiagramItem> items) {
-			OnItemsGenerated(new DiagramItemsGeneratedEventArgs(items.ToArray()));
 		}
 		protected override void OnAttached() {
 			base.OnAttached();

@@ -95,9 +95,6 @@ namespace DevExpress.Xpf.Diagram {
 		}
 		protected virtual void OnClosedEditor(DiagramClosedEditorEventArgs e) {
 		}
-		public void CloseEditor(string oldValue, string newValue) {
-			OnClosedEditor(new DiagramClosedEditorEventArgs(oldValue, newValue));
-		}
 		protected virtual DiagramItemController CreateItemController() {
 			return new DiagramItemController(this);
 		}

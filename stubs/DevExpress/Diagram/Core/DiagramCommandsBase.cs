@@ -77,9 +77,6 @@ namespace DevExpress.Diagram.Core {
 			CommandHotkeys result;
 			return hotkeys.TryGetValue(command, out result) ? result : null;
 		}
-		public void SetCommandHotkeys(DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase command, CommandHotkeys value) {
-			hotkeys[command] = value;
-		}
 		readonly Dictionary<DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase, Tuple<Action, Func<bool>>> handlers = new Dictionary<DevExpress.Diagram.Core.Native.Generation.DiagramCommandBase, Tuple<Action, Func<bool>>>();
 		public void RegisterHandlers(Action<HandlerRegistrator> registerHandlers, bool updateCommands) {
 			registerHandlers(new HandlerRegistrator(this));

@@ -10,8 +10,5 @@ namespace DevExpress.Diagram.Core {
 		protected virtual IEnumerable<Point> GetConnectionPointsCore() {
 			return Enumerable.Empty<Point>();
 		}
-		public IEnumerable<Point> GetConnectionPoints() {
-			return GetConnectionPointsCore();
-		}
 	}
 }

@@ -9,8 +9,5 @@ namespace DevExpress.Xpf.Bars {
 		}
 		public ObservableCollection<BarItem> Items { get; private set; }
 		public event EventHandler Popup;
-		public void OpenPopup() {
-			Popup?.Invoke(this, EventArgs.Empty);
-		}
 	}
 }

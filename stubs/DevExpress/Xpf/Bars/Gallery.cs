@@ -12,9 +12,6 @@ namespace DevExpress.Xpf.Bars {
 		public bool IsEnabled { get; set; } = true;
 		public object FirstCheckedItem { get; set; }
 		public event GalleryItemEventHandler ItemClick;
-		public void RaiseItemClick(GalleryItem item) {
-			ItemClick?.Invoke(this, new GalleryItemEventArgs(this, item));
-		}
 	}
 
 	public class GalleryItemGroup {

@@ -4,6 +4,5 @@ using System.Collections.Generic;
 namespace DevExpress.Xpf.DocumentViewer {
 	public class BehaviorProvider {
 		protected virtual List<double> DefaultZoomLevels { get { return new List<double> { 0.5, 1, 2 }; } }
-		public IEnumerable<double> ZoomLevels { get { return DefaultZoomLevels; } }
 	}
 }

@@ -14,16 +14,6 @@ namespace DevExpress.Xpf.Grid {
 		public int[] GetSelectedRowHandles() {
 			return selectedRowHandles.ToArray();
 		}
-		public void SelectRows(IEnumerable<int> rowHandles) {
-			selectedRowHandles.Clear();
-			selectedRowHandles.AddRange(rowHandles);
-			SelectionChanged?.Invoke(this, new TreeListSelectionChangedEventArgs());
-		}
-		public void SetItemsSource(object itemsSource) {
-			var old = ItemsSource;
-			ItemsSource = itemsSource;
-			ItemsSourceChanged?.Invoke(this, new ItemsSourceChangedEventArgs(old, itemsSource));
-		}
 	}
 
 	public class TreeListSelectionChangedEventArgs : EventArgs {

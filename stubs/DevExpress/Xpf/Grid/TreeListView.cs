@@ -23,10 +23,6 @@ namespace DevExpress.Xpf.Grid {
 		static IEnumerable<TreeListNode> Flatten(TreeListNode node) {
 			return new[] { node }.Concat(node.Nodes.SelectMany(Flatten));
 		}
-		public void AddNode(TreeListNode node) {
-			Nodes.Add(node);
-			NodeChanged?.Invoke(this, new TreeListNodeChangedEventArgs(node, DevExpress.Data.TreeList.NodeChangeType.Add));
-		}
 		public void ShowEditor() {
 			ActiveEditor = new TextBox();
 			ShownEditor?.Invoke(this, new TreeListEditorEventArgs(Nodes.FirstOrDefault()));
