@@ -1,4 +1,5 @@
 // Stand-in for the DevExpress class DevExpress.Xpf.Diagram.DiagramContainerBase.
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Diagram.Core;
@@ -14,6 +15,7 @@ namespace DevExpress.Xpf.Diagram {
 		}
 		public DiagramItemCollection Items { get; private set; }
 		public ContainerLayout Layout { get { return (ContainerLayout)GetValue(LayoutProperty); } set { SetValue(LayoutProperty, value); } }
+		IEnumerable<IDiagramItem> IDiagramContainerBase.Children { get { return Items; } }
 		protected virtual Canvas CreateItemsPanel() {
 			return new Canvas();
 		}

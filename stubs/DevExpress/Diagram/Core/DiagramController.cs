@@ -23,12 +23,10 @@ namespace DevExpress.Diagram.Core {
 		internal virtual IEnumerable<ResizeMode> GetSelectionResizeModes() {
 			return new[] { ResizeMode.None, ResizeMode.Both };
 		}
-		public Rect ActualPageBounds { get; set; }
+		public Rect ActualPageBounds { get { return new Rect(Diagram.PageSize); } }
 		public bool CanPrint { get { return true; } }
 		public double ModifyZoomFactor(int delta) {
-			var zoom = ZoomFactor;
-			return Math.Max(0.01, zoom * (delta > 0 ? 1.1 : 1 / 1.1));
+			return Math.Max(0.01, Diagram.ZoomFactor * (delta > 0 ? 1.1 : 1 / 1.1));
 		}
-		public double ZoomFactor { get; set; } = 1d;
 	}
 }

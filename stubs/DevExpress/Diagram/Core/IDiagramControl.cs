@@ -5,6 +5,7 @@ using System.Windows;
 namespace DevExpress.Diagram.Core {
 	public interface IDiagramControl {
 		Size PageSize { get; }
+		double ZoomFactor { get; set; }
 		IEnumerable<IDiagramItem> SelectedItems { get; }
 		object LayoutSettings { get; set; }
 	}

@@ -1,10 +1,13 @@
 // Stand-in for the DevExpress interface DevExpress.Diagram.Core.IDiagramImage.
 using System.IO;
+using System.Windows;
 
 namespace DevExpress.Diagram.Core {
 	public interface IDiagramImage : IDiagramItem {
 		object Image { get; }
 		StretchMode StretchMode { get; }
+		ImageFlipMode FlipMode { get; }
+		Size SourceImageSize { get; }
 		ShapeGeometry PlaceholderGeometry { get; set; }
 		void InvalidateVisual();
 		void UpdateImage();

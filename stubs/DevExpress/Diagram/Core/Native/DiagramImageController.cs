@@ -1,6 +1,7 @@
 // Stand-in for the DevExpress class DevExpress.Diagram.Core.Native.DiagramImageController.
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
@@ -21,7 +22,17 @@ namespace DevExpress.Diagram.Core.Native {
 		}
 		public Rect GetImageBounds() {
 			var element = Item as FrameworkElement;
-			return element == null ? Rect.Empty : new Rect(0, 0, element.ActualWidth, element.ActualHeight);
+			if(element == null)
+				return Rect.Empty;
+			var size = new Size(element.ActualWidth, element.ActualHeight);
+			var source = Image.SourceImageSize;
+			if(source.IsEmpty || source.Width <= 0 || source.Height <= 0 || Image.StretchMode == StretchMode.Stretch)
+				return new Rect(size);
+			var scaleX = size.Width / source.Width;
+			var scaleY = size.Height / source.Height;
+			var scale = Image.StretchMode == StretchMode.UniformToFill ? Math.Max(scaleX, scaleY) : Math.Min(scaleX, scaleY);
+			var imageSize = new Size(source.Width * scale, source.Height * scale);
+			return new Rect(new Point((size.Width - imageSize.Width) / 2, (size.Height - imageSize.Height) / 2), imageSize);
 		}
 		public Stream GetImageStream(object source) {
 			var bytes = source as byte[];
@@ -33,7 +44,17 @@ namespace DevExpress.Diagram.Core.Native {
 			return source as Stream;
 		}
 		public Matrix GetImageTransform() {
-			return Matrix.Identity;
+			var matrix = Matrix.Identity;
+			var element = Item as FrameworkElement;
+			if(element == null || Image.FlipMode == ImageFlipMode.None)
+				return matrix;
+			var centerX = element.ActualWidth / 2;
+			var centerY = element.ActualHeight / 2;
+			if(Image.FlipMode == ImageFlipMode.Horizontal)
+				matrix.ScaleAt(-1, 1, centerX, centerY);
+			else
+				matrix.ScaleAt(1, -1, centerX, centerY);
+			return matrix;
 		}
 	}
 }

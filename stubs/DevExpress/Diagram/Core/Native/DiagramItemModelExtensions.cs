@@ -9,7 +9,8 @@ namespace DevExpress.Diagram.Core.Native {
 			return root == null ? null : root.Diagram;
 		}
 		public static IEnumerable<IDiagramItem> GetChildren(this IDiagramItem item) {
-			return item is IDiagramContainerBase && item.GetType().GetProperty("Items") != null ? ((System.Collections.IEnumerable)item.GetType().GetProperty("Items").GetValue(item)).OfType<IDiagramItem>() : Enumerable.Empty<IDiagramItem>();
+			var container = item as IDiagramContainerBase;
+			return container == null ? Enumerable.Empty<IDiagramItem>() : container.Children;
 		}
 		public static int GetIndexInOwnerCollection(this IDiagramItem item) {
 			return item.ParentItem == null ? -1 : item.ParentItem.GetChildren().ToList().IndexOf(item);

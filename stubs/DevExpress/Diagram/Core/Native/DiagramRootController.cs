@@ -12,7 +12,17 @@ namespace DevExpress.Diagram.Core.Native {
 			return GetItems(Rect.Empty).Where(x => hitTest(x, displayPoint)).OfType<IInputElement>();
 		}
 		public IEnumerable<IDiagramItem> GetItems(Rect bounds) {
-			return Enumerable.Empty<IDiagramItem>();
+			var items = GetAllItems((IDiagramRoot)Item);
+			return bounds.IsEmpty ? items : items.Where(x => x.Bounds().IntersectsWith(bounds)).ToArray();
+		}
+		static IEnumerable<IDiagramItem> GetAllItems(IDiagramContainerBase container) {
+			foreach(var child in container.Children) {
+				yield return child;
+				var childContainer = child as IDiagramContainerBase;
+				if(childContainer != null)
+					foreach(var item in GetAllItems(childContainer))
+						yield return item;
+			}
 		}
 	}
 }
