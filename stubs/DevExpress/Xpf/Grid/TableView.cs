@@ -15,8 +15,6 @@ namespace DevExpress.Xpf.Grid
 
         public event EventHandler FocusedRowHandleChanged;
 
-        public event CellValueChangedEventHandler CellValueChanged;
-
         public event CellValueChangedEventHandler CellValueChanging;
 
         public event ShowingEditorEventHandler ShowingEditor;
