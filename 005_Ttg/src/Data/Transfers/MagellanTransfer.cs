@@ -85,7 +85,7 @@ namespace Jalbebex.Ttg.Data.Transfers
 
                 foreach (DataRow dataRow in dataTable.Rows)
                 {
-                    var schoolClassNameFromTable = dataRow["Klasse"] as string;
+                    var schoolClassNameFromTable = dataTable.Columns.Contains("Klasse") ? dataRow["Klasse"] as string : null;
                     var schoolClassName = schoolClassNameFromTable ?? schoolClassNameFromFileName;
                     int classYear;
 
@@ -129,12 +129,24 @@ namespace Jalbebex.Ttg.Data.Transfers
 
                             if (studentProperty != null)
                             {
-                                studentProperty.SetValue(student, cellValue, null);
+                                // Excel liefert Zahlen (PLZ, Telefon) als double und Daten als DateTime.
+                                var propertyType = Nullable.GetUnderlyingType(studentProperty.PropertyType) ?? studentProperty.PropertyType;
+
+                                try
+                                {
+                                    studentProperty.SetValue(student, Convert.ChangeType(cellValue, propertyType), null);
+                                }
+                                catch (FormatException)
+                                {
+                                }
+                                catch (InvalidCastException)
+                                {
+                                }
                             }
                         }
                     }
 
-                    var excelGender = dataRow["Geschlecht"] as string;
+                    var excelGender = dataTable.Columns.Contains("Geschlecht") ? dataRow["Geschlecht"] as string : null;
 
                     if (excelGender != null)
                     {
