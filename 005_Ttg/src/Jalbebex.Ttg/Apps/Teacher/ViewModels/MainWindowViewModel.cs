@@ -665,7 +665,7 @@ namespace Jalbebex.Ttg.ViewModels
         private static DataSet ReadAllTablesFromAccessMdb(string databasePath)
         {
             DataSet dataSet = new DataSet();
-            var connection = (OleDbConnection)DataAccessManager.Provider.Connection;
+            var connection = new OleDbConnection($@"Provider=Microsoft.Jet.OLEDB.4.0;Data Source={databasePath};User Id=admin;Password=;");
 
             try
             {
@@ -1196,10 +1196,10 @@ namespace Jalbebex.Ttg.ViewModels
                 viewModels.Add(viewModel);
             }
 
-            if (!Framework.Registration.VerifyReferenceModule())
+            if (!Framework.Registration.VerifyDocumentationModule())
             {
-                string message = "Die Laufbahn wurde bisher nicht registriert und läuft daher als Demoversion.";
-                Dialog.ShowInfoTopMost("Sie arbeiten mit einer Demoversion der Laufbahn", message);
+                string message = "Das Beratungsprotokoll wurde bisher nicht registriert und läuft daher als Demoversion.";
+                Dialog.ShowInfoTopMost("Sie arbeiten mit einer Demoversion des Beratungsprotokolls", message);
             }
 
             await ShowWorkspaceAsync(viewModel);
@@ -1562,7 +1562,7 @@ namespace Jalbebex.Ttg.ViewModels
 
                     NoonServer server = new NoonServer();
                     NoonServerResponse<int> countResponse = await server.GetFileCountAsync(schoolNumber, registrationKey, identity.GetPublicBlob());
-                    if (countResponse.Code != NoonStatusCode.Ok)
+                    if (countResponse.Code != NoonServerResponseCode.OK)
                     {
                         NoonService.HandleFailure(countResponse);
                         return;
@@ -1575,7 +1575,7 @@ namespace Jalbebex.Ttg.ViewModels
                         MainWindow.BeginProgress($"Datei {fileIndex + 1} von {fileCount} wird synchronisiert...", 100);
 
                         NoonServerResponse<IDictionary<string, byte[][]>> fileResponse = await server.DownloadFirstFileAsync(schoolNumber, registrationKey, identity.GetPublicBlob(), new Progress<int>(ShowDownloadProgress));
-                        if (fileResponse.Code != NoonStatusCode.Ok)
+                        if (fileResponse.Code != NoonServerResponseCode.OK)
                         {
                             NoonService.HandleFailure(fileResponse);
                             return;
@@ -1586,10 +1586,10 @@ namespace Jalbebex.Ttg.ViewModels
                             byte[][] fileData = fileResponse.Result[identifier];
                             byte[] foreignPublicKey = fileData[0];
                             byte[] foreignKey = fileData[1];
-                            byte[] foreignIv = fileData[2];
+                            byte[] foreignData = fileData[3];
 
                             byte[] key = identity.Decrypt(foreignKey);
-                            byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignIv, key);
+                            byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignData, key);
 
                             string accountName = selectAccountsViewModel.Accounts.Where((k) => k.Object.Value.SequenceEqual(foreignPublicKey)).Select((k) => k.Object.Key).FirstOrDefault();
                             string fileName = Path.Combine(Folder.Noon, CleanFileName(accountName) + ".ttgexp");
