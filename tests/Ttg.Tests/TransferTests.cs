@@ -96,6 +96,42 @@ namespace Jalbebex.Ttg.Tests
             Assert.Equal("\r\nHameln", tom.PrimaryContactAddress);
         }
 
+        [Fact]
+        public void SibankXml_ReadsTheZippedExportWithGuardians()
+        {
+            const string xml = @"<?xml version=""1.0"" encoding=""utf-8""?>
+<export xmlns=""http://www.sibank.de/export"">
+  <schueler>
+    <person><nachname>Krüger</nachname><vornamen>Mia Sophie</vornamen><rufname>Mia</rufname><geburtsdatum>2015-06-30</geburtsdatum><geschlecht>gWeiblich</geschlecht>
+      <adressen><adresse><hauptwohnsitz>false</hauptwohnsitz><strasse>Alt 1</strasse></adresse><adresse><hauptwohnsitz>true</hauptwohnsitz><strasse>Neu 2</strasse><ort><plz>38100</plz><name>Braunschweig</name></ort></adresse></adressen></person>
+    <jahrgangsdatenliste><jahrgangsdaten><gruppenbezeichnung>3x</gruppenbezeichnung><jahrgangsstufe>3</jahrgangsstufe></jahrgangsdaten><jahrgangsdaten><gruppenbezeichnung>4x XML</gruppenbezeichnung><jahrgangsstufe>4</jahrgangsstufe></jahrgangsdaten></jahrgangsdatenliste>
+    <verantwortliche>
+      <verantwortlicher><art>vaVater</art><erziehungsberechtigt>true</erziehungsberechtigt><person><nachname>Krüger</nachname><vorname>Jan</vorname>
+        <adressen><adresse><hauptwohnsitz>true</hauptwohnsitz><strasse>Neu 2</strasse><ort><plz>38100</plz><name>Braunschweig</name></ort></adresse></adressen></person></verantwortlicher>
+      <verantwortlicher><art>vaMutter</art><erziehungsberechtigt>false</erziehungsberechtigt><person><nachname>Ohne</nachname></person></verantwortlicher>
+    </verantwortliche>
+  </schueler>
+  <schueler><person><nachname>Ohne Klasse</nachname></person></schueler>
+</export>";
+            string path = Path.Combine(folder, "export.zip");
+            using (var archive = System.IO.Compression.ZipFile.Open(path, System.IO.Compression.ZipArchiveMode.Create))
+            using (var writer = new StreamWriter(archive.CreateEntry("Schueler.xml").Open(), new UTF8Encoding(false)))
+                writer.Write(xml);
+
+            var transfer = Create<SibankXmlTransfer>(("path", path));
+            Assert.Equal(Transfer.Success, LoadStudents(transfer, out var schoolClasses, out var students, out int bad));
+
+            Assert.Equal(0, bad);
+            Student mia = Assert.Single(students);
+            Assert.Equal(("4x XML", 4), (mia.SchoolClass.ClassName, mia.SchoolClass.ClassYear.Value));
+            Assert.Equal(("Mia Sophie", "Mia", "w"), (mia.FirstName, mia.ProperName, mia.Gender));
+            Assert.Equal(new DateTime(2015, 6, 30), mia.Birthday);
+            Assert.Equal(("Neu 2", "38100", "Braunschweig"), (mia.Street, mia.ZipCode, mia.Place));
+            Assert.Equal(("Herr", "Jan"), (mia.PrimaryContactTitle, mia.PrimaryContactFirstName));
+            Assert.Equal("Neu 2" + Environment.NewLine + "38100 Braunschweig", mia.PrimaryContactAddress);
+            Assert.True(string.IsNullOrEmpty(mia.SecondaryContactLastName));
+        }
+
         [Theory]
         [InlineData("Klasse 5d.csv", "Klasse;Name;Vorname;Geburtstag;Geschlecht;Ort\r\n5d Text;Lange;\"Anna; Marie\";2014-03-09;weiblich;Celle\r\n5d Text;Kurz;Ben;kein Datum;x;\r\n")]
         [InlineData("Klasse 5e.txt", "Klasse\tName\tVorname\tGeburtstag\tGeschlecht\tOrt\r\n5e Text\tLange\tAnna; Marie\t2014-03-09\tweiblich\tCelle\r\n5e Text\tKurz\tBen\tkein Datum\tx\t\r\n")]
