@@ -65,7 +65,6 @@ namespace Jalbebex.Ttg.Data
                   foreach (var module in modules)
                      module.Delete();
 
-                  ImportTable("Textbausteine");
                   modules = ImportTable("Textbausteine").Cast<TextModule>().ToList();
 
                   dialog.MaxValue = students.Count + (students.Count * Subject.Repository.Count) + modules.Count;
