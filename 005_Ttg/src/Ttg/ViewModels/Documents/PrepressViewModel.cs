@@ -16,7 +16,6 @@ using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.UI;
 using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
-using Jalbebex.Ttg.BusinessLogicLayer.Reports;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.Diagnostics;
@@ -561,7 +560,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             var selectedSchoolClass = this.StudentSelection.SelectedSchoolClass;
             if (selectedSchoolClass != null)
             {
-                var category = "Reports.ClassYear" + selectedSchoolClass.ClassYear;
+                var category = this.Category == "Reports" || this.Category == "CheckedReports" ? this.Category + ".ClassYear" + selectedSchoolClass.GetClassYear() : this.Category;
                 var term = (int?)Setting.Get("Term") ?? Promotion.GetCorrectTerm();
                 if (this.Category == "CheckedReports")
                     category += ".Term" + selectedSchoolClass.GetClassTerm();
@@ -767,6 +766,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             SaveValue(category + ".IsPageBreakEnabled", this.IsPageBreakEnabled);
             SaveValue(category + ".IsPrintSecondaryContactEnabled", this.IsPrintSecondaryContactEnabled);
             SaveValue(category + ".Duplex.IsEnabled", this.IsDuplexEnabled);
+            SaveValue(category + ".Duplex.PageOrder", this.DuplexPageOrder);
 
             if (this.ReportIssueDate.HasValue)
             {
