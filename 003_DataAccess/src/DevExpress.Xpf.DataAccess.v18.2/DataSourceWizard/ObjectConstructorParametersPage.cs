@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using DevExpress.Data;
 using DevExpress.DataAccess.UI.Localization;
-using DevExpress.DataAccess.UI.Wizard.Services;
 using DevExpress.DataAccess.Wizard.Services;
 using DevExpress.DataAccess.Wizard.Views;
 using DevExpress.Mvvm.DataAnnotations;
@@ -29,7 +28,7 @@ namespace DevExpress.Xpf.DataAccess.DataSourceWizard {
 		public ObjectMemberParametersPage(IParameterService parameterService)
 			: base(parameterService) { }
 
-		public override string Description { get { return DataAccessUIStringId.WizardPageObjectConstructorParameters.GetString(); } }
+		public override string Description { get { return DataAccessUIStringId.WizardPageObjectMemberParameters.GetString(); } }
 
 		IEnumerable<IParameter> IObjectMemberParametersPageView.GetParameters() {
 			return Parameters;

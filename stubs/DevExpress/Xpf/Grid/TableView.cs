@@ -15,11 +15,11 @@ namespace DevExpress.Xpf.Grid
 
         public event EventHandler FocusedRowHandleChanged;
 
-        public event CellValueChangedEventHandler CellValueChanged;
-
         public event CellValueChangedEventHandler CellValueChanging;
 
         public event ShowingEditorEventHandler ShowingEditor;
+
+        public event System.EventHandler<EditorEventArgs> ShownEditor;
 
         public ObservableCollection<FormatCondition> FormatConditions { get; } = new ObservableCollection<FormatCondition>();
 
@@ -37,6 +37,14 @@ namespace DevExpress.Xpf.Grid
         protected virtual DataViewBehavior CreateViewBehavior()
         {
             return new TableViewBehavior(this);
+        }
+
+        public void CommitEditing()
+        {
+        }
+
+        public void PostEditor()
+        {
         }
 
         public void SelectRow(int rowHandle)
