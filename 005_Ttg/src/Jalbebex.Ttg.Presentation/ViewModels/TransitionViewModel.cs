@@ -8,12 +8,10 @@ using DevExpress.XtraReports.UI;
 using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.Data;
-using Type = Jalbebex.Ttg.Engine.Core.Type;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Engine.UI.ViewModels;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;
-using Jalbebex.Ttg.Models;
 using Jalbebex.Ttg.Engine.Core;
 
 namespace Jalbebex.Ttg.ViewModels

@@ -56,7 +56,7 @@ namespace Jalbebex.Ttg.Framework
             textBox.CaretIndex = caretIndex + evaluatedText.Length;
         }
 
-        public static string Evaluate(string textModuleText, Student student, out bool canceled, bool allowUserInteraction = true)
+        public static string Evaluate(this string textModuleText, Student student, out bool canceled, bool allowUserInteraction = true)
         {
             var viewModel = new FillPlaceholdersViewModel(textModuleText, student);
             canceled = false;

@@ -23,7 +23,6 @@ using Jalbebex.Ttg.Engine.UI.ViewModels;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.Reporting;
-using Jalbebex.Ttg.Resources.Icons;
 using Jalbebex.Ttg.Text.Resources;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Dialogs.Views;

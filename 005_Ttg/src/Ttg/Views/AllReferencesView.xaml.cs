@@ -1,4 +1,3 @@
-using Gizmo.Web;
 using Jalbebex.Ttg.Controls;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.UI;

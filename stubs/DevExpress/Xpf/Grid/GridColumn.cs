@@ -35,6 +35,15 @@ namespace DevExpress.Xpf.Grid
 
         public int GroupIndex { get; set; } = -1;
 
+        public DefaultBoolean AllowSorting { get; set; } = DefaultBoolean.Default;
+
+        internal GridControl Owner { get; set; }
+
+        public bool IsFiltered
+        {
+            get { return Owner != null && Owner.FilterString.Contains("[" + FieldName + "]"); }
+        }
+
         public DefaultBoolean AllowColumnFiltering { get; set; } = DefaultBoolean.Default;
 
         public DefaultBoolean AllowResizing { get; set; } = DefaultBoolean.Default;

@@ -27,8 +27,6 @@ namespace DevExpress.Xpf.Grid
 
         public bool PrintAutoWidth { get; set; } = true;
 
-        public int FocusedRowHandle { get; set; } = GridControl.InvalidRowHandle;
-
         protected internal TableViewBehavior TableViewBehavior
         {
             get { return (TableViewBehavior)(behavior ?? (behavior = CreateViewBehavior())); }

@@ -1,5 +1,7 @@
 // Stand-in for DevExpress.Xpf.PivotGrid (DevExpress.Xpf.PivotGrid.v18.2): a pivot grid keeps its data source, selection and column sizes and saves its layout as plain XML; it computes no cells and draws nothing.
+using System;
 using System.Drawing;
+using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Linq;
 using DevExpress.Xpf.Printing;
@@ -10,7 +12,22 @@ namespace DevExpress.Xpf.PivotGrid
     {
         private readonly PivotGridData data = new PivotGridData();
 
-        public object DataSource { get; set; }
+        public static readonly DependencyProperty DataSourceProperty =
+            DependencyProperty.Register("DataSource", typeof(object), typeof(PivotGridControl));
+
+        public event EventHandler<PivotCellValueEventArgs> CustomCellValue;
+
+        public event EventHandler<PivotCellDisplayTextEventArgs> CustomCellDisplayText;
+
+        public event EventHandler<PivotCustomChartDataSourceDataEventArgs> CustomChartDataSourceData;
+
+        public event EventHandler<PivotFieldDisplayTextEventArgs> FieldValueDisplayText;
+
+        public object DataSource
+        {
+            get { return GetValue(DataSourceProperty); }
+            set { SetValue(DataSourceProperty, value); }
+        }
 
         public int RowCount
         {

@@ -1,5 +1,6 @@
 // Stand-in for DevExpress.Xpf.RichEdit (DevExpress.Xpf.RichEdit.v18.2): a rich text editor holding a plain-text document
 // (see RichEditDocumentServer); it shows no document surface.
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using DevExpress.Office;
@@ -11,6 +12,14 @@ namespace DevExpress.Xpf.RichEdit
     public class RichEditControl : Control
     {
         private readonly RichEditDocumentServer server = new RichEditDocumentServer();
+
+        public event EventHandler<HeaderFooterEditingEventArgs> StartHeaderFooterEditing;
+
+        public event EventHandler<HeaderFooterEditingEventArgs> FinishHeaderFooterEditing;
+
+        public event EventHandler SelectionChanged;
+
+        public event EventHandler DocumentLoaded;
 
         public Document Document
         {
@@ -24,6 +33,7 @@ namespace DevExpress.Xpf.RichEdit
             {
                 server.RtfText = value;
                 Modified = false;
+                DocumentLoaded?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -41,9 +51,23 @@ namespace DevExpress.Xpf.RichEdit
 
         public RichEditControlOptions Options { get; } = new RichEditControlOptions();
 
-        public object BarManager { get; set; }
+        public static readonly DependencyProperty BarManagerProperty =
+            DependencyProperty.Register("BarManager", typeof(DevExpress.Xpf.Bars.BarManager), typeof(RichEditControl));
 
-        public object Ribbon { get; set; }
+        public static readonly DependencyProperty RibbonProperty =
+            DependencyProperty.Register("Ribbon", typeof(DevExpress.Xpf.Ribbon.RibbonControl), typeof(RichEditControl));
+
+        public DevExpress.Xpf.Bars.BarManager BarManager
+        {
+            get { return (DevExpress.Xpf.Bars.BarManager)GetValue(BarManagerProperty); }
+            set { SetValue(BarManagerProperty, value); }
+        }
+
+        public DevExpress.Xpf.Ribbon.RibbonControl Ribbon
+        {
+            get { return (DevExpress.Xpf.Ribbon.RibbonControl)GetValue(RibbonProperty); }
+            set { SetValue(RibbonProperty, value); }
+        }
 
         public bool IsFloatingObjectSelected
         {
@@ -63,6 +87,7 @@ namespace DevExpress.Xpf.RichEdit
         public void LoadDocument(string path, DocumentFormat format)
         {
             server.LoadDocument(path, format);
+            DocumentLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public void Dispose()

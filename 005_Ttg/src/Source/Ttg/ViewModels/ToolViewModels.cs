@@ -6,7 +6,6 @@ using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
-using Jalbebex.Ttg.Engine.Microsoft;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;

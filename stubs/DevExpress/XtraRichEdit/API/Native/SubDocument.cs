@@ -83,6 +83,11 @@ namespace DevExpress.XtraRichEdit.API.Native
             return AppendText(RtfConverter.ToText(rtfText));
         }
 
+        public DocumentRange AppendRtfText(string rtfText, InsertOptions insertOptions)
+        {
+            return AppendRtfText(rtfText);
+        }
+
         public DocumentRange InsertPicture(DocumentPosition position, Image image)
         {
             return new DocumentRange(position.ToInt(), 0);
