@@ -75,7 +75,7 @@ namespace Jalbebex.Ttg.Framework
             return viewModel.TextModuleText;
         }
 
-        public static string Evaluate(string textModuleText, Student student, bool allowUserInteraction = true) => Evaluate(textModuleText, student, out bool canceled, allowUserInteraction);
+        public static string Evaluate(this string textModuleText, Student student, bool allowUserInteraction = true) => Evaluate(textModuleText, student, out bool canceled, allowUserInteraction);
 
         public static string Evaluate(this TextModule textModule, Student student, bool allowUserInteraction = true) => Evaluate(textModule.Text, student, out bool canceled, allowUserInteraction);
     }
