@@ -15,5 +15,16 @@ namespace Jalbebex.Ttg.Extensions
                 collection.Add(item);
             }
         }
+
+        /// <summary>
+        /// Adds the given items to the end of the collection.
+        /// </summary>
+        public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
+        {
+            foreach (T item in items)
+            {
+                collection.Add(item);
+            }
+        }
     }
 }

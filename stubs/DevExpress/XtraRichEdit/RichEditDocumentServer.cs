@@ -39,11 +39,6 @@ namespace DevExpress.XtraRichEdit
             Document = new Document { Unit = Document.Unit };
         }
 
-        public void CreateNewDocument(bool raiseInvalidOperation)
-        {
-            CreateNewDocument();
-        }
-
         public void LoadDocument(string path, DocumentFormat format)
         {
             using (var stream = File.OpenRead(path))

@@ -661,7 +661,7 @@ namespace Jalbebex.Ttg.ViewModels
         private void InsertTemplate(object parameter)
         {
             var templateSelectionViewModel = new TemplateSelectionViewModel(Folder.DynamicDocumentationTemplates, ".rtf");
-            var view = new TemplateSelectionView() { DataContext = templateSelectionViewModel };
+            var view = new Views.TemplateSelectionView() { DataContext = templateSelectionViewModel };
 
             Action<bool?> fn = delegate (bool? result)
             {

@@ -45,6 +45,12 @@ namespace DevExpress.Xpf.Grid
             FocusedRowHandleChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        // Columns are not drawn here; a best-fit column takes its automatic width.
+        public void BestFitColumn(GridColumn column)
+        {
+            column.Width = double.NaN;
+        }
+
         public TableViewHitInfo CalcHitInfo(DependencyObject element)
         {
             return new TableViewHitInfo(TableViewHitTest.None, GridControl.InvalidRowHandle);

@@ -275,7 +275,7 @@ namespace Jalbebex.Ttg.ViewModels
     public class StudentSearchViewModel : Framework.SearchViewModel
     {
         public StudentSearchViewModel(SchoolClass schoolClass)
-            : base(Rating.Repository.Where(r => r.Subject.IsGrade == false && (schoolClass == r.Student.SchoolClass || schoolClass == Wildcard.AllSchoolClasses)), nameof(Rating.Current))
+            : base(Rating.Repository.Where(r => r.Subject.IsGrade == false && (schoolClass == r.Student.SchoolClass || schoolClass == Wildcard.AllSchoolClasses)), new[] { nameof(Rating.Current) })
         {
 
         }

@@ -1561,7 +1561,7 @@ namespace Jalbebex.Ttg.ViewModels
 
                     NoonServer server = new NoonServer();
                     NoonServerResponse<int> countResponse = await server.GetFileCountAsync(schoolNumber, registrationKey, identity.GetPublicBlob());
-                    if (countResponse.Code != NoonStatusCode.Ok)
+                    if (countResponse.Code != NoonServerResponseCode.OK)
                     {
                         NoonService.HandleFailure(countResponse);
                         return;
@@ -1574,7 +1574,7 @@ namespace Jalbebex.Ttg.ViewModels
                         MainWindow.BeginProgress($"Datei {fileIndex + 1} von {fileCount} wird synchronisiert...", 100);
 
                         NoonServerResponse<IDictionary<string, byte[][]>> fileResponse = await server.DownloadFirstFileAsync(schoolNumber, registrationKey, identity.GetPublicBlob(), new Progress<int>(ShowDownloadProgress));
-                        if (fileResponse.Code != NoonStatusCode.Ok)
+                        if (fileResponse.Code != NoonServerResponseCode.OK)
                         {
                             NoonService.HandleFailure(fileResponse);
                             return;
