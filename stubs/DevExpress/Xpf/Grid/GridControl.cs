@@ -84,7 +84,14 @@ namespace DevExpress.Xpf.Grid
             get { return updateLevel > 0; }
         }
 
-        public IList SelectedItems { get; } = new ArrayList();
+        public static readonly DependencyProperty SelectedItemsProperty =
+            DependencyProperty.Register("SelectedItems", typeof(IList), typeof(GridControl), new PropertyMetadata(null));
+
+        public IList SelectedItems
+        {
+            get { return (IList)GetValue(SelectedItemsProperty) ?? (IList)(SelectedItems = new ArrayList()); }
+            set { SetValue(SelectedItemsProperty, value); }
+        }
 
         public void SelectAll()
         {
