@@ -213,8 +213,16 @@ namespace Jalbebex.Ttg.Reporting
 		static string GetDefaultPrinter()
 		{
 			int size = 0;
-			if (GetDefaultPrinter(null, ref size))
+			try
+			{
+				if (GetDefaultPrinter(null, ref size))
+					return null;
+			}
+			catch (DllNotFoundException)
+			{
+				// No Windows print spooler on this machine, hence no printer.
 				return null;
+			}
 			if (Marshal.GetLastWin32Error() == ERROR_INSUFFICIENT_BUFFER)
 			{
 				var printerName = new System.Text.StringBuilder(size);

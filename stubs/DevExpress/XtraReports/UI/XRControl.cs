@@ -1,5 +1,9 @@
 // Stand-in for DevExpress.XtraReports.UI (DevExpress.XtraReports.v18.2): a report control with its plain properties and child controls; nothing is drawn.
+// Its text is filled from the report's current data row: a "Text" data binding, else each [Field] in the text.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using System.ComponentModel;
 using System.Drawing;
 using DevExpress.XtraPrinting;
@@ -149,10 +153,25 @@ namespace DevExpress.XtraReports.UI
             return FillBrick(brick);
         }
 
+        private string FillText()
+        {
+            var report = Report;
+            if (report == null)
+                return Text;
+            var binding = DataBindings.FirstOrDefault(b => b.PropertyName == "Text");
+            if (binding != null)
+                return Convert.ToString(report.GetFieldValue(binding.DataMember)) ?? string.Empty;
+            return Regex.Replace(Text ?? string.Empty, @"\[([^\[\]]+)\]", match =>
+            {
+                object value;
+                return report.TryGetFieldValue(match.Groups[1].Value, out value) ? Convert.ToString(value) : match.Value;
+            });
+        }
+
         internal VisualBrick FillBrick(VisualBrick brick)
         {
             brick.BrickOwner = this;
-            brick.Text = Text;
+            brick.Text = FillText();
             brick.Font = Font;
             brick.BorderWidth = BorderWidth;
             brick.Rect = new RectangleF(LocationF, SizeF);

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -101,9 +102,33 @@ namespace DevExpress.XtraReports.UI
                     : PaperKind == PaperKind.Legal ? new Size(850, 1400)
                     : new Size(850, 1100);
                 if (ReportUnit == ReportUnit.TenthsOfAMillimeter)
-                    size = new Size((int)Math.Round(size.Width * 0.254), (int)Math.Round(size.Height * 0.254));
+                    size = new Size((int)Math.Round(size.Width * 2.54), (int)Math.Round(size.Height * 2.54));
                 return size;
             }
+        }
+
+        // The data row the bands are being filled from while the document is built.
+        internal object CurrentRow { get; private set; }
+
+        internal object GetFieldValue(string name)
+        {
+            object value;
+            TryGetFieldValue(name, out value);
+            return value;
+        }
+
+        internal bool TryGetFieldValue(string name, out object value)
+        {
+            value = null;
+            if (CurrentRow == null || string.IsNullOrEmpty(name))
+                return false;
+            var typedList = DataSource as ITypedList;
+            var properties = typedList != null ? typedList.GetItemProperties(null) : TypeDescriptor.GetProperties(CurrentRow);
+            var property = properties.Find(name, true);
+            if (property == null)
+                return false;
+            value = property.GetValue(CurrentRow);
+            return true;
         }
 
         public XRControl FindControl(string name, bool ignoreCase)
@@ -169,19 +194,25 @@ namespace DevExpress.XtraReports.UI
         {
             Pages.Clear();
             PrintingSystem.EditingFields.Clear();
+            var rows = DataSource is IEnumerable && !(DataSource is string)
+                ? ((IEnumerable)DataSource).Cast<object>().ToList()
+                : new List<object> { DataSource };
+            CurrentRow = rows.FirstOrDefault();
             var builder = new PageBuilder(this);
             builder.Place(Bands[BandKind.ReportHeader]);
             foreach (var header in Bands.OfType<GroupHeaderBand>().OrderByDescending(band => band.Level))
                 builder.Place(header);
-            var rowCount = DataSource is IEnumerable && !(DataSource is string)
-                ? ((IEnumerable)DataSource).Cast<object>().Count()
-                : 1;
+            var rowCount = rows.Count;
             for (var row = 0; row < rowCount; row++)
+            {
+                CurrentRow = rows[row];
                 builder.Place(Bands[BandKind.Detail], row == 0, row == rowCount - 1);
+            }
             foreach (var footer in Bands.OfType<GroupFooterBand>())
                 builder.Place(footer);
             builder.Place(Bands[BandKind.ReportFooter]);
             builder.Finish();
+            CurrentRow = null;
             PrintingSystem.RaiseAfterBuildPages();
         }
 
