@@ -67,6 +67,12 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
         {
             if (template == null)
                 return;
+            if (Extension == ".crep")
+            {
+                var service = new Crosswise.CrossService();
+                _ = service.ShowEditorAsync(service.LoadTemplate(template.Path), template.Path);
+                return;
+            }
             if (Extension != ".repx")
             {
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(template.Path) { UseShellExecute = true });

@@ -48,6 +48,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                     CreateEmptyReportTemplate),
                 new TemplateCategory("Ankreuzzeugnisse", Folder.DynamicCheckedReportTemplates,
                     ".repx", CreateEmptyCheckedReportTemplate),
+                new TemplateCategory("Ankreuzzeugnisse (Editor)", Folder.DynamicCheckedReportTemplates,
+                    ".crep", CreateEmptyNewCheckedReportTemplate),
             };
 
             if (Schools.IsPrimarySchoolLowerSaxony)
