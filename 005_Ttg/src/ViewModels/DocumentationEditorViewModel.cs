@@ -37,7 +37,7 @@ namespace Jalbebex.Ttg.ViewModels
             Fields = new List<string>();
             foreach (DynamicModelPropertyDescriptor<DynamicModel> property in properties)
             {
-                string columnHeader = collection.GetFieldDisplayName(property.Name);
+                string columnHeader = collection.GetFieldDisplayName(new[] { property.Name });
                 if (columnHeader == "UnderlyingModel" || columnHeader == "Schülerbild")
                 {
                     continue;

@@ -18,7 +18,6 @@ using Jalbebex.Ttg.Engine.UI.ViewModels;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.IO;
-using Type = Jalbebex.Ttg.Engine.Core.Type;
 
 using WinForms = System.Windows.Forms;
 

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Input;
-using Microsoft.Scripting.Utils;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
@@ -17,7 +16,6 @@ using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Engine.Xml;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;
-using Jalbebex.Ttg.Framework.Extensions;
 
 namespace Jalbebex.Ttg.ViewModels
 {

@@ -8,7 +8,6 @@ namespace Jalbebex.Ttg.Views
 	using System.Windows.Controls;
 	using DevExpress.Data;
 	using DevExpress.Xpf.Core.Serialization;
-	using DevExpress.Xpf.DXBinding;
 	using DevExpress.Xpf.Grid;
 	using DevExpress.XtraGrid;
 	using Jalbebex.Ttg.BusinessLogicLayer.Models;

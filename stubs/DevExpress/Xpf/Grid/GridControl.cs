@@ -32,7 +32,7 @@ namespace DevExpress.Xpf.Grid
 
         public GridControl()
         {
-            Columns = new GridColumnCollection();
+            Columns = new GridColumnCollection { Owner = this };
             TotalSummary = new ObservableCollection<GridSummaryItem>();
         }
 
@@ -108,6 +108,11 @@ namespace DevExpress.Xpf.Grid
         {
             if (column != null && FilterString.Contains("[" + column.FieldName + "]"))
                 FilterString = string.Empty;
+        }
+
+        // Rows are not drawn here; a changed row shows its new values when read again.
+        public void RefreshRow(int rowHandle)
+        {
         }
 
         public void BeginDataUpdate()

@@ -14,6 +14,8 @@ namespace DevExpress.Xpf.Grid
 
         public GridControl Grid { get; internal set; }
 
+        public int FocusedRowHandle { get; set; } = GridControl.InvalidRowHandle;
+
         public void SelectAll()
         {
         }

@@ -5,6 +5,8 @@ namespace DevExpress.Xpf.Grid
     {
         None,
         EmptyArea,
+        EmptyAreaBelowRows,
+        TopRowIndicator,
         RowIndicator,
         RowCell,
         ColumnHeader

@@ -7,12 +7,6 @@ using DevExpress.XtraSpellChecker;
 
 namespace DevExpress.Xpf.SpellChecker
 {
-    public enum SpellCheckMode
-    {
-        OnDemand,
-        AsYouType
-    }
-
     public class SpellChecker : IDisposable
     {
         public CultureInfo Culture { get; set; } = CultureInfo.CurrentCulture;

@@ -6,7 +6,6 @@ using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
-using Jalbebex.Ttg.Engine.Microsoft;
 using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;
@@ -276,7 +275,7 @@ namespace Jalbebex.Ttg.ViewModels
     public class StudentSearchViewModel : Framework.SearchViewModel
     {
         public StudentSearchViewModel(SchoolClass schoolClass)
-            : base(Rating.Repository.Where(r => r.Subject.IsGrade == false && (schoolClass == r.Student.SchoolClass || schoolClass == Wildcard.AllSchoolClasses)), nameof(Rating.Current))
+            : base(Rating.Repository.Where(r => r.Subject.IsGrade == false && (schoolClass == r.Student.SchoolClass || schoolClass == Wildcard.AllSchoolClasses)), new[] { nameof(Rating.Current) })
         {
 
         }

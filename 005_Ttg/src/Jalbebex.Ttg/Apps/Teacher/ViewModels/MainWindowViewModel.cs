@@ -6,7 +6,6 @@ using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
 using Jalbebex.Ttg.DataAccessLayer;
-using Jalbebex.Ttg.DataAccessLayer.ViewModels;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
@@ -1562,7 +1561,7 @@ namespace Jalbebex.Ttg.ViewModels
 
                     NoonServer server = new NoonServer();
                     NoonServerResponse<int> countResponse = await server.GetFileCountAsync(schoolNumber, registrationKey, identity.GetPublicBlob());
-                    if (countResponse.Code != NoonStatusCode.Ok)
+                    if (countResponse.Code != NoonServerResponseCode.OK)
                     {
                         NoonService.HandleFailure(countResponse);
                         return;
@@ -1575,7 +1574,7 @@ namespace Jalbebex.Ttg.ViewModels
                         MainWindow.BeginProgress($"Datei {fileIndex + 1} von {fileCount} wird synchronisiert...", 100);
 
                         NoonServerResponse<IDictionary<string, byte[][]>> fileResponse = await server.DownloadFirstFileAsync(schoolNumber, registrationKey, identity.GetPublicBlob(), new Progress<int>(ShowDownloadProgress));
-                        if (fileResponse.Code != NoonStatusCode.Ok)
+                        if (fileResponse.Code != NoonServerResponseCode.OK)
                         {
                             NoonService.HandleFailure(fileResponse);
                             return;
@@ -1892,7 +1891,7 @@ namespace Jalbebex.Ttg.ViewModels
 
             Action<bool?> resultAction = result => { viewModel.Save(); };
 
-            ChildWindow window = new ChildWindow(viewModel, view, Strings.Close, resultAction: resultAction);
+            ChildWindow window = new ChildWindow(viewModel, view, Strings.Close, windowClosed: resultAction);
             window.ShowModal();
         }
 

@@ -1,0 +1,7 @@
+// Stand-in for DevExpress.Xpf.Bars.BarSubItemLink (DevExpress.Xpf.Core.v18.2): a link to a bar item by name.
+namespace DevExpress.Xpf.Bars
+{
+    public class BarSubItemLink : BarItemLink
+    {
+    }
+}
