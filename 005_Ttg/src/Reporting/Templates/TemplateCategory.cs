@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
@@ -19,6 +20,17 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
     public sealed class TemplateCategory
     {
         private readonly Func<TemplateCategory, TemplateInfo> createTemplate;
+
+        public TemplateCategory(string title, string directory, string extension)
+            : this(title, directory, extension, null)
+        {
+        }
+
+        public TemplateCategory(string title, IList<TemplateInfo> templates)
+        {
+            Title = title;
+            Templates = new ObservableCollection<TemplateInfo>(templates);
+        }
 
         public TemplateCategory(string title, string directory, string extension, Func<TemplateCategory, TemplateInfo> createTemplate)
         {
@@ -44,7 +56,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             if (!System.IO.Directory.Exists(Directory))
                 return;
             foreach (var path in System.IO.Directory.GetFiles(Directory, "*" + Extension).OrderBy(p => p, StringComparer.OrdinalIgnoreCase))
-                Templates.Add(new TemplateInfo(path));
+                Templates.Add(CreateTemplateInfo(path));
         }
 
         /// <summary>
@@ -116,6 +128,20 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                 File.Delete(note);
             Templates.Remove(template);
             Program.ClearTemplateCache();
+        }
+
+        public override string ToString()
+        {
+            return Title;
+        }
+
+        /// <summary>
+        /// Die Beschreibung einer Vorlage steht in einer Textdatei gleichen Namens daneben.
+        /// </summary>
+        private static TemplateInfo CreateTemplateInfo(string path)
+        {
+            string notePath = Path.ChangeExtension(path, ".txt");
+            return new TemplateInfo(path, null, File.Exists(notePath) ? File.ReadAllBytes(notePath) : null);
         }
 
         /// <summary>

@@ -1585,10 +1585,10 @@ namespace Jalbebex.Ttg.ViewModels
                             byte[][] fileData = fileResponse.Result[identifier];
                             byte[] foreignPublicKey = fileData[0];
                             byte[] foreignKey = fileData[1];
-                            byte[] foreignIv = fileData[2];
+                            byte[] foreignData = fileData[3];
 
                             byte[] key = identity.Decrypt(foreignKey);
-                            byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignIv, key);
+                            byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignData, key);
 
                             string accountName = selectAccountsViewModel.Accounts.Where((k) => k.Object.Value.SequenceEqual(foreignPublicKey)).Select((k) => k.Object.Key).FirstOrDefault();
                             string fileName = Path.Combine(Folder.Noon, CleanFileName(accountName) + ".ttgexp");
