@@ -152,6 +152,19 @@ namespace Jalbebex.Ttg.Framework
 			return true;
 		}
 
+		/// <summary>
+		/// Tells why this system gets hotfixes only; the window stays until the notice is confirmed as read.
+		/// </summary>
+		private static void ShowUpdateWarning()
+		{
+			var warningType = WindowsOs.IsWindowsXp ? UpdateWarningType.WindowsXp
+				: WindowsOs.IsWindowsServer2003 ? UpdateWarningType.WindowsServer2003
+				: WindowsOs.IsWindowsVistaOrServer2008 ? UpdateWarningType.WindowsVistaOrServer2008
+				: WindowsOs.IsWindows7OrServer2008R2WithoutServicePack ? UpdateWarningType.Windows7OrServer2008R2WithoutServicePack
+				: UpdateWarningType.DotNetLessThan461;
+			Application.Current.Dispatcher.Invoke(() => new Dialogs.Views.UpdateWarningView { DataContext = new Dialogs.ViewModels.UpdateWarningViewModel(warningType), Owner = Application.Current.MainWindow }.ShowDialog());
+		}
+
 		private static async void AutoUpdate(object sender, DoWorkEventArgs args)
 		{
 			var manualStart = (bool?) args.Argument ?? false;
@@ -191,6 +204,8 @@ namespace Jalbebex.Ttg.Framework
 			{
 				isBadSystem = true;
 				updates = updates.Except(invalidUpdates).ToArray();
+				if (invalidUpdates.Length != 0)
+					ShowUpdateWarning();
 
 				// has this system no hotfixes
 				if (!updates.Any())
