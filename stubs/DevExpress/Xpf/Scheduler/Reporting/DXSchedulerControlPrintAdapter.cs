@@ -3,5 +3,6 @@ namespace DevExpress.Xpf.Scheduler.Reporting
 {
     public class DXSchedulerControlPrintAdapter
     {
+        public SchedulerControl SchedulerControl { get; set; }
     }
 }
