@@ -1,0 +1,98 @@
+using System;
+using System.Linq;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
+using Jalbebex.Ttg.Data;
+using Jalbebex.Ttg.ViewModels;
+using Xunit;
+
+namespace Jalbebex.Ttg.Tests
+{
+    /// <summary>
+    /// The rows of the grade overview (Notenübersicht) and the calendar workspace, against the test database.
+    /// </summary>
+    [Collection("Database")]
+    public class WorkspaceGradesTests
+    {
+        public WorkspaceGradesTests(DatabaseFixture fixture)
+        {
+        }
+
+        private static Subject CreateGradeSubject(string title)
+        {
+            var subject = Subject.CreateNew(true);
+            subject.Title = title;
+            subject.IsGrade = true;
+            subject.IsVisible4 = true;
+            subject.Weight = 1.0m;
+            subject.Save();
+            return subject;
+        }
+
+        [Fact]
+        public void GradeOverviewRow_SavesEnteredGradesAndShowsTheTendencyWithinTheLimits()
+        {
+            var schoolClass = SchoolClass.CreateNew(true);
+            schoolClass.ClassName = "4g Notenübersicht";
+            schoolClass.ClassYear = 4;
+            schoolClass.Save();
+            var student = Student.CreateNew(schoolClass, true);
+            student.LastName = "Brandt";
+            student.FirstName = "Ole";
+            student.Gender = "m";
+            student.Birthday = new DateTime(2016, 5, 2);
+            student.Save();
+            var german = CreateGradeSubject("Deutsch Übersicht");
+            var maths = CreateGradeSubject("Mathematik Übersicht");
+            foreach (var subject in new[] { german, maths })
+            {
+                var rating = Rating.CreateNew(student, subject, true);
+                rating.Save();
+                student.Ratings.Add(rating);
+            }
+
+            var row = new StudentGrades(student, true);
+            row[german.Name] = "2";
+            row[maths.Name] = "3";
+            Assert.Equal("Realschule", row.Tendency);
+
+            row[german.Name] = "";
+            row[maths.Name] = "";
+            Assert.Equal(string.Empty, row.Tendency);
+
+            row[german.Name] = "2";
+            row[maths.Name] = "1";
+            Assert.Equal("Gymnasium", row.Tendency);
+            row.Save();
+
+            var saved = DatabaseFixture.Reload(student.Ratings.First(r => r.Subject == maths));
+            Assert.Equal("1", saved.Current);
+
+            Setting.Set("GrammarSchoolLimit", 1.0m);
+            try
+            {
+                Assert.Equal("Realschule", new StudentGrades(student, true).Tendency);
+            }
+            finally
+            {
+                Setting.Set("GrammarSchoolLimit", 2.0m);
+            }
+        }
+
+        [Fact]
+        public void Calendar_LoadsTheSavedAppointments()
+        {
+            var appointment = Appointment.CreateNew(true);
+            appointment.Subject = "Elternsprechtag";
+            appointment.Start = new DateTime(2026, 11, 20, 15, 0, 0);
+            appointment.End = new DateTime(2026, 11, 20, 18, 0, 0);
+            appointment.Save();
+
+            var viewModel = new CalendarViewModel();
+            Assert.True(viewModel.Load());
+
+            Assert.Contains(appointment, viewModel.Appointments);
+            Assert.Equal(Appointment.Repository.Count(), viewModel.Appointments.Count);
+        }
+    }
+}
