@@ -666,7 +666,7 @@ namespace Jalbebex.Ttg.ViewModels
             {
                 if (result == true)
                 {
-                    var studentDataList = viewModel.StudentSelection.Students.Where(s => s.IsSelected).Select(s => new StudentDataCollection(new StudentData(s.Object, isSinglePage: true)));
+                    var studentDataList = viewModel.StudentSelection.Students.Where(s => s.IsSelected).Select(s => new StudentDataCollection(new StudentData(s.Object)));
 
                     Report.ShowLabelPreview("Schülerbogen", studentDataList.ToList(), () => { MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() => ShowAdditionalReportPreview(viewModel))); }, isRegistred);
                 }
@@ -814,10 +814,10 @@ namespace Jalbebex.Ttg.ViewModels
                     if (prepressViewModel.IsPrintSecondaryContactEnabled && !string.IsNullOrWhiteSpace(student.Object.SecondaryContactAddress) && !student.Object.PrimaryContactAddress.Equals(student.Object.SecondaryContactAddress) && isParentGroup)
                     {
                         //Double Print for Primary and Secondary
-                        var primaryStudent = new StudentData(student.Object, isPrimaryContactDataUsed: false);
+                        var primaryStudent = new StudentData(student.Object, isSecondaryContactEnabled: false);
                         selectedStudents.Add(primaryStudent);
 
-                        var secondaryStudent = new StudentData(student.Object, isPrimaryContactDataUsed: true);
+                        var secondaryStudent = new StudentData(student.Object, isSecondaryContactEnabled: true);
                         selectedStudents.Add(secondaryStudent);
                     }
                     else

@@ -117,6 +117,11 @@ namespace DevExpress.Xpf.Grid
                 FilterString = string.Empty;
         }
 
+        // Rows are not drawn here; changed rows show their new values when read again.
+        public void RefreshData()
+        {
+        }
+
         // Rows are not drawn here; a changed row shows its new values when read again.
         public void RefreshRow(int rowHandle)
         {

@@ -12,6 +12,17 @@ namespace DevExpress.XtraReports.UI
             this.owner = owner;
         }
 
+        public XRControl this[string name]
+        {
+            get
+            {
+                foreach (var control in this)
+                    if (control.Name == name)
+                        return control;
+                return null;
+            }
+        }
+
         public void AddRange(XRControl[] controls)
         {
             foreach (var control in controls)

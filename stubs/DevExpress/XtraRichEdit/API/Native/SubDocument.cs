@@ -88,6 +88,12 @@ namespace DevExpress.XtraRichEdit.API.Native
             return AppendRtfText(rtfText);
         }
 
+        // The stand-in's document holds plain text: the HTML is inserted without its tags.
+        public DocumentRange InsertHtmlText(DocumentPosition position, string htmlText)
+        {
+            return InsertText(position, System.Text.RegularExpressions.Regex.Replace(htmlText ?? string.Empty, "<[^>]*>", string.Empty));
+        }
+
         public DocumentRange InsertPicture(DocumentPosition position, Image image)
         {
             return new DocumentRange(position.ToInt(), 0);
