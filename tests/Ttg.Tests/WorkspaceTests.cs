@@ -4,18 +4,69 @@ using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
 using Jalbebex.Ttg.ViewModels;
+using Jalbebex.Ttg.Views;
 using Xunit;
 
 namespace Jalbebex.Ttg.Tests
 {
     /// <summary>
-    /// The rows of the grade overview (Notenübersicht) and the calendar workspace, against the test database.
+    /// The workspaces' view models as the main window and its workspaces create them, against the test database.
     /// </summary>
     [Collection("Database")]
-    public class WorkspaceGradesTests
+    public class WorkspaceTests
     {
-        public WorkspaceGradesTests(DatabaseFixture fixture)
+        public WorkspaceTests(DatabaseFixture fixture)
         {
+        }
+
+        [Fact]
+        public void StudentInput_SavesANewStudentAndLaterChanges()
+        {
+            var schoolClass = SchoolClass.CreateNew(true);
+            schoolClass.ClassName = "3s Schülereingabe";
+            schoolClass.ClassYear = 3;
+            schoolClass.Save();
+
+            var viewModel = new StudentViewModel(schoolClass, null);
+            Assert.True(viewModel.IsNew);
+            viewModel.LastName = "Yilmaz";
+            viewModel.FirstName = "Elif";
+            viewModel.Gender = "w";
+            viewModel.Birthday = new DateTime(2017, 9, 14);
+            viewModel.Street = "Am Markt 3";
+            Assert.True(viewModel.Proceed());
+            Assert.False(viewModel.IsNew);
+
+            var student = viewModel.Student;
+            Assert.Equal(1L, DatabaseFixture.Count("Students", $"Id = '{student.Id}' AND LastName = 'Yilmaz' AND Street = 'Am Markt 3'"));
+
+            var editing = new StudentViewModel(schoolClass, student);
+            Assert.Equal("Elif", editing.FirstName);
+            Assert.False(editing.HasChanged);
+            editing.Street = "Lindenweg 8";
+            Assert.True(editing.HasChanged);
+            Assert.True(editing.Proceed());
+
+            Assert.Equal("Lindenweg 8", DatabaseFixture.Reload(student).Street);
+        }
+
+        [Fact]
+        public void TextModuleInput_TakesTheActivePacketAndSavesTheNewTextModule()
+        {
+            Active.SetPacket("Grundschule Eingabe");
+
+            var viewModel = new TextModuleViewModel(null);
+            Assert.True(viewModel.IsNew);
+            Assert.Equal("Grundschule Eingabe", viewModel.Packet);
+            viewModel.Category = "Arbeitsverhalten";
+            viewModel.Number = "7";
+            viewModel.Text = "arbeitet stets sorgfältig.";
+            Assert.True(viewModel.Proceed());
+
+            var saved = DatabaseFixture.Reload(viewModel.TextModule);
+            Assert.Equal("Grundschule Eingabe", saved.Packet);
+            Assert.Equal(7, saved.Number);
+            Assert.Equal("arbeitet stets sorgfältig.", saved.Text);
         }
 
         private static Subject CreateGradeSubject(string title)
