@@ -52,9 +52,10 @@ namespace Jalbebex.Ttg {
                 UnderlyingReport.CreateDocument();
 
                 foreach (EditingField field in UnderlyingReport.PrintingSystem.EditingFields) {
-                    if (!Fields.ContainsKey(field.Brick.BrickOwner.Name))
+                    string key = string.IsNullOrWhiteSpace(field.ID) ? field.Brick.BrickOwner.Name : field.ID;
+                    if (!Fields.ContainsKey(key))
                         {
-                        Fields.Add(field.Brick.BrickOwner.Name, string.Empty);
+                        Fields.Add(key, string.Empty);
                         }
                     }
                 }
