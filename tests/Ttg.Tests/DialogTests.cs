@@ -59,5 +59,21 @@ namespace Jalbebex.Ttg.Tests
             loadedSortOrder.Load();
             Assert.Equal("Geschlecht, Nachname, Vorname", loadedSortOrder.SelectedSortMethod);
         }
+
+        [Fact]
+        public void CheckedReportModesAreKeptPerClassYear()
+        {
+            var viewModel = new CheckedReportModeManagerViewModel();
+            viewModel.Load();
+            viewModel.ClassYears.Single(c => c.Object == 3).IsSelected = true;
+            viewModel.ClassYears.Single(c => c.Object == 4).IsSelected = false;
+            viewModel.Save();
+
+            var loaded = new CheckedReportModeManagerViewModel();
+            loaded.Load();
+            Assert.True(loaded.ClassYears.Single(c => c.Object == 3).IsSelected);
+            Assert.False(loaded.ClassYears.Single(c => c.Object == 4).IsSelected);
+            Assert.True(Framework.CheckedReportMode.IsEnabled(3));
+        }
     }
 }
