@@ -1,11 +1,13 @@
-// Stand-in for DevExpress.Xpf.Bars.BarSubItem (DevExpress.Xpf.Core.v18.2): a drop-down menu of a bar or ribbon holding item links.
-using System.Windows.Markup;
+// Stand-in for the DevExpress class DevExpress.Xpf.Bars.BarSubItem.
+using System;
+using System.Collections.ObjectModel;
 
-namespace DevExpress.Xpf.Bars
-{
-    [ContentProperty("ItemLinks")]
-    public class BarSubItem : BarItem
-    {
-        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
-    }
+namespace DevExpress.Xpf.Bars {
+	public class BarSubItem : BarItem {
+		public BarSubItem() {
+			Items = new ObservableCollection<BarItem>();
+		}
+		public ObservableCollection<BarItem> Items { get; private set; }
+		public event EventHandler Popup;
+	}
 }

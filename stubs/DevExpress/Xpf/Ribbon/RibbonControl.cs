@@ -22,5 +22,7 @@ namespace DevExpress.Xpf.Ribbon
         public ObservableCollection<RibbonPageCategoryBase> Categories { get; } = new ObservableCollection<RibbonPageCategoryBase>();
 
         public RibbonPage SelectedPage { get; set; }
+
+        public ObservableCollection<RibbonPageCategoryBase> SelfCategories { get; } = new ObservableCollection<RibbonPageCategoryBase>();
     }
 }
