@@ -1,13 +1,17 @@
-// Stand-in for the DevExpress class DevExpress.Xpf.Bars.BarSubItem.
+// Stand-in for DevExpress.Xpf.Bars.BarSubItem (DevExpress.Xpf.Core.v18.2): a drop-down menu of a bar or ribbon holding items and item links.
 using System;
 using System.Collections.ObjectModel;
+using System.Windows.Markup;
 
-namespace DevExpress.Xpf.Bars {
-	public class BarSubItem : BarItem {
-		public BarSubItem() {
-			Items = new ObservableCollection<BarItem>();
-		}
-		public ObservableCollection<BarItem> Items { get; private set; }
-		public event EventHandler Popup;
-	}
+namespace DevExpress.Xpf.Bars
+{
+    [ContentProperty("ItemLinks")]
+    public class BarSubItem : BarItem
+    {
+        public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
+
+        public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+
+        public event EventHandler Popup;
+    }
 }
