@@ -1,4 +1,5 @@
 // Stand-in for DevExpress.Xpf.Docking.LayoutPanel (DevExpress.Xpf.Docking.v18.2): a captioned pane of a dock layout that can be closed.
+using System.Windows;
 using System.Windows.Controls;
 
 namespace DevExpress.Xpf.Docking
@@ -9,12 +10,12 @@ namespace DevExpress.Xpf.Docking
 
         public bool ShowCaption { get; set; } = true;
 
-        public double ItemWidth { get; set; } = double.NaN;
+        public GridLength ItemWidth { get; set; }
 
         public bool Closed
         {
-            get { return Visibility != System.Windows.Visibility.Visible; }
-            set { Visibility = value ? System.Windows.Visibility.Collapsed : System.Windows.Visibility.Visible; }
+            get { return Visibility != Visibility.Visible; }
+            set { Visibility = value ? Visibility.Collapsed : Visibility.Visible; }
         }
     }
 }

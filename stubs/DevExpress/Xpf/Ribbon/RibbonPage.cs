@@ -8,7 +8,26 @@ namespace DevExpress.Xpf.Ribbon
     [ContentProperty("Groups")]
     public class RibbonPage : FrameworkContentElement
     {
-        public string Caption { get; set; }
+        public RibbonPage()
+        {
+            Groups.CollectionChanged += (s, e) =>
+            {
+                if (e.NewItems != null)
+                    foreach (RibbonPageGroup group in e.NewItems)
+                        group.Page = this;
+            };
+        }
+
+        public object Caption { get; set; }
+
+        public bool IsVisible { get; set; } = true;
+
+        public bool ActualIsVisible
+        {
+            get { return IsVisible; }
+        }
+
+        public bool IsSelected { get; set; }
 
         public ObservableCollection<RibbonPageGroup> Groups { get; } = new ObservableCollection<RibbonPageGroup>();
 

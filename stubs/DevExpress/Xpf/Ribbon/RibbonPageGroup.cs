@@ -1,4 +1,5 @@
-// Stand-in for DevExpress.Xpf.Ribbon.RibbonPageGroup (DevExpress.Xpf.Ribbon.v18.2): a captioned group of item links on a ribbon page.
+// Stand-in for DevExpress.Xpf.Ribbon.RibbonPageGroup (DevExpress.Xpf.Ribbon.v18.2): a captioned group of items and item links on a ribbon page.
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Markup;
 using DevExpress.Xpf.Bars;
@@ -6,10 +7,21 @@ using DevExpress.Xpf.Bars;
 namespace DevExpress.Xpf.Ribbon
 {
     [ContentProperty("ItemLinks")]
-    public class RibbonPageGroup : FrameworkContentElement
+    public class RibbonPageGroup : FrameworkContentElement, IControllerAction
     {
-        public string Caption { get; set; }
+        public object Caption { get; set; }
+
+        public RibbonPage Page { get; internal set; }
+
+        public ObservableCollection<BarItem> Items { get; } = new ObservableCollection<BarItem>();
 
         public BarItemLinkCollection ItemLinks { get; } = new BarItemLinkCollection();
+
+        void IControllerAction.Execute(DependencyObject context)
+        {
+            var page = (context as FrameworkElement)?.FindName(CollectionAction.GetContainerName(this)) as RibbonPage;
+            if (page != null)
+                page.Groups.Add(this);
+        }
     }
 }
