@@ -17,7 +17,7 @@ namespace Jalbebex.Ttg.Extensions
         }
 
         /// <summary>
-        /// Adds the given items to the collection.
+        /// Adds the given items to the end of the collection.
         /// </summary>
         public static void AddRange<T>(this ICollection<T> collection, IEnumerable<T> items)
         {

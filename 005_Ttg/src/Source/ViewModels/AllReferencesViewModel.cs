@@ -8,7 +8,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using DevExpress.XtraEditors.ViewInfo;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraPrinting.Drawing;
 using DevExpress.XtraReports.UI;
@@ -21,6 +20,7 @@ using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.Diagnostics;
+using NotNullAttribute = Jalbebex.Ttg.Engine.Diagnostics.NotNullAttribute;
 using Jalbebex.Ttg.Engine.Extensions;
 using Jalbebex.Ttg.Engine.IO;
 using Jalbebex.Ttg.Engine.Threading;
@@ -666,7 +666,7 @@ namespace Jalbebex.Ttg.ViewModels
             {
                 if (result == true)
                 {
-                    var studentDataList = viewModel.StudentSelection.Students.Where(s => s.IsSelected).Select(s => new StudentDataCollection(new StudentData(s.Object, isSinglePage: true)));
+                    var studentDataList = viewModel.StudentSelection.Students.Where(s => s.IsSelected).Select(s => new StudentDataCollection(new StudentData(s.Object)));
 
                     Report.ShowLabelPreview("Schülerbogen", studentDataList.ToList(), () => { MainWindow.Instance.Dispatcher.BeginInvoke(new Action(() => ShowAdditionalReportPreview(viewModel))); }, isRegistred);
                 }
@@ -814,10 +814,10 @@ namespace Jalbebex.Ttg.ViewModels
                     if (prepressViewModel.IsPrintSecondaryContactEnabled && !string.IsNullOrWhiteSpace(student.Object.SecondaryContactAddress) && !student.Object.PrimaryContactAddress.Equals(student.Object.SecondaryContactAddress) && isParentGroup)
                     {
                         //Double Print for Primary and Secondary
-                        var primaryStudent = new StudentData(student.Object, isPrimaryContactDataUsed: false);
+                        var primaryStudent = new StudentData(student.Object, isSecondaryContactEnabled: false);
                         selectedStudents.Add(primaryStudent);
 
-                        var secondaryStudent = new StudentData(student.Object, isPrimaryContactDataUsed: true);
+                        var secondaryStudent = new StudentData(student.Object, isSecondaryContactEnabled: true);
                         selectedStudents.Add(secondaryStudent);
                     }
                     else

@@ -5,7 +5,6 @@ using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
 using Jalbebex.Ttg.Dialogs.ViewModels;
-using Jalbebex.Ttg.DomRichEdit;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.Diagnostics;
 using Jalbebex.Ttg.Engine.IO;
@@ -13,7 +12,6 @@ using Jalbebex.Ttg.Engine.Network;
 using Jalbebex.Ttg.Engine.Security;
 using Jalbebex.Ttg.Engine.Threading;
 using Jalbebex.Ttg.Engine.UI;
-using Jalbebex.Ttg.Ui;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -30,7 +28,6 @@ using System.Windows.Threading;
 using DevExpress.Office;
 using DevExpress.Xpf.RichEdit;
 using DevExpress.XtraRichEdit.API.Native;
-using DevExpress.XtraRichEdit.API.Native.Implementation;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.Text.Resources;
@@ -485,7 +482,7 @@ namespace Jalbebex.Ttg.ViewModels
 
             foreach (var propertyName in propertyNames)
             {
-                var propertyNameForSearch = "[" + dataHelper.GetFieldDisplayName(propertyName) + "]";
+                var propertyNameForSearch = "[" + dataHelper.GetFieldDisplayName(new[] { propertyName }) + "]";
                 var propertyValue = student[propertyName];
 
                 if (propertyValue == null || propertyValue.GetType() == typeof(byte[]) || propertyValue is Image)
@@ -664,7 +661,7 @@ namespace Jalbebex.Ttg.ViewModels
         private void InsertTemplate(object parameter)
         {
             var templateSelectionViewModel = new TemplateSelectionViewModel(Folder.DynamicDocumentationTemplates, ".rtf");
-            var view = new TemplateSelectionView() { DataContext = templateSelectionViewModel };
+            var view = new Views.TemplateSelectionView() { DataContext = templateSelectionViewModel };
 
             Action<bool?> fn = delegate (bool? result)
             {

@@ -6,6 +6,14 @@ namespace DevExpress.Xpf.Grid
 {
     public class GridColumnCollection : ObservableCollection<GridColumn>
     {
+        internal GridControl Owner { get; set; }
+
+        protected override void InsertItem(int index, GridColumn item)
+        {
+            item.Owner = Owner;
+            base.InsertItem(index, item);
+        }
+
         public GridColumn this[string fieldName]
         {
             get { return GetColumnByFieldName(fieldName); }

@@ -32,7 +32,7 @@ namespace DevExpress.Xpf.Grid
 
         public GridControl()
         {
-            Columns = new GridColumnCollection();
+            Columns = new GridColumnCollection { Owner = this };
             TotalSummary = new ObservableCollection<GridSummaryItem>();
         }
 
@@ -86,7 +86,14 @@ namespace DevExpress.Xpf.Grid
             get { return updateLevel > 0; }
         }
 
-        public IList SelectedItems { get; } = new ArrayList();
+        public static readonly DependencyProperty SelectedItemsProperty =
+            DependencyProperty.Register("SelectedItems", typeof(IList), typeof(GridControl), new PropertyMetadata(null));
+
+        public IList SelectedItems
+        {
+            get { return (IList)GetValue(SelectedItemsProperty) ?? (IList)(SelectedItems = new ArrayList()); }
+            set { SetValue(SelectedItemsProperty, value); }
+        }
 
         public void SelectAll()
         {
@@ -110,6 +117,16 @@ namespace DevExpress.Xpf.Grid
         {
             if (column != null && FilterString.Contains("[" + column.FieldName + "]"))
                 FilterString = string.Empty;
+        }
+
+        // Rows are not drawn here; changed rows show their new values when read again.
+        public void RefreshData()
+        {
+        }
+
+        // Rows are not drawn here; a changed row shows its new values when read again.
+        public void RefreshRow(int rowHandle)
+        {
         }
 
         public void BeginDataUpdate()

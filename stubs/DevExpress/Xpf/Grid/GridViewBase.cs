@@ -16,6 +16,8 @@ namespace DevExpress.Xpf.Grid
 
         public GridControl Grid { get; internal set; }
 
+        public int FocusedRowHandle { get; set; } = GridControl.InvalidRowHandle;
+
         public void SelectAll()
         {
         }

@@ -27,8 +27,6 @@ namespace DevExpress.Xpf.Grid
 
         public bool PrintAutoWidth { get; set; } = true;
 
-        public int FocusedRowHandle { get; set; } = GridControl.InvalidRowHandle;
-
         protected internal TableViewBehavior TableViewBehavior
         {
             get { return (TableViewBehavior)(behavior ?? (behavior = CreateViewBehavior())); }
@@ -53,6 +51,12 @@ namespace DevExpress.Xpf.Grid
             FocusedRowHandle = rowHandle;
             FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(oldRow, Grid?.GetRow(rowHandle)));
             FocusedRowHandleChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        // Columns are not drawn here; a best-fit column takes its automatic width.
+        public void BestFitColumn(GridColumn column)
+        {
+            column.Width = double.NaN;
         }
 
         public TableViewHitInfo CalcHitInfo(DependencyObject element)

@@ -1,20 +1,28 @@
-// Stand-in for the DevExpress class DevExpress.Xpf.Ribbon.RibbonControl.
+// Stand-in for DevExpress.Xpf.Ribbon.RibbonControl (DevExpress.Xpf.Ribbon.v18.2): keeps the page categories and the selected page; draws no tabs.
 using System.Collections.ObjectModel;
-using System.Windows;
+using System.Collections.Specialized;
 using System.Windows.Controls;
+using System.Windows.Markup;
 
-namespace DevExpress.Xpf.Ribbon {
-	public class RibbonControl : Control {
-		public RibbonControl() {
-			SelfCategories = new ObservableCollection<RibbonPageCategoryBase>();
-		}
-		public ObservableCollection<RibbonPageCategoryBase> SelfCategories { get; private set; }
-	}
+namespace DevExpress.Xpf.Ribbon
+{
+    [ContentProperty("Categories")]
+    public class RibbonControl : Control
+    {
+        public RibbonControl()
+        {
+            Categories.CollectionChanged += (s, e) =>
+            {
+                if (e.Action == NotifyCollectionChangedAction.Add)
+                    foreach (RibbonPageCategoryBase category in e.NewItems)
+                        category.Ribbon = this;
+            };
+        }
 
-	public class RibbonPageCategoryBase : FrameworkContentElement {
-		public RibbonPageCategoryBase() {
-			Pages = new ObservableCollection<RibbonPage>();
-		}
-		public ObservableCollection<RibbonPage> Pages { get; private set; }
-	}
+        public ObservableCollection<RibbonPageCategoryBase> Categories { get; } = new ObservableCollection<RibbonPageCategoryBase>();
+
+        public RibbonPage SelectedPage { get; set; }
+
+        public ObservableCollection<RibbonPageCategoryBase> SelfCategories { get; } = new ObservableCollection<RibbonPageCategoryBase>();
+    }
 }

@@ -1,36 +1,41 @@
-// Stand-in for the DevExpress class DevExpress.Xpf.Ribbon.RibbonPage.
+// Stand-in for DevExpress.Xpf.Ribbon.RibbonPage (DevExpress.Xpf.Ribbon.v18.2): a tab of a ribbon with its groups; knows its category and ribbon.
 using System.Collections.ObjectModel;
 using System.Windows;
-using System.Windows.Controls;
+using System.Windows.Markup;
 
-namespace DevExpress.Xpf.Ribbon {
-	public class RibbonPage : FrameworkContentElement {
-		public RibbonPage() {
-			Groups = new ObservableCollection<RibbonPageGroup>();
-			Groups.CollectionChanged += (s, e) => {
-				if(e.NewItems != null)
-					foreach(RibbonPageGroup group in e.NewItems)
-						group.Page = this;
-			};
-		}
-		public object Caption { get; set; }
-		public bool IsVisible { get; set; } = true;
-		public bool ActualIsVisible { get { return IsVisible; } }
-		public bool IsSelected { get; set; }
-		public ObservableCollection<RibbonPageGroup> Groups { get; private set; }
-	}
+namespace DevExpress.Xpf.Ribbon
+{
+    [ContentProperty("Groups")]
+    public class RibbonPage : FrameworkContentElement
+    {
+        public RibbonPage()
+        {
+            Groups.CollectionChanged += (s, e) =>
+            {
+                if (e.NewItems != null)
+                    foreach (RibbonPageGroup group in e.NewItems)
+                        group.Page = this;
+            };
+        }
 
-	public class RibbonPageGroup : FrameworkContentElement, DevExpress.Xpf.Bars.IControllerAction {
-		public RibbonPageGroup() {
-			Items = new ObservableCollection<DevExpress.Xpf.Bars.BarItem>();
-		}
-		public object Caption { get; set; }
-		public RibbonPage Page { get; internal set; }
-		public ObservableCollection<DevExpress.Xpf.Bars.BarItem> Items { get; private set; }
-		void DevExpress.Xpf.Bars.IControllerAction.Execute(DependencyObject context) {
-			var page = (context as FrameworkElement)?.FindName(DevExpress.Xpf.Bars.CollectionAction.GetContainerName(this)) as RibbonPage;
-			if(page != null)
-				page.Groups.Add(this);
-		}
-	}
+        public object Caption { get; set; }
+
+        public bool IsVisible { get; set; } = true;
+
+        public bool ActualIsVisible
+        {
+            get { return IsVisible; }
+        }
+
+        public bool IsSelected { get; set; }
+
+        public ObservableCollection<RibbonPageGroup> Groups { get; } = new ObservableCollection<RibbonPageGroup>();
+
+        public RibbonPageCategoryBase PageCategory { get; internal set; }
+
+        public RibbonControl Ribbon
+        {
+            get { return PageCategory?.Ribbon; }
+        }
+    }
 }

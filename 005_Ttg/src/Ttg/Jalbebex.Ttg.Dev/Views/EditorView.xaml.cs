@@ -465,6 +465,11 @@ namespace Jalbebex.Ttg.Views
          }
          ScrollToLastPage();
       }
+
+      private void ScrollToLastPage()
+      {
+         MainRichEdit.Document.CaretPosition = MainRichEdit.Document.Range.End;
+      }
       #endregion
 
       #region HeaderFooter Contextual Tabs

@@ -15,7 +15,7 @@ namespace DevExpress.XtraRichEdit.API.Native
 
         public List<Table> Tables { get; } = new List<Table>();
 
-        public List<object> Shapes { get; } = new List<object>();
+        public ShapeCollection Shapes { get; } = new ShapeCollection();
 
         public DocumentPosition CaretPosition { get; set; } = new DocumentPosition(0);
 

@@ -6,7 +6,6 @@ using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
 using Jalbebex.Ttg.DataAccessLayer;
-using Jalbebex.Ttg.DataAccessLayer.ViewModels;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
@@ -1892,7 +1891,7 @@ namespace Jalbebex.Ttg.ViewModels
 
             Action<bool?> resultAction = result => { viewModel.Save(); };
 
-            ChildWindow window = new ChildWindow(viewModel, view, Strings.Close, resultAction: resultAction);
+            ChildWindow window = new ChildWindow(viewModel, view, Strings.Close, windowClosed: resultAction);
             window.ShowModal();
         }
 
