@@ -77,6 +77,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
         {
             switch (application)
             {
+                case TransferApplication.Tlh:
+                    return new TeachersLittleHelperTransfer();
                 case TransferApplication.Sibank:
                     return new SibankTransfer();
                 case TransferApplication.SibankXml:
@@ -88,7 +90,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                 case TransferApplication.Danis:
                     return new DanisTransfer();
                 default:
-                    throw new NotSupportedException("Die Datenübernahme aus " + application + " ist in dieser Version nicht enthalten.");
+                    throw new NotSupportedException("Diese Datenübernahme ist in dieser Version nicht enthalten.");
             }
         }
 
