@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Jalbebex.Ttg.Dialogs.ViewModels;
+using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.UI;
 using Jalbebex.Ttg.ViewModels;
 
 namespace Jalbebex.Ttg
@@ -54,17 +57,19 @@ namespace Jalbebex.Ttg
             return application.Run(window);
         }
 
-        private static async Task ImportSyncFileAsync(MainWindowViewModel viewModel)
+        private static Task ImportSyncFileAsync(MainWindowViewModel viewModel)
         {
             var path = Path.Combine(Folder.LocalAppData, "Temp\\Sync.ttgexp");
-            if (!File.Exists(path)) return;
+            if (!File.Exists(path)) return Task.CompletedTask;
 
+            // Die Synchronisation übernimmt alle Schüler der mobilen Installation vollständig; die Auswahl zeigt SyncView.
             bool succeeded;
-            var importViewModel = new ImportViewModel(path, out succeeded);
-            if (succeeded)
+            var syncViewModel = new SyncViewModel(viewModel, path, out succeeded);
+            if (succeeded && Dialog.Show(syncViewModel, new SyncView(), "Synchronisieren", "Abbrechen", true) == DialogResult.Positive)
             {
-                await viewModel.ShowWorkspaceAsync(importViewModel);
+                syncViewModel.StartImport();
             }
+            return Task.CompletedTask;
         }
     }
 }
