@@ -97,5 +97,13 @@ namespace Jalbebex.Ttg.Tests
             Assert.Single(pages);
             Assert.Equal(2, rows.Count);
         }
+
+        [Fact]
+        public void ArchiveDocumentIsFiledUnderSchoolYearTermAndClass()
+        {
+            var path = Engine.IO.Preview.GetTargetPath(ExportFormat.Pdf, "2026/2027", 1, "4a/b", "Sommer", "Lena", "Zeugnis", true);
+
+            Assert.Equal(Path.Combine(Engine.IO.Folder.Archive, "2026-2027 1. Halbjahr\\Zeugnis Klasse 4ab\\Sommer, Lena - Korrektur.pdf"), path);
+        }
     }
 }

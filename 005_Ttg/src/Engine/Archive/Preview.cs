@@ -18,6 +18,7 @@ namespace Jalbebex.Ttg.Engine.IO
             // (1) Obtain path folders
             string documentFormat = Enum.GetName(typeof(ExportFormat), exportFormat).ToLower();
 
+            schoonYear = schoonYear?.Replace('/', '-');
             CleanStringForIo(ref schoonYear);
             CleanStringForIo(ref tag);
             CleanStringForIo(ref className);
