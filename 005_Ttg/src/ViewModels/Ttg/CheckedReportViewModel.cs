@@ -11,7 +11,6 @@ using Jalbebex.Ttg.BusinessLogicLayer;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
-using Jalbebex.Ttg.Desktop.Views.Dialogs;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Engine.IO;
 using Jalbebex.Ttg.Engine.UI;
@@ -177,7 +176,7 @@ namespace Jalbebex.Ttg.ViewModels {
         }
 
         private void FillFields(SubDocument document) {
-            var student = new StudentData(CurrentStudent, performance: null);
+            var student = new StudentData(CurrentStudent);
             var collection = new StudentDataCollection(student);
             var memberNames = student.GetDynamicMemberNames().ToList();
             foreach (Field field in document.Fields) {
