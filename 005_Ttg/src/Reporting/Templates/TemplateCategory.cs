@@ -94,7 +94,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             {
                 var checkedReport = new CheckedReportTemplate(template.Path);
                 checkedReport.Load();
-                new ChildWindow(new CheckedReportEditorViewModel(checkedReport), new Views.CheckedReportEditorView(), "Schließen").ShowModal();
+                var editor = new CheckedReportEditorViewModel(checkedReport);
+                new ChildWindow(editor, new Views.CheckedReportEditorView(), "Schließen", null, result => editor.Save()).ShowModal();
                 return;
             }
             var fileTemplate = new FileTemplate(template.Path);
