@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
@@ -127,6 +128,53 @@ namespace Jalbebex.Ttg.Tests
             finally
             {
                 Setting.Set("GrammarSchoolLimit", 2.0m);
+            }
+        }
+
+        [Fact]
+        public void Rounding_RoundsTheNumericGradesOfTheClassHalfUp()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var rounded = SchoolClass.CreateNew(true);
+                rounded.ClassName = "4r Runden";
+                rounded.ClassYear = 4;
+                rounded.Save();
+                var other = SchoolClass.CreateNew(true);
+                other.ClassName = "4s Runden";
+                other.ClassYear = 4;
+                other.Save();
+                var subject = CreateGradeSubject("Sachunterricht Runden");
+                Rating Rate(SchoolClass schoolClass, string grade)
+                {
+                    var student = Student.CreateNew(schoolClass, true);
+                    student.LastName = "Runde";
+                    student.FirstName = grade;
+                    student.Gender = "w";
+                    student.Birthday = new DateTime(2016, 2, 2);
+                    student.Save();
+                    var rating = Rating.CreateNew(student, subject, true);
+                    rating.Current = grade;
+                    rating.Save();
+                    return rating;
+                }
+                var half = Rate(rounded, "2,5");
+                var low = Rate(rounded, "1,4");
+                var tendency = Rate(rounded, "2-");
+                var untouched = Rate(other, "3,5");
+
+                ReportCardViewModel.RoundGrades(rounded);
+
+                Assert.Equal("3", DatabaseFixture.Reload(half).Current);
+                Assert.Equal("1", DatabaseFixture.Reload(low).Current);
+                Assert.Equal("2-", DatabaseFixture.Reload(tendency).Current);
+                Assert.Equal("3,5", DatabaseFixture.Reload(untouched).Current);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 

@@ -923,7 +923,7 @@ namespace Jalbebex.Ttg.ViewModels
 				foreach ( var rating in Rating.Repository.Where( r => r.Student == student ) )
 				{
 					var currentValue = rating.Current;
-					if ( !string.IsNullOrWhiteSpace( currentValue ) && decimal.TryParse( currentValue, out var value ) )
+					if ( !string.IsNullOrWhiteSpace( currentValue ) && decimal.TryParse( currentValue, System.Globalization.NumberStyles.AllowDecimalPoint, System.Globalization.CultureInfo.CurrentCulture, out var value ) )
 					{
 						value = Math.Round( value, MidpointRounding.AwayFromZero );
 						rating.Current = value.ToString( "F0" );
