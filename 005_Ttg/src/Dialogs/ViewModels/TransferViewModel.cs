@@ -79,6 +79,8 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             {
                 case TransferApplication.Tlh:
                     return new TeachersLittleHelperTransfer();
+                case TransferApplication.Classic:
+                    return new TeachersLittleHelperClassicTransfer();
                 case TransferApplication.Sibank:
                     return new SibankTransfer();
                 case TransferApplication.SibankXml:
