@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Xml.Serialization;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Engine.BusinessLogicLayer;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.ViewModels;
@@ -74,6 +76,39 @@ namespace Jalbebex.Ttg.Tests
             Assert.False(Registration.CheckOffline("123456", "ABCD-EFGH-IJKL", path, out license));
         }
 
+        // The report card and the references read their watermark flag when they load. The report card's text module
+        // panel listens to the text modules for the main window, which does not run here: its listeners are taken off.
+        private static bool LoadWatermarkFlag(IPersistent workspace)
+        {
+            try
+            {
+                workspace.Load();
+                return (bool)workspace.GetType().GetField("isRegistred", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(workspace);
+            }
+            finally
+            {
+                var panel = (workspace as ReportCardViewModel)?.TextModulePanel;
+                if (panel != null)
+                {
+                    RemoveListeners(typeof(ReadOnlyRepository<TextModule>).GetField("CollectionChanged", BindingFlags.NonPublic | BindingFlags.Instance), TextModule.Repository, panel);
+                    RemoveListeners(typeof(TextModule).GetField("MultiUpdateEnded", BindingFlags.NonPublic | BindingFlags.Static), null, panel);
+                }
+            }
+        }
+
+        private static void RemoveListeners(FieldInfo field, object source, object listener)
+        {
+            var handler = (Delegate)field.GetValue(source);
+            foreach (var entry in handler?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                if (entry.Target == listener)
+                {
+                    handler = Delegate.Remove(handler, entry);
+                }
+            }
+            field.SetValue(source, handler);
+        }
+
         [Fact]
         public void ModuleGates_RegistrationPage_AndStudentHash_FollowTheCurrentLicense()
         {
@@ -93,6 +128,8 @@ namespace Jalbebex.Ttg.Tests
                 var page = new OrderViewModel();
                 page.Load();
                 Assert.False(page.IsAnyModuleRegistred);
+                Assert.False(LoadWatermarkFlag(new ReportCardViewModel(null)));
+                Assert.False(LoadWatermarkFlag(new AllReferencesViewModel()));
 
                 Registration.SetCurrentLicense(new License { SchoolNumber = "123456", SchoolName = "Grundschule Am Hang", HasReportModule = true, IsSubscription = true, Timestamp = DateTime.Today.AddDays(1).Ticks });
                 Assert.Equal(Hash("123456MusterMaxm09.03.2014"), student.GetSha256());
@@ -103,6 +140,12 @@ namespace Jalbebex.Ttg.Tests
                 page.Load();
                 Assert.True(page.IsReportModuleRegistred && page.IsSubscription);
                 Assert.False(page.IsReferenceModuleRegistred || page.IsDocumentationModuleRegistred);
+                Assert.True(LoadWatermarkFlag(new ReportCardViewModel(null)));
+                Assert.False(LoadWatermarkFlag(new AllReferencesViewModel()));
+
+                Registration.SetCurrentLicense(new License { SchoolNumber = "123456", HasReferenceModule = true });
+                Assert.False(LoadWatermarkFlag(new ReportCardViewModel(null)));
+                Assert.True(LoadWatermarkFlag(new AllReferencesViewModel()));
 
                 // An expired subscription grants no module.
                 Registration.SetCurrentLicense(new License { SchoolNumber = "123456", HasReportModule = true, IsSubscription = true, Timestamp = DateTime.Today.AddDays(-1).Ticks });
@@ -114,7 +157,7 @@ namespace Jalbebex.Ttg.Tests
                 Registration.LicenseChanged -= changed;
             }
 
-            Assert.Equal(3, changes);
+            Assert.Equal(4, changes);
             Assert.Null(AppConfig.GetValue("License.SchoolNumber"));
             Assert.Equal(Hash("MusterMaxm09.03.2014"), student.GetSha256());
         }
