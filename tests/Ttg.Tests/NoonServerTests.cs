@@ -5,6 +5,9 @@ using System.Linq;
 using System.Security;
 using System.Text;
 using System.Threading.Tasks;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.Data;
+using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Noon.Engine.Core;
 using Jalbebex.Ttg.Noon.Engine.Encryption;
@@ -95,8 +98,18 @@ namespace Jalbebex.Ttg.Tests
             Assert.Equal("Herr Schäfer", accounts[Convert.ToBase64String(recipient.GetPublicBlob())]);
             Assert.True((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
 
-            // As the export does it: the file encrypted once, the session key wrapped for each recipient.
-            var export = Encoding.UTF8.GetBytes("PK Weitergabe: Schüler, Fächer, Noten " + new string('x', 5000));
+            // As the Teamwork export does it: the exchange file encrypted once, the session key wrapped for each recipient.
+            var textModule = TextModule.CreateNew(true);
+            textModule.Packet = "Teamwork";
+            textModule.Category = "Deutsch";
+            textModule.Text = "[Vorname] arbeitet im Team mit.";
+            textModule.Save();
+            byte[] export;
+            using (var stream = new MemoryStream())
+            {
+                NewDataExchange.Export(stream, new List<Student>(), new List<Subject>(), new List<Rating>(), new List<TextModule> { textModule }, new List<TemplateInfo>(), null, false, false, false, false, "Für Herrn Schäfer");
+                export = stream.ToArray();
+            }
             var sessionKey = Cipher.GenerateSessionKey();
             var path = Path.Combine(folder, "Teamwork.ttgexp");
             File.WriteAllBytes(path, Cipher.AesEncrypt(export, sessionKey));
@@ -116,7 +129,11 @@ namespace Jalbebex.Ttg.Tests
             Assert.Equal(sender.GetPublicBlob(), file[0]);
             var uploaded = DateTimeOffset.FromUnixTimeSeconds(int.Parse(Encoding.ASCII.GetString(file[2])));
             Assert.InRange(uploaded, DateTimeOffset.UtcNow.AddMinutes(-5), DateTimeOffset.UtcNow.AddMinutes(1));
-            Assert.Equal(export, Cipher.AesDecrypt(file[3], recipient.Decrypt(file[1])));
+            var received = Path.Combine(folder, "empfangen.ttgexp");
+            File.WriteAllBytes(received, Cipher.AesDecrypt(file[3], recipient.Decrypt(file[1])));
+            Assert.True(NewDataExchange.Import(received, out var students, out var subjects, out var ratings, out var textModules, out var templates, out string note, true));
+            Assert.Equal("Für Herrn Schäfer", note);
+            Assert.Equal("[Vorname] arbeitet im Team mit.", Assert.Single(textModules).Text);
 
             Assert.Equal(0, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
             Assert.Empty((await server.DownloadFirstFileAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob(), null)).Result);
