@@ -21,6 +21,7 @@ namespace Jalbebex.Ttg
         public static int Main(string[] args)
         {
             var application = new JalbebexApplication();
+            ErrorReport.Service = new Services.ErrorReportingService();
             var commandLine = args.Select(a => a.ToLowerInvariant()).ToArray();
 
             var viewModel = new MainWindowViewModel();

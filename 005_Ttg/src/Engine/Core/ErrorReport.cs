@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.Win32;
 using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.Services;
 
 namespace Jalbebex.Ttg.Engine.Core
 {
@@ -14,6 +15,11 @@ namespace Jalbebex.Ttg.Engine.Core
     /// </summary>
     public static class ErrorReport
     {
+        /// <summary>
+        /// Die Angaben zur Installation (Schule, Teamwork-Identität), die das Programm beim Start setzt.
+        /// </summary>
+        public static IErrorReportingService Service { get; set; }
+
         public static string GetFirstMachineId()
         {
             try
@@ -57,6 +63,11 @@ namespace Jalbebex.Ttg.Engine.Core
                     report.AppendLine("Version: " + EntryAssembly.Version);
                     report.AppendLine("System: " + Environment.OSVersion + ", .NET " + Environment.Version);
                     report.AppendLine("Computer: " + GetFirstMachineId());
+                    if (Service != null)
+                    {
+                        report.AppendLine("Schule: " + Service.GetSchoolNumber() + " " + Service.GetSchoolName());
+                        report.AppendLine("Teamwork: " + (Service.GetTeamworkIdentityPath() ?? "-"));
+                    }
                     report.AppendLine();
                     report.AppendLine(exception.ToString());
                     var folder = Path.Combine(Folder.DynamicData, "ErrorReports");

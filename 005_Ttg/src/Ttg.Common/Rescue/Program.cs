@@ -15,6 +15,7 @@ namespace Jalbebex.Rescue
         public static int Main(string[] args)
         {
             var application = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
+            Jalbebex.Ttg.Engine.Core.ErrorReport.Service = new Services.ErrorReportingService();
             bool isRestored = args.Contains("/m") ? Backup.RestoreManualBackup() : new RescueWindow().ShowDialog() == true;
             application.Shutdown();
             return (int)(isRestored ? LauncherExitCode.StartTtg : LauncherExitCode.StartLauncher);
