@@ -1287,7 +1287,7 @@ namespace Jalbebex.Ttg.ViewModels
             // Invoke standard mail client
             try
             {
-                System.Diagnostics.Process.Start(mailTo);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(mailTo) { UseShellExecute = true });
             }
             catch (System.ComponentModel.Win32Exception x)
             {

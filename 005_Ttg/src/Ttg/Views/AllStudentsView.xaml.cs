@@ -206,7 +206,7 @@ namespace Jalbebex.Ttg.Views
 
       try
       {
-        Process.Start("mailto:" + viewModel.CurrentStudent.Email);
+        Process.Start(new ProcessStartInfo("mailto:" + viewModel.CurrentStudent.Email) { UseShellExecute = true });
       }
       catch(Win32Exception ex)
       {

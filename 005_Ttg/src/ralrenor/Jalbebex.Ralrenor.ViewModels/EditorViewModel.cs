@@ -269,7 +269,7 @@ namespace Jalbebex.Ttg.ViewModels
                                 return false;
                             }
 
-                            Process.Start(path);
+                            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
                             return true;
                         }
                         catch (Win32Exception ex)

@@ -39,7 +39,7 @@ namespace Jalbebex.Ttg
             }
 
             try {
-                Process.Start("https://www.google.com/maps/" + query);
+                Process.Start(new ProcessStartInfo("https://www.google.com/maps/" + query) { UseShellExecute = true });
             }
             catch (Win32Exception exception) {
                 Dialog.ShowError("Der Browser konnte nicht gestartet werden", "Vergewissern Sie sich, dass auf dieserm Computer ein Browser installiert ist und dass dieser als Standardprogramm für Webseiten eingestellt ist.", exception);

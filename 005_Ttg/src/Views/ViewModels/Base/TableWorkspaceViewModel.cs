@@ -716,7 +716,7 @@ namespace Jalbebex.Ttg.ViewModels
 					{
 						try
 						{
-							Process.Start(fileDialog.FileName);
+							Process.Start(new ProcessStartInfo(fileDialog.FileName) { UseShellExecute = true });
 						}
 						catch(System.ComponentModel.Win32Exception)
 						{

@@ -1899,7 +1899,7 @@ namespace Jalbebex.Ttg.ViewModels
         {
             try
             {
-                Process.Start("http://updateinfo.example");
+                Process.Start(new ProcessStartInfo("http://updateinfo.example") { UseShellExecute = true });
             }
             catch (Win32Exception ex)
             {
