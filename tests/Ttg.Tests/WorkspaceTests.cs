@@ -4,6 +4,8 @@ using System.Linq;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
+using Jalbebex.Ttg.Extensions;
+using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.ViewModels;
 using Jalbebex.Ttg.Views;
 using Xunit;
@@ -176,6 +178,30 @@ namespace Jalbebex.Ttg.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void Promotion_WritesTheCurrentGradesIntoTheHistoryOfTheClassYearAndTerm()
+        {
+            var schoolClass = SchoolClass.CreateNew(true);
+            schoolClass.ClassName = "4v Versetzung";
+            schoolClass.ClassYear = 4;
+            schoolClass.Save();
+            var student = Student.CreateNew(schoolClass, true);
+            student.LastName = "Vogt";
+            student.FirstName = "Mia";
+            student.Gender = "w";
+            student.Birthday = new DateTime(2016, 7, 7);
+            student.Save();
+            var rating = Rating.CreateNew(student, CreateGradeSubject("Englisch Versetzung"), true);
+            rating.Current = "2";
+            rating.Save();
+            student.Ratings.Add(rating);
+
+            Promotion.CopyToHistory(student, false);
+
+            var saved = DatabaseFixture.Reload(rating);
+            Assert.Equal("2", saved.GetValue(4, schoolClass.GetClassTerm()));
         }
 
         [Fact]

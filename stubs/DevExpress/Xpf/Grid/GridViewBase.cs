@@ -20,6 +20,7 @@ namespace DevExpress.Xpf.Grid
 
         public void SelectAll()
         {
+            Grid?.SelectAll();
         }
 
         // Shows the filter criteria of the grid as text in a dialog; closing the dialog takes the text as the grid's filter.
