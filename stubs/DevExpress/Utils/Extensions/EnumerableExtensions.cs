@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Utils.Extensions.EnumerableExtensions (DevExpress.Data.v18.2): list helpers the program calls.
+// Stand-in for DevExpress.Utils.Extensions.EnumerableExtensions (DevExpress.Data.v18.2): the list search the program calls.
 using System;
 using System.Collections.Generic;
 
