@@ -4,6 +4,7 @@ using System.Linq;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
+using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Extensions;
 using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.ViewModels;
@@ -131,6 +132,46 @@ namespace Jalbebex.Ttg.Tests
             {
                 Setting.Set("GrammarSchoolLimit", 2.0m);
             }
+        }
+
+        [Fact]
+        public void TextModules_ShowThePacketOfTheActiveFilterAndFindByNumberTextOrUsage()
+        {
+            foreach (var (number, category, text, usage) in new[]
+            {
+                (1, "Deutsch", "liest fließend.", "Lesen"),
+                (2, "Mathematik", "rechnet sicher.", "Rechnen"),
+                (12, "Deutsch", "liest gern vor.", "Vorlesen")
+            })
+            {
+                var textModule = TextModule.CreateNew(true);
+                textModule.Packet = "Förderschule Suche";
+                textModule.Category = category;
+                textModule.Number = number;
+                textModule.Text = text;
+                textModule.Usage = usage;
+                textModule.Save();
+            }
+            Active.SetPacket("Förderschule Suche");
+
+            var viewModel = new TextModulesViewModel(null);
+            Assert.True(((IPersistent)viewModel).Load());
+            Assert.Equal(Wildcard.AllPackets, viewModel.Packets[0]);
+            Assert.Equal("Förderschule Suche", viewModel.CurrentPacket);
+
+            viewModel.CurrentCategory = Wildcard.AllCategories;
+            viewModel.CurrentGroup = Wildcard.AllGroups;
+            Assert.Equal(3, viewModel.FilteredTextModules.Count);
+
+            viewModel.SearchText = "liest";
+            Assert.Equal(new int?[] { 1, 12 }, viewModel.FilteredTextModules.Select(t => t.Number).OrderBy(n => n));
+            viewModel.SearchText = "Rechnen";
+            Assert.Equal(2, viewModel.FilteredTextModules.Single().Number);
+            viewModel.SearchText = "2";
+            Assert.Equal(new int?[] { 2, 12 }, viewModel.FilteredTextModules.Select(t => t.Number).OrderBy(n => n));
+
+            viewModel.CurrentCategory = "Mathematik";
+            Assert.Equal(2, viewModel.FilteredTextModules.Single().Number);
         }
 
         [Fact]
