@@ -85,48 +85,55 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
-        public void GradeOverviewRow_SavesEnteredGradesAndShowsTheTendencyWithinTheLimits()
+        public void GradeOverview_SavesEnteredGradesOnMovingOnAndShowsTheTendencyWithinTheLimits()
         {
             var schoolClass = SchoolClass.CreateNew(true);
             schoolClass.ClassName = "4g Notenübersicht";
             schoolClass.ClassYear = 4;
             schoolClass.Save();
-            var student = Student.CreateNew(schoolClass, true);
-            student.LastName = "Brandt";
-            student.FirstName = "Ole";
-            student.Gender = "m";
-            student.Birthday = new DateTime(2016, 5, 2);
-            student.Save();
             var german = CreateGradeSubject("Deutsch Übersicht");
             var maths = CreateGradeSubject("Mathematik Übersicht");
-            foreach (var subject in new[] { german, maths })
+            foreach (var firstName in new[] { "Ole", "Pia" })
             {
-                var rating = Rating.CreateNew(student, subject, true);
-                rating.Save();
-                student.Ratings.Add(rating);
+                var student = Student.CreateNew(schoolClass, true);
+                student.LastName = "Brandt";
+                student.FirstName = firstName;
+                student.Gender = firstName == "Ole" ? "m" : "w";
+                student.Birthday = new DateTime(2016, 5, 2);
+                student.Save();
+                foreach (var subject in new[] { german, maths })
+                {
+                    var rating = Rating.CreateNew(student, subject, true);
+                    rating.Save();
+                    student.Ratings.Add(rating);
+                }
             }
 
-            var row = new StudentGrades(student, true);
+            var viewModel = new StudentGradesViewModel();
+            Assert.True(((IPersistent)viewModel).Load());
+            viewModel.CurrentSchoolClass = schoolClass;
+            Assert.Equal(new[] { "Ole", "Pia" }, viewModel.StudentGrades.Select(r => r.FirstName).OrderBy(n => n));
+
+            var row = viewModel.StudentGrades.First(r => r.FirstName == "Ole");
+            viewModel.CurrentStudentGrades = row;
             row[german.Name] = "2";
             row[maths.Name] = "3";
             Assert.Equal("Realschule", row.Tendency);
-
             row[german.Name] = "";
             row[maths.Name] = "";
             Assert.Equal(string.Empty, row.Tendency);
-
             row[german.Name] = "2";
             row[maths.Name] = "1";
             Assert.Equal("Gymnasium", row.Tendency);
-            row.Save();
+            viewModel.CurrentStudentGrades = viewModel.StudentGrades.First(r => r != row);
 
-            var saved = DatabaseFixture.Reload(student.Ratings.First(r => r.Subject == maths));
+            var saved = DatabaseFixture.Reload(row.Student.Ratings.First(r => r.Subject == maths));
             Assert.Equal("1", saved.Current);
 
             Setting.Set("GrammarSchoolLimit", 1.0m);
             try
             {
-                Assert.Equal("Realschule", new StudentGrades(student, true).Tendency);
+                Assert.Equal("Realschule", new StudentGrades(row.Student, true).Tendency);
             }
             finally
             {
