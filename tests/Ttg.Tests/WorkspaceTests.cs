@@ -4,6 +4,9 @@ using System.Linq;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
 using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
 using Jalbebex.Ttg.Data;
+using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Extensions;
+using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.ViewModels;
 using Jalbebex.Ttg.Views;
 using Xunit;
@@ -82,53 +85,100 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
-        public void GradeOverviewRow_SavesEnteredGradesAndShowsTheTendencyWithinTheLimits()
+        public void GradeOverview_SavesEnteredGradesOnMovingOnAndShowsTheTendencyWithinTheLimits()
         {
             var schoolClass = SchoolClass.CreateNew(true);
             schoolClass.ClassName = "4g Notenübersicht";
             schoolClass.ClassYear = 4;
             schoolClass.Save();
-            var student = Student.CreateNew(schoolClass, true);
-            student.LastName = "Brandt";
-            student.FirstName = "Ole";
-            student.Gender = "m";
-            student.Birthday = new DateTime(2016, 5, 2);
-            student.Save();
             var german = CreateGradeSubject("Deutsch Übersicht");
             var maths = CreateGradeSubject("Mathematik Übersicht");
-            foreach (var subject in new[] { german, maths })
+            foreach (var firstName in new[] { "Ole", "Pia" })
             {
-                var rating = Rating.CreateNew(student, subject, true);
-                rating.Save();
-                student.Ratings.Add(rating);
+                var student = Student.CreateNew(schoolClass, true);
+                student.LastName = "Brandt";
+                student.FirstName = firstName;
+                student.Gender = firstName == "Ole" ? "m" : "w";
+                student.Birthday = new DateTime(2016, 5, 2);
+                student.Save();
+                foreach (var subject in new[] { german, maths })
+                {
+                    var rating = Rating.CreateNew(student, subject, true);
+                    rating.Save();
+                    student.Ratings.Add(rating);
+                }
             }
 
-            var row = new StudentGrades(student, true);
+            var viewModel = new StudentGradesViewModel();
+            Assert.True(((IPersistent)viewModel).Load());
+            viewModel.CurrentSchoolClass = schoolClass;
+            Assert.Equal(new[] { "Ole", "Pia" }, viewModel.StudentGrades.Select(r => r.FirstName).OrderBy(n => n));
+
+            var row = viewModel.StudentGrades.First(r => r.FirstName == "Ole");
+            viewModel.CurrentStudentGrades = row;
             row[german.Name] = "2";
             row[maths.Name] = "3";
             Assert.Equal("Realschule", row.Tendency);
-
             row[german.Name] = "";
             row[maths.Name] = "";
             Assert.Equal(string.Empty, row.Tendency);
-
             row[german.Name] = "2";
             row[maths.Name] = "1";
             Assert.Equal("Gymnasium", row.Tendency);
-            row.Save();
+            viewModel.CurrentStudentGrades = viewModel.StudentGrades.First(r => r != row);
 
-            var saved = DatabaseFixture.Reload(student.Ratings.First(r => r.Subject == maths));
+            var saved = DatabaseFixture.Reload(row.Student.Ratings.First(r => r.Subject == maths));
             Assert.Equal("1", saved.Current);
 
             Setting.Set("GrammarSchoolLimit", 1.0m);
             try
             {
-                Assert.Equal("Realschule", new StudentGrades(student, true).Tendency);
+                Assert.Equal("Realschule", new StudentGrades(row.Student, true).Tendency);
             }
             finally
             {
                 Setting.Set("GrammarSchoolLimit", 2.0m);
             }
+        }
+
+        [Fact]
+        public void TextModules_ShowThePacketOfTheActiveFilterAndFindByNumberTextOrUsage()
+        {
+            foreach (var (number, category, text, usage) in new[]
+            {
+                (1, "Deutsch", "liest fließend.", "Lesen"),
+                (2, "Mathematik", "rechnet sicher.", "Rechnen"),
+                (12, "Deutsch", "liest gern vor.", "Vorlesen")
+            })
+            {
+                var textModule = TextModule.CreateNew(true);
+                textModule.Packet = "Förderschule Suche";
+                textModule.Category = category;
+                textModule.Number = number;
+                textModule.Text = text;
+                textModule.Usage = usage;
+                textModule.Save();
+            }
+            Active.SetPacket("Förderschule Suche");
+
+            var viewModel = new TextModulesViewModel(null);
+            Assert.True(((IPersistent)viewModel).Load());
+            Assert.Equal(Wildcard.AllPackets, viewModel.Packets[0]);
+            Assert.Equal("Förderschule Suche", viewModel.CurrentPacket);
+
+            viewModel.CurrentCategory = Wildcard.AllCategories;
+            viewModel.CurrentGroup = Wildcard.AllGroups;
+            Assert.Equal(3, viewModel.FilteredTextModules.Count);
+
+            viewModel.SearchText = "liest";
+            Assert.Equal(new int?[] { 1, 12 }, viewModel.FilteredTextModules.Select(t => t.Number).OrderBy(n => n));
+            viewModel.SearchText = "Rechnen";
+            Assert.Equal(2, viewModel.FilteredTextModules.Single().Number);
+            viewModel.SearchText = "2";
+            Assert.Equal(new int?[] { 2, 12 }, viewModel.FilteredTextModules.Select(t => t.Number).OrderBy(n => n));
+
+            viewModel.CurrentCategory = "Mathematik";
+            Assert.Equal(2, viewModel.FilteredTextModules.Single().Number);
         }
 
         [Fact]
@@ -176,6 +226,30 @@ namespace Jalbebex.Ttg.Tests
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        [Fact]
+        public void Promotion_WritesTheCurrentGradesIntoTheHistoryOfTheClassYearAndTerm()
+        {
+            var schoolClass = SchoolClass.CreateNew(true);
+            schoolClass.ClassName = "4v Versetzung";
+            schoolClass.ClassYear = 4;
+            schoolClass.Save();
+            var student = Student.CreateNew(schoolClass, true);
+            student.LastName = "Vogt";
+            student.FirstName = "Mia";
+            student.Gender = "w";
+            student.Birthday = new DateTime(2016, 7, 7);
+            student.Save();
+            var rating = Rating.CreateNew(student, CreateGradeSubject("Englisch Versetzung"), true);
+            rating.Current = "2";
+            rating.Save();
+            student.Ratings.Add(rating);
+
+            Promotion.CopyToHistory(student, false);
+
+            var saved = DatabaseFixture.Reload(rating);
+            Assert.Equal("2", saved.GetValue(4, schoolClass.GetClassTerm()));
         }
 
         [Fact]
