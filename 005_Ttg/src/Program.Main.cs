@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Dialogs.Views;
 using Jalbebex.Ttg.Engine.Core;
@@ -23,6 +24,12 @@ namespace Jalbebex.Ttg
             var application = new JalbebexApplication();
             ErrorReport.Service = new Services.ErrorReportingService();
             var commandLine = args.Select(a => a.ToLowerInvariant()).ToArray();
+
+            if (!DataAccessManager.LoadDatabase())
+            {
+                Dialog.ShowError("Die Datenbank konnte nicht geöffnet werden", "Bitte vergewissern Sie sich, dass der Datenbankserver gestartet ist, und starten Sie TLH to Go anschließend erneut.");
+                return 0;
+            }
 
             var viewModel = new MainWindowViewModel();
             var window = new MainWindow {DataContext = viewModel};

@@ -250,7 +250,7 @@ namespace Jalbebex.Ttg.ViewModels
             var targetClass = SchoolClass.Repository.FirstOrDefault(c => String.Compare(c.ClassName, newClassName, StringComparison.OrdinalIgnoreCase) == 0);
             if (targetClass == null)
             {
-                targetClass = SchoolClass.CreateNew();
+                targetClass = SchoolClass.CreateNew(true);
                 targetClass.Teacher = sourceClass.Teacher;
                 targetClass.TeacherAbbreviation = sourceClass.TeacherAbbreviation;
                 targetClass.ClassName = newClassName;
@@ -391,7 +391,7 @@ namespace Jalbebex.Ttg.ViewModels
                 }
                 else
                 {
-                    targetClass = SchoolClass.CreateNew();
+                    targetClass = SchoolClass.CreateNew(true);
                     targetClass.ClassName = className;
                     targetClass.ClassYear = targetClassYear;
                     targetClass.Save();

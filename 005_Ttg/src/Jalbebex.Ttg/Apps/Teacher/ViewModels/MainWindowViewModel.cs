@@ -48,6 +48,7 @@ namespace Jalbebex.Ttg.ViewModels
         private ICommand shutdownCommand;
         private ICommand showColorDialogCommand;
         private ICommand startRemoteAssistantCommand;
+        private ICommand showSubjectAssignmentCommand;
         private ICommand showExportModuleCommand;
         private ICommand showImportModuleCommand;
         private ICommand showTeamworkImportModuleCommand;
@@ -122,6 +123,9 @@ namespace Jalbebex.Ttg.ViewModels
 
         [NotNull]
         public ICommand StartRemoteAssistantCommand => startRemoteAssistantCommand ?? (startRemoteAssistantCommand = new RelayCommand(StartRemoteAssistant));
+
+        [NotNull]
+        public ICommand ShowSubjectAssignmentCommand => showSubjectAssignmentCommand ?? (showSubjectAssignmentCommand = new RelayCommand(param => ShowSubjectAssignment()));
 
         [NotNull]
         public ICommand ShowExportModuleCommand => showExportModuleCommand ?? (showExportModuleCommand = new RelayCommand(ShowExportModule));
@@ -1445,6 +1449,23 @@ namespace Jalbebex.Ttg.ViewModels
             if (viewModel == null)
             {
                 viewModel = new CalendarViewModel();
+                viewModels.Add(viewModel);
+            }
+
+            await ShowWorkspaceAsync(viewModel);
+        }
+
+        private async void ShowSubjectAssignment()
+        {
+            if (ActiveWorkspaceViewModel is SubjectAssignmentViewModel)
+            {
+                return;
+            }
+
+            SubjectAssignmentViewModel viewModel = (SubjectAssignmentViewModel)viewModels.Where(w => w is SubjectAssignmentViewModel).FirstOrDefault();
+            if (viewModel == null)
+            {
+                viewModel = new SubjectAssignmentViewModel();
                 viewModels.Add(viewModel);
             }
 
