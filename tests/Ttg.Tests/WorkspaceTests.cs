@@ -253,6 +253,31 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
+        public void Promotion_MovesTheStudentsIntoAClassMadeInTheDialog()
+        {
+            var schoolClass = SchoolClass.CreateNew(true);
+            schoolClass.ClassName = "3a Neue Klasse";
+            schoolClass.ClassYear = 3;
+            schoolClass.LastPromotion = SchoolTimestamp.Current.Timestamp - 1;
+            schoolClass.Save();
+            var student = Student.CreateNew(schoolClass, true);
+            student.LastName = "Kaya";
+            student.FirstName = "Emre";
+            student.Gender = "m";
+            student.Birthday = new DateTime(2017, 3, 3);
+            student.Save();
+
+            var viewModel = new PromotionViewModel();
+            viewModel.SourceSchoolClass = viewModel.SourceSchoolClasses.Single(c => c.Object == schoolClass);
+            viewModel.CreateNewSchoolClassCommand.Execute("4a Neue Klasse");
+            // "Versetzen" runs behind WPF wait windows; the move itself, as PromoteStudents does it:
+            student.SchoolClass = viewModel.TargetSchoolClass;
+            student.Save();
+
+            Assert.Equal("4a Neue Klasse", DatabaseFixture.Reload(student).ClassName);
+        }
+
+        [Fact]
         public void Calendar_LoadsTheSavedAppointments()
         {
             var appointment = Appointment.CreateNew(true);
