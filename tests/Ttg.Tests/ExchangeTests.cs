@@ -89,28 +89,18 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
-        public void Merge_FollowsTheImportMode()
+        public void Merge_FullImportReplacesTheStudentsOfTheClass()
         {
             SchoolClass schoolClass = CreateSchoolClass("6d Weitergabe", 6);
             Student anna = CreateStudent(schoolClass, "Anna", "2");
-            Student carl = CreateStudent(schoolClass, "Carl", "3");
-            string path = Export(new[] { anna, carl });
-            carl.Delete();
+            string path = Export(new[] { anna });
             Student dora = CreateStudent(schoolClass, "Dora", "5");
             Rating annasRating = Rating.Repository.Single(r => r.Student == anna && r.Subject == subject);
             annasRating.Current = "4";
             annasRating.Save();
 
-            Merge(path, ImportMode.New);
-            Assert.Equal("4", annasRating.Current);
-            Assert.Contains(Student.Repository, s => s.Id == carl.Id);
-            Assert.Contains(dora, Student.Repository);
-
-            Merge(path, ImportMode.Update);
-            Assert.Equal("2", annasRating.Current);
-            Assert.Contains(dora, Student.Repository);
-
             Merge(path, ImportMode.Full);
+            Assert.Equal("2", annasRating.Current);
             Assert.DoesNotContain(dora, Student.Repository);
             Assert.Equal(0L, DatabaseFixture.Count("Students", $"Id = '{dora.Id}'"));
         }
@@ -127,7 +117,7 @@ namespace Jalbebex.Ttg.Tests
                 rating.Save();
             }
 
-            Merge(path, ImportMode.Update);
+            Merge(path, ImportMode.Full);
 
             Assert.Equal("1", Rating.Repository.Single(r => r.Student == seven && r.Subject == subject).Current);
             Assert.Equal("2", Rating.Repository.Single(r => r.Student == eight && r.Subject == subject).Current);

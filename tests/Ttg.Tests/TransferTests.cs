@@ -130,6 +130,9 @@ namespace Jalbebex.Ttg.Tests
             Assert.Equal(("Herr", "Jan"), (mia.PrimaryContactTitle, mia.PrimaryContactFirstName));
             Assert.Equal("Neu 2" + Environment.NewLine + "38100 Braunschweig", mia.PrimaryContactAddress);
             Assert.True(string.IsNullOrEmpty(mia.SecondaryContactLastName));
+
+            Save(schoolClasses.Distinct(), students);
+            Assert.Equal("Mia Sophie", DatabaseFixture.Reload(mia).FirstName);
         }
 
         [Theory]
@@ -182,6 +185,15 @@ namespace Jalbebex.Ttg.Tests
 
             Assert.Equal("Groß", table.Rows[0]["NACHNAME"]);
             Assert.Equal(new DateTime(2012, 12, 24), table.Rows[0]["GEBURT"]);
+        }
+
+        [Fact]
+        public void TextDatabase_RefusesAnEmptyFile()
+        {
+            string path = Path.Combine(folder, "leer.csv");
+            File.WriteAllText(path, string.Empty);
+
+            Assert.False(new TextDatabase().Load(path, out _));
         }
 
         private static void Map(DynamicTransferViewModel viewModel, string field, string column)

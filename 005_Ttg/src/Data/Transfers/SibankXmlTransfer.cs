@@ -172,7 +172,7 @@ namespace Jalbebex.Ttg.Data.Transfers
                     student.Birthday = birthDate;
                 }
 
-                student.Birthplace = schuelerElement.Element(ns + "geburtsort")?.Value;
+                student.Birthplace = schuelerElement.Element(ns + "geburtsort")?.Value ?? string.Empty;
 
                 switch (personElement.Element(ns + "geschlecht")?.Value)
                 {

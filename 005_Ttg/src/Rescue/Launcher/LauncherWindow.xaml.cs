@@ -21,6 +21,7 @@ namespace Jalbebex.Launcher
 
         private Dictionary<string, Action> groupButtons;
         private long lastMouseLeftButtonUp;
+        private static bool areStartOptionsTaken;
         private System.Drawing.Point position;
 
         public LauncherWindow()
@@ -36,6 +37,8 @@ namespace Jalbebex.Launcher
             Loaded += (s, a) =>
             {
                 MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+                if (areStartOptionsTaken) return;
+                areStartOptionsTaken = true;
                 if (Environment.GetCommandLineArgs().Any(c => c.ToLower() == "/sync"))
                 {
                     CommandLine = "/sync";

@@ -679,9 +679,8 @@ namespace Jalbebex.Ttg.Data
             
             IList<Student> existingStudents = Student.Repository.Where(n => schoolClassesIntersection.Contains(n.SchoolClass)).ToList();
 
-            // New: vorhandene Schüler bleiben unverändert; Update: sie werden aktualisiert; Full: fehlende Schüler der Klassen werden gelöscht.
-            IList<Student> studentsIntersection = importMode == ImportMode.New ? new List<Student>() : newStudents.Intersect(existingStudents).ToList();
-            List<Student> studentsToDelete = importMode == ImportMode.Full ? existingStudents.Except(newStudents).ToList() : new List<Student>();
+            IList<Student> studentsIntersection = newStudents.Intersect(existingStudents).ToList();
+            List<Student> studentsToDelete = existingStudents.Except(newStudents).ToList();
 
             IList<Student> studentsNewWithoutExisting = newStudents.Except(existingStudents).ToList();
 

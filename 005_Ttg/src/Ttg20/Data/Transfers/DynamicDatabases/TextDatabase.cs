@@ -73,7 +73,7 @@ namespace Jalbebex.Ttg.Data.Transfers.DynamicDatabases {
             return true;
         }
 
-        private string GetSeparator(IList<string> lines) {
+        private string GetSeparator(string[] lines) {
             var separators = new[] { '\t', ';', ',' };
             var defaultSeparator = '\0';
             var numberOfFields = 0;
