@@ -1,7 +1,9 @@
 // Stand-in for the Teamwork ("Noon") server: the commands the client (Jalbebex.Ttg.Noon.Engine.Core.NoonServer) sends and
 // the replies it parses. A reply is ASCII text; an error is status 500 with a German message and a line "Code: n", which
-// the client reads (-11 invalid registration key, -102 wrong admin password, -1001 account name taken; -100 school not
-// unlocked is this server's own). The licence command always answers "no licence".
+// the client reads (-10 no Teamwork licence, -11 invalid registration key, -102 wrong admin password, -1001 account name
+// taken; -100 school not unlocked is this server's own). A school holds a licence only when the process hosting these
+// commands grants it (GrantLicense, called by a test in-process); every school command of any other school is refused
+// with -10, as the real server refuses it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +40,7 @@ namespace Jalbebex.Ttg.Noon.Server {
     }
 
     public sealed class NoonCommands {
+        private const int NoLicense = -10;
         private const int InvalidRegistrationKey = -11;
         private const int SchoolNotUnlocked = -100;
         private const int BadAdminKey = -102;
@@ -48,11 +51,18 @@ namespace Jalbebex.Ttg.Noon.Server {
         private readonly SchoolStore store;
         private readonly Version minimumVersion;
         private readonly Version maximumVersion;
+        private readonly HashSet<string> licensedSchools = new HashSet<string>();
 
         public NoonCommands(SchoolStore store, Version minimumVersion, Version maximumVersion) {
             this.store = store;
             this.minimumVersion = minimumVersion;
             this.maximumVersion = maximumVersion;
+        }
+
+        /// <summary>Grants the school a Teamwork licence for as long as these commands live; kept in memory only.</summary>
+        public void GrantLicense(string schoolNumber) {
+            lock (store)
+                licensedSchools.Add(schoolNumber);
         }
 
         public NoonReply Execute(NoonRequest request) {
@@ -84,8 +94,9 @@ namespace Jalbebex.Ttg.Noon.Server {
                 case "GetMaximumAllowedVersion":
                     return NoonReply.Ok(maximumVersion.ToString());
                 case "HasLicense":
-                    // Valid licence, second flag: never, there is no licence.
-                    return NoonReply.Ok("False\nFalse");
+                    // Valid licence, second flag: the licence this process granted, if any.
+                    bool licensed = licensedSchools.Contains(request["SchoolNumber"] ?? string.Empty);
+                    return NoonReply.Ok(licensed + "\n" + licensed);
                 case "RegisterSchool":
                 case "UnregisterSchool":
                 case "ResetAdminPassword":
@@ -99,6 +110,8 @@ namespace Jalbebex.Ttg.Noon.Server {
             string registrationKey = request["RegistrationKey"];
             if (string.IsNullOrWhiteSpace(schoolNumber) || string.IsNullOrWhiteSpace(registrationKey))
                 return NoonReply.Error(InvalidRegistrationKey, "Der Registrierungscode ist ungültig.");
+            if (!licensedSchools.Contains(schoolNumber))
+                return NoonReply.Error(NoLicense, "Keine Teamwork-Lizenz vorhanden.");
 
             store.Schools.TryGetValue(schoolNumber, out School school);
             if (school != null && school.RegistrationKey != registrationKey)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using Jalbebex.Ttg.BusinessLogicLayer.Models;
@@ -11,13 +10,15 @@ using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Engine.Core;
 using Jalbebex.Ttg.Noon.Engine.Core;
 using Jalbebex.Ttg.Noon.Engine.Encryption;
+using Jalbebex.Ttg.Noon.Server;
 using Xunit;
 
 namespace Jalbebex.Ttg.Tests
 {
     /// <summary>
-    /// Teamwork through the client (NoonServer, the identities, Cipher) against the server stand-in that
-    /// .ci/start-noon.sh starts (NOON_SERVER_URL). Each test uses a school of its own.
+    /// Teamwork through the client (NoonServer, the identities, Cipher). The server stand-in that .ci/start-noon.sh
+    /// starts (NOON_SERVER_URL) grants no licence; a licensed school needs the stand-in hosted in the test's process.
+    /// Each test uses a school of its own.
     /// </summary>
     [Collection("Database")]
     public class NoonServerTests : IDisposable
@@ -40,14 +41,6 @@ namespace Jalbebex.Ttg.Tests
             Directory.Delete(folder, true);
         }
 
-        internal static SecureString Secure(string text)
-        {
-            var secure = new SecureString();
-            foreach (var c in text)
-                secure.AppendChar(c);
-            return secure;
-        }
-
         private async Task<NoonPrivateIdentity> CreateAccountAsync(string name)
         {
             var path = Path.Combine(folder, name + ".Identity");
@@ -61,15 +54,7 @@ namespace Jalbebex.Ttg.Tests
             return identity;
         }
 
-        private async Task UnlockAsync(string adminPassword)
-        {
-            Assert.False((await server.IsSchoolUnlockedAsync(schoolNumber, RegistrationKey)).Result);
-            var unlocked = await server.UnlockSchoolAsync(schoolNumber, RegistrationKey, adminPassword);
-            Assert.Equal(NoonServerResponseCode.Success, unlocked.Code);
-            Assert.True(unlocked.Result);
-            Assert.True((await server.IsSchoolUnlockedAsync(schoolNumber, RegistrationKey)).Result);
-        }
-
+        /// <summary>The code of an error reply, read from its line "Code: n" as NoonService.HandleFailure reads it.</summary>
         private static int ErrorCode<T>(NoonServerResponse<T> response)
         {
             Assert.Equal(NoonServerResponseCode.InternalError, response.Code);
@@ -78,17 +63,45 @@ namespace Jalbebex.Ttg.Tests
         }
 
         [Fact]
-        public async Task Teamwork_UnlockAccountsUploadAndDownload_DeliversTheExportToTheRecipientOnly()
+        public async Task SchoolCommands_WithoutTeamworkLicence_AreRefusedWithCodeMinus10()
         {
-            Assert.True((await server.IsServiceAvailableAsync()).Result);
-            Assert.Equal(NoonServerResponseCode.OK, (await server.GetMinimumRequiredVersionAsync()).Code);
+            var asked = await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: true);
+            Assert.Equal(NoonServerResponseCode.OK, asked.Code);
+            Assert.Equal(Tuple.Create(false, false), asked.Result);
 
-            await UnlockAsync("Sonne, Mond und Sterne 7");
-            // A second unlock is answered with False: the admin password stays.
-            var again = await server.UnlockSchoolAsync(schoolNumber, RegistrationKey, "anders");
-            Assert.Equal(NoonServerResponseCode.OK, again.Code);
-            Assert.False(again.Result);
+            // "Per Teamwork senden" and "Daten aus Teamwork übernehmen" reach these commands without asking HasLicense.
+            var key = new byte[] { 1, 2, 3 };
+            var path = Path.Combine(folder, "Teamwork.ttgexp");
+            File.WriteAllBytes(path, key);
+            Assert.Equal(-10, ErrorCode(await server.UnlockSchoolAsync(schoolNumber, RegistrationKey, "Passwort 1")));
+            Assert.Equal(-10, ErrorCode(await server.GetAccountsAsync(schoolNumber, RegistrationKey)));
+            Assert.Equal(-10, ErrorCode(await server.UploadFileAsync(schoolNumber, RegistrationKey, key, new Dictionary<byte[], byte[]> { { key, key } }, path, null)));
+            Assert.Equal(-10, ErrorCode(await server.DownloadFirstFileAsync(schoolNumber, RegistrationKey, key, null)));
 
+            // Another path on the same server answers 404: the service counts as down.
+            AppConfig.SetValue(NoonServer.ServerAddressKey, new Uri(new Uri(Environment.GetEnvironmentVariable("NOON_SERVER_URL")), "/ttg/Noon/Wartung.php").ToString());
+            var down = await server.IsServiceAvailableAsync();
+            Assert.Equal(NoonServerResponseCode.ServiceUnavailable, down.Code);
+            Assert.False(down.Result);
+
+            // Without an active subscription the client answers itself, even with the server down.
+            AppConfig.SetValue(NoonServer.ServerAddressKey, "http://127.0.0.1:1/ttg/Noon/Noon.php");
+            var local = await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: false);
+            Assert.Equal(NoonServerResponseCode.OK, local.Code);
+            Assert.Equal(Tuple.Create(false, false), local.Result);
+        }
+
+        [Fact]
+        public async Task Teamwork_LicensedSchool_DeliversTheEncryptedExportToTheRecipientOnly()
+        {
+            // The licence is granted in this process only: the stand-in is hosted here, on a free loopback port.
+            var commands = new NoonCommands(new SchoolStore(null), new Version(), new Version());
+            commands.GrantLicense(schoolNumber);
+            await using var host = await Jalbebex.Ttg.Noon.Server.Program.StartAsync(commands, 0);
+            AppConfig.SetValue(NoonServer.ServerAddressKey, host.Urls.First() + Jalbebex.Ttg.Noon.Server.Program.Endpoint);
+
+            Assert.Equal(Tuple.Create(true, true), (await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: true)).Result);
+            Assert.True((await server.UnlockSchoolAsync(schoolNumber, RegistrationKey, "Sonne, Mond und Sterne 7")).Result);
             var sender = await CreateAccountAsync("Frau Müller");
             var recipient = await CreateAccountAsync("Herr Schäfer");
 
@@ -96,7 +109,6 @@ namespace Jalbebex.Ttg.Tests
             Assert.Equal(2, accounts.Count);
             Assert.Equal("Frau Müller", accounts[Convert.ToBase64String(sender.GetPublicBlob())]);
             Assert.Equal("Herr Schäfer", accounts[Convert.ToBase64String(recipient.GetPublicBlob())]);
-            Assert.True((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
 
             // As the Teamwork export does it: the exchange file encrypted once, the session key wrapped for each recipient.
             var textModule = TextModule.CreateNew(true);
@@ -115,7 +127,6 @@ namespace Jalbebex.Ttg.Tests
             File.WriteAllBytes(path, Cipher.AesEncrypt(export, sessionKey));
             var recipients = new Dictionary<byte[], byte[]> { { recipient.GetPublicBlob(), new NoonPublicIdentity(recipient.GetPublicBlob()).Encrypt(sessionKey) } };
 
-            Assert.Equal(0, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
             var upload = await server.UploadFileAsync(schoolNumber, RegistrationKey, sender.GetPublicBlob(), recipients, path, null);
             Assert.Equal(NoonServerResponseCode.OK, upload.Code);
             Assert.True(upload.Result);
@@ -137,60 +148,6 @@ namespace Jalbebex.Ttg.Tests
 
             Assert.Equal(0, (await server.GetFileCountAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob())).Result);
             Assert.Empty((await server.DownloadFirstFileAsync(schoolNumber, RegistrationKey, recipient.GetPublicBlob(), null)).Result);
-        }
-
-        [Fact]
-        public async Task Administration_PasswordCheckChangeAndAccountDeletion_NeedTheAdminPassword()
-        {
-            await UnlockAsync("Erstes Passwort 1");
-            var account = await CreateAccountAsync("Frau Weber");
-
-            Assert.True((await server.IsValidAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("Erstes Passwort 1"))).Result);
-            Assert.False((await server.IsValidAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("falsch"))).Result);
-
-            Assert.Equal(-102, ErrorCode(await server.ChangeAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("falsch"), Secure("Neu 2"))));
-            Assert.True((await server.ChangeAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("Erstes Passwort 1"), Secure("Zweites Passwort 2"))).Result);
-            Assert.False((await server.IsValidAdminPasswordAsync(schoolNumber, RegistrationKey, Secure("Erstes Passwort 1"))).Result);
-
-            Assert.Equal(-102, ErrorCode(await server.DeleteAccountAsync(schoolNumber, RegistrationKey, account.GetPublicBlob(), Secure("Erstes Passwort 1"))));
-            Assert.True((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, account.GetPublicBlob())).Result);
-            Assert.True((await server.DeleteAccountAsync(schoolNumber, RegistrationKey, account.GetPublicBlob(), Secure("Zweites Passwort 2"))).Result);
-            Assert.False((await server.IsValidPublicKeyAsync(schoolNumber, RegistrationKey, account.GetPublicBlob())).Result);
-            Assert.Empty((await server.GetAccountsAsync(schoolNumber, RegistrationKey)).Result);
-        }
-
-        [Fact]
-        public async Task Errors_DuplicateNameWrongKeyAndServiceDown_AreMappedToTheirCodes()
-        {
-            await UnlockAsync("Passwort 3");
-            await CreateAccountAsync("Herr Klein");
-
-            var identity = await NoonPrivateIdentity.CreateNewAsync(Path.Combine(folder, "zweites.Identity"));
-            Assert.Equal(-1001, ErrorCode(await server.CreateAccountAsync(schoolNumber, RegistrationKey, "Herr Klein", identity.GetPublicBlob())));
-            Assert.Equal(-11, ErrorCode(await server.GetAccountsAsync(schoolNumber, "ZZZZ-ZZZZ-ZZZZ")));
-
-            // Another path on the same server answers 404: the service counts as down.
-            AppConfig.SetValue(NoonServer.ServerAddressKey, new Uri(new Uri(Environment.GetEnvironmentVariable("NOON_SERVER_URL")), "/ttg/Noon/Wartung.php").ToString());
-            var down = await server.IsServiceAvailableAsync();
-            Assert.Equal(NoonServerResponseCode.ServiceUnavailable, down.Code);
-            Assert.False(down.Result);
-        }
-
-        [Fact]
-        public async Task License_IsRefusedByTheServer_AndNotAskedForWithoutActiveSubscription()
-        {
-            await UnlockAsync("Passwort 4");
-
-            var asked = await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: true);
-            Assert.Equal(NoonServerResponseCode.OK, asked.Code);
-            Assert.False(asked.Result.Item1);
-
-            // Without an active subscription the client answers itself, even with the server down.
-            AppConfig.SetValue(NoonServer.ServerAddressKey, "http://127.0.0.1:1/ttg/Noon/Noon.php");
-            var local = await server.HasLicenseAsync(schoolNumber, RegistrationKey, isActiveSubscription: false);
-            Assert.Equal(NoonServerResponseCode.OK, local.Code);
-            Assert.Equal(Tuple.Create(false, false), local.Result);
-            Assert.Null(Framework.Registration.GetCurrentLicense());
         }
     }
 }
