@@ -3,12 +3,19 @@ using System.IO;
 using System.Linq;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
+using Jalbebex.Ttg.BusinessLogicLayer;
+using Jalbebex.Ttg.BusinessLogicLayer.Models;
+using Jalbebex.Ttg.BusinessLogicLayer.VirtualModels;
+using Jalbebex.Ttg.Dialogs.ViewModels;
 using Jalbebex.Ttg.Engine.Core;
+using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Framework;
 using Jalbebex.Ttg.Reporting;
 using Xunit;
 
 namespace Jalbebex.Ttg.Tests
 {
+    [Collection("Database")]
     public class ReportTests
     {
         private static string Shipped(string folder, string name)
@@ -96,6 +103,84 @@ namespace Jalbebex.Ttg.Tests
             var rows = Texts(template.UnderlyingReport).Where(t => t == "Sommer, Lena").ToList();
             Assert.Single(pages);
             Assert.Equal(2, rows.Count);
+        }
+
+        // A template as the template manager's "Neu" saves it: one text per cell of the creation view model.
+        private static string SaveTemplate(string path, System.Collections.Generic.IEnumerable<object> cells)
+        {
+            var band = new DetailBand();
+            foreach (var cell in cells)
+                band.Controls.Add(new XRLabel { Text = cell.ToString(), TopF = band.Controls.Count * 25f });
+            band.HeightF = band.Controls.Count * 25f;
+            var report = new XtraReport();
+            report.Bands.Add(band);
+            report.SaveLayout(path);
+            return path;
+        }
+
+        // StudentDataCollection's display names over rows that hold the fields StudentData fills, on the class's model
+        // (StudentData and a student's own fields need WPF and System.Drawing's Bitmap, which do not run here).
+        private sealed class StudentRows : DynamicModelCollection<DynamicModel>
+        {
+            public StudentRows(DynamicModel row) : base(new[] { row }) { }
+
+            protected override string GetPropertyNameAlias(string propertyName)
+            {
+                return new StudentDataCollection(new StudentData[0]).GetTranslatedFieldName(propertyName);
+            }
+        }
+
+        [Fact]
+        public void ReportCardsFromNewTemplatesCarryEachStudentsOwnGradesAndJudgement()
+        {
+            var schoolClass = SchoolClass.CreateNew(true);
+            schoolClass.ClassName = "4b";
+            schoolClass.ClassYear = 4;
+            var subjects = new[] { "Deutsch", "Mathematik", "Bemerkungen" }.Select((title, i) =>
+            {
+                var subject = Subject.CreateNew(true);
+                subject.Title = title;
+                subject.IsGrade = i < 2;
+                subject.IsVisible4 = true;
+                subject.Save();
+                return subject;
+            }).ToArray();
+            var values = new[] { new[] { "1", "2", "liest gern." }, new[] { "3", "4", "rechnet sicher." }, new[] { "5", "6", "malt bunt." } };
+            var gradesBlock = SaveTemplate(Path.Combine(Folder.DynamicReportGradesBlockTemplates, "Notenblock 4b.repx"), new GradesBlockCreationViewModel().Cells);
+            var mainPart = SaveTemplate(Path.Combine(Folder.DynamicReportTemplates, "Zeugnis 4b.repx"),
+                new DetailCreationViewModel().Cells.Append<object>("Versäumte Unterrichtstage im [Halbjahr Text]: [Versäumniszeit!F0]"));
+
+            var merged = new XtraReport();
+            var texts = values.Select(value =>
+            {
+                var row = new DynamicModel(schoolClass) { ["Absence"] = "3" };
+                for (var i = 0; i < subjects.Length; i++)
+                    row[subjects[i].Name] = value[i];
+                var report = new XpressReport { GradesBlockTemplate = new FileTemplate(gradesBlock), DetailTemplate = new FileTemplate(mainPart), DataSource = new StudentRows(row) };
+                report.Create();
+                merged.Pages.AddRange(report.GetPages());
+                return Texts(report.underlyingReport);
+            }).ToArray();
+
+            Assert.Equal(3, merged.Pages.Count);
+            for (var i = 0; i < values.Length; i++)
+            {
+                Assert.All(values[i], value => Assert.Contains(value, texts[i]));
+                Assert.Empty(texts[i].Intersect(values.Where((v, j) => j != i).SelectMany(v => v)));
+                Assert.Contains(texts[i], t => t.StartsWith("Versäumte Unterrichtstage im ") && t.EndsWith("Halbjahr: 3"));
+            }
+        }
+
+        [Fact]
+        public void ShippedCheckedReportKeepsItsCheckMarkCountsAndTheChosenVariantWhenSaved()
+        {
+            var path = Path.Combine(Folder.DynamicCheckedReportTemplates, "Standard Ankreuzzeugnis.repx");
+            File.Copy(Shipped("CheckedReports", "Standard Ankreuzzeugnis"), path, true);
+
+            CheckedReportMode.SetVariant(path, CheckedReportMode.SentenceVariant);
+
+            Assert.Equal(CheckedReportMode.SentenceVariant, CheckedReportMode.GetVariant(path));
+            Assert.Contains("Tag=\"4\"", File.ReadAllText(path));
         }
 
         [Fact]

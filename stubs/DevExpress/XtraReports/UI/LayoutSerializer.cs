@@ -80,8 +80,13 @@ namespace DevExpress.XtraReports.UI
             foreach (var property in Properties(type))
             {
                 var value = property.GetValue(item);
-                if (value != null)
-                    element.SetAttributeValue(property.Name, ToText(value));
+                var isTag = property.PropertyType == typeof(object);
+                if (value == null || isTag && (value.GetType().Assembly != typeof(object).Assembly || Converter(value.GetType()) == null))
+                    continue;
+                element.SetAttributeValue(property.Name, ToText(value));
+                // A tag that is not text names its type beside it (TagType="System.Int32"), so that it is read back as that type.
+                if (isTag && !(value is string))
+                    element.SetAttributeValue(property.Name + "Type", value.GetType().FullName);
             }
             return element;
         }
@@ -91,18 +96,20 @@ namespace DevExpress.XtraReports.UI
             foreach (var property in Properties(item.GetType()))
             {
                 var attribute = element.Attribute(property.Name);
+                // A tag without a type is text, as in the shipped templates (Tag="4").
+                var type = property.PropertyType == typeof(object) ? Type.GetType((string)element.Attribute(property.Name + "Type") ?? "System.String", true) : property.PropertyType;
                 if (attribute != null)
-                    property.SetValue(item, FromText(attribute.Value, property.PropertyType));
+                    property.SetValue(item, FromText(attribute.Value, type));
             }
         }
 
-        // Public properties that can be written, less the int twins of the float sizes and the object-typed ones.
+        // Public properties that can be written, less the int twins of the float sizes; of the object-typed ones only the tag.
         private static PropertyInfo[] Properties(Type type)
         {
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.CanRead && p.CanWrite && p.GetSetMethod() != null && p.GetIndexParameters().Length == 0)
-                .Where(p => p.PropertyType != typeof(object) && type.GetProperty(p.Name + "F") == null)
-                .Where(p => p.PropertyType == typeof(PaddingInfo) || Converter(p.PropertyType) != null)
+                .Where(p => type.GetProperty(p.Name + "F") == null)
+                .Where(p => p.PropertyType == typeof(PaddingInfo) || p.Name == "Tag" || Converter(p.PropertyType) != null)
                 .ToArray();
         }
 

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
 using System.Linq;
+using DevExpress.Data;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.Native;
 using DevExpress.XtraReports.Parameters;
@@ -122,12 +123,21 @@ namespace DevExpress.XtraReports.UI
             value = null;
             if (CurrentRow == null || string.IsNullOrEmpty(name))
                 return false;
+            // "Field!Format" gives the value formatted with the .NET format string after the "!".
+            var bang = name.IndexOf('!');
+            var format = bang < 0 ? null : name.Substring(bang + 1);
+            name = bang < 0 ? name : name.Substring(0, bang);
             var typedList = DataSource as ITypedList;
             var properties = typedList != null ? typedList.GetItemProperties(null) : TypeDescriptor.GetProperties(CurrentRow);
-            var property = properties.Find(name, true);
+            // A field is found by its name, else by the display name the data source gives it.
+            var displayNames = DataSource as IDisplayNameProvider;
+            var property = properties.Find(name, true) ?? properties.Cast<PropertyDescriptor>().FirstOrDefault(p => displayNames != null
+                && string.Equals(displayNames.GetFieldDisplayName(new[] { p.Name }), name, StringComparison.OrdinalIgnoreCase));
             if (property == null)
                 return false;
             value = property.GetValue(CurrentRow);
+            if (format != null && value is IFormattable)
+                value = ((IFormattable)value).ToString(format, null);
             return true;
         }
 
