@@ -16,5 +16,7 @@ namespace DevExpress.Xpf.Editors
         }
 
         public string DisplayMember { get; set; }
+
+        public string ValueMember { get; set; }
     }
 }
