@@ -1,6 +1,6 @@
 // Stands in for Windows DPAPI (System.Security.Cryptography.ProtectedData), which only runs on Windows.
-// Referenced by the test projects (or a program on Linux) in place of the package's runtime asset: the data is sealed with AES-GCM under a
-// key that lives as long as the process, the optional entropy is bound in as associated data.
+// Referenced by the test projects (or a program on Linux) in place of the package's runtime asset: the data is sealed
+// with AES-GCM under a key that lives as long as the process, the optional entropy is bound in as associated data.
 namespace System.Security.Cryptography
 {
     public enum DataProtectionScope
