@@ -81,17 +81,18 @@ namespace System.Windows.Interactivity
     internal TriggerActionCollection(DependencyObject owner) : base(owner) { }
   }
 
-  public abstract class Behavior : DependencyObject, IAttachedObject
+  /// <summary>What behaviours, triggers and actions share: the object they are attached to.</summary>
+  public abstract class AttachedObject : DependencyObject, IAttachedObject
   {
     public DependencyObject AssociatedObject { get; private set; }
 
-    public void Attach(DependencyObject dependencyObject)
+    public virtual void Attach(DependencyObject dependencyObject)
     {
       AssociatedObject = dependencyObject;
       OnAttached();
     }
 
-    public void Detach()
+    public virtual void Detach()
     {
       OnDetaching();
       AssociatedObject = null;
@@ -100,6 +101,10 @@ namespace System.Windows.Interactivity
     protected virtual void OnAttached() { }
 
     protected virtual void OnDetaching() { }
+  }
+
+  public abstract class Behavior : AttachedObject
+  {
   }
 
   public abstract class Behavior<T> : Behavior where T : DependencyObject
@@ -107,29 +112,11 @@ namespace System.Windows.Interactivity
     protected new T AssociatedObject => base.AssociatedObject as T;
   }
 
-  public abstract class TriggerAction : DependencyObject, IAttachedObject
+  public abstract class TriggerAction : AttachedObject
   {
-    public DependencyObject AssociatedObject { get; private set; }
-
-    public void Attach(DependencyObject dependencyObject)
-    {
-      AssociatedObject = dependencyObject;
-      OnAttached();
-    }
-
-    public void Detach()
-    {
-      OnDetaching();
-      AssociatedObject = null;
-    }
-
     internal void CallInvoke(object parameter) => Invoke(parameter);
 
     protected abstract void Invoke(object parameter);
-
-    protected virtual void OnAttached() { }
-
-    protected virtual void OnDetaching() { }
   }
 
   public abstract class TriggerAction<T> : TriggerAction where T : DependencyObject
@@ -157,31 +144,27 @@ namespace System.Windows.Interactivity
     }
   }
 
-  public abstract class TriggerBase : DependencyObject, IAttachedObject
+  public abstract class TriggerBase : AttachedObject
   {
     protected TriggerBase()
     {
       Actions = new TriggerActionCollection(null);
     }
 
-    public DependencyObject AssociatedObject { get; private set; }
-
     public TriggerActionCollection Actions { get; }
 
-    public void Attach(DependencyObject dependencyObject)
+    public override void Attach(DependencyObject dependencyObject)
     {
-      AssociatedObject = dependencyObject;
       foreach (var action in Actions)
         action.Attach(dependencyObject);
-      OnAttached();
+      base.Attach(dependencyObject);
     }
 
-    public void Detach()
+    public override void Detach()
     {
-      OnDetaching();
+      base.Detach();
       foreach (var action in Actions)
         action.Detach();
-      AssociatedObject = null;
     }
 
     protected void InvokeActions(object parameter)
@@ -189,10 +172,6 @@ namespace System.Windows.Interactivity
       foreach (var action in Actions)
         action.CallInvoke(parameter);
     }
-
-    protected virtual void OnAttached() { }
-
-    protected virtual void OnDetaching() { }
   }
 
   /// <summary>Invokes its actions when the associated object raises the named event.</summary>
