@@ -26,6 +26,9 @@ namespace Jalbebex.Deployment.Installer.Framework
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (!Equals(value, true))
+                return Binding.DoNothing;
+
             if (parameter == null)
                 return DependencyProperty.UnsetValue;
 
