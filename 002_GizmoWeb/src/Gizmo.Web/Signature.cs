@@ -59,7 +59,8 @@ namespace Jalbebex.Gizmo.Web
             if (requestMessage.Content != null)
             {
                 var content = await requestMessage.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                contentMd5 = string.Join(string.Empty, Md5.Generate(content).Select(b => b.ToString("X2")));
+                if (content.Length > 0)
+                    contentMd5 = string.Join(string.Empty, Md5.Generate(content).Select(b => b.ToString("X2")));
             }
 
             var toSign = string.Concat(
