@@ -78,6 +78,14 @@ namespace DevExpress.Xpf.DataAccess.QueryBuilder {
                     this.AddConnectors(joinList[e.NewIndex]);
                     joins[joinList].Add(joinList[e.NewIndex]);
                     break;
+                case ListChangedType.ItemDeleted:
+                    ICollection<Join> tracked = joins[joinList];
+                    foreach(Join removed in tracked.Where(x => !joinList.Any(y => ReferenceEquals(y, x))).ToArray()) {
+                        foreach(QueryBuilderColumnsConnector removedConnector in this.Connectors.Where(x => Join.EqualityComparer.Equals(x.Join, removed)).ToArray())
+                            this.Connectors.Remove(removedConnector);
+                        tracked.Remove(removed);
+                    }
+                    break;
                 case ListChangedType.Reset:
                     ICollection<Join> jlst = joins[joinList];
                     foreach(QueryBuilderColumnsConnector connector in this.Connectors.ToArray()) {
