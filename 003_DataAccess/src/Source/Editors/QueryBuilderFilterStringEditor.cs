@@ -64,6 +64,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
         void OnObjectTypeChanged() {
             PropertyList.Clear();
             SetValue(HiddenPropertiesPropertyKey, new List<string>());
+            if (ObjectType != null)
             foreach (var p in ObjectType.GetProperties()) {
                 var attribute =
                     (BrowsableAttribute) Attribute.GetCustomAttribute(p, typeof(BrowsableAttribute));
@@ -73,6 +74,9 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
                 }
                 PropertyList.Add(new BoundPropertyData(p.Name, p.PropertyType));
             }
+            if (AdditionalProperties != null)
+                foreach (var p in AdditionalProperties)
+                    PropertyList.Add(new BoundPropertyData(p.Name, p.Type));
             ValidateAndSet();
         }
 
