@@ -31,7 +31,7 @@ namespace DevExpress.Xpf.DataAccess.Native {
             if(excelOptionsCustomizationService != null)
                 excelOptionsCustomizationService.Customize(beforeFillEventArgs);
             Func<CancellationToken, FieldInfo[]> getExcelSchema = (token) => excelSchemaProvider.GetSchema(
-                beforeFillEventArgs.FileName, null, ExcelDocumentFormat.Csv, beforeFillEventArgs.SourceOptions, token);
+                beforeFillEventArgs.FileName, beforeFillEventArgs.Stream, beforeFillEventArgs.DocumentFormat, beforeFillEventArgs.SourceOptions, token);
             FieldInfo[] excelResult = ExcelSchemaLoaderAsync.GetSchema(getExcelSchema, waitFormActivator, exceptionHandler);
             if(excelResult == null)
                 return;
