@@ -81,6 +81,7 @@ namespace DevExpress.Xpf.DataAccess.Native.Editors {
         }
 
         void OnTablesChanged() {
+            if(Tables == null) return;
             LeftTableMenuItems =
                 ConditionControlHelper.GetContextMenuItems(Tables.Keys.ToDictionary(x => x, x => x), x => LeftTable = x);
                 RightTableMenuItems =
