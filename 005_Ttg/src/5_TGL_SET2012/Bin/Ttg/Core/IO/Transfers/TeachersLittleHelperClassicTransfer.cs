@@ -262,7 +262,7 @@ namespace Jalbebex.Ttg.Data.Transfers
                         #endregion
 
                         students.Add(student);
-                        if (schoolClass.IsNew)
+                        if (schoolClass.IsNew && !schoolClasses.Contains(schoolClass))
                         {
                             schoolClasses.Add(schoolClass);
                         }
