@@ -103,6 +103,9 @@ namespace Jalbebex.Ttg.Views
 
 			if (data != null)
 			{
+				var targetData = GetDataFromListBox(targetListBox, e.GetPosition(targetListBox));
+				var ownIndex = ((IList)targetListBox.ItemsSource).IndexOf(data);
+
 				if (e.AllowedEffects == DragDropEffects.Move)
 				{
 					((IList)dragSource.ItemsSource).Remove(data);
@@ -112,11 +115,9 @@ namespace Jalbebex.Ttg.Views
 					data = new TemplateInfo(((TemplateInfo)data).Path);
 				}
 
-				var targetData = GetDataFromListBox(targetListBox, e.GetPosition(targetListBox));
-
 				if (targetData != null)
 				{
-					var targetIndex = ((IList)targetListBox.ItemsSource).IndexOf(targetData);
+					var targetIndex = targetData == data ? ownIndex : ((IList)targetListBox.ItemsSource).IndexOf(targetData);
 					((IList)targetListBox.ItemsSource).Insert(targetIndex, data);
 				}
 				else
