@@ -117,7 +117,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
         [Persistent]
         public bool? IsCoreSubject
         {
-            get { return false; }
+            get { return isCoreSubject; }
             set { if(isCoreSubject != value) { isCoreSubject = value; OnPropertyChanged(nameof(IsCoreSubject)); } }
         }
 
