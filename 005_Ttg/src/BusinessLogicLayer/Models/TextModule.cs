@@ -404,10 +404,8 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 
         public override int GetHashCode()
         {
-            unchecked
-            {
-                return (13 * 7 + (Packet ?? string.Empty).GetHashCode()) * 7 + (Text ?? string.Empty).GetHashCode();
-            }
+            // Equal modules may share only the Id or only the content, so no field is common to all equal pairs.
+            return 0;
         }
 
         #endregion
