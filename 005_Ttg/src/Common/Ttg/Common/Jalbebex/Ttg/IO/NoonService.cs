@@ -124,26 +124,23 @@ namespace Jalbebex.Ttg.Framework
 				try
 				{
 					MainWindow.BeginProgress("Das Konto wird erstellt...");
-					var identity = await Task.Run(()=>
+					string accountName = viewModel.AccountName;
+					var innerIdentity = await Task.Run(() => NoonPrivateIdentity.CreateNewAsync(identityPath));
+					var createAccountResponse = await Task.Run(() => noonServer.CreateAccountAsync(schoolNumber, registrationKey, accountName, innerIdentity.GetPublicBlob()));
+					if (createAccountResponse.Code != NoonServerResponseCode.Success)
 					{
-						var innerIdentity = NoonPrivateIdentity.CreateNewAsync(identityPath).Result;
-						var createAccountResponse = noonServer.CreateAccountAsync(schoolNumber, registrationKey, viewModel.AccountName, innerIdentity.GetPublicBlob()).Result;
-						if (createAccountResponse.Code != NoonServerResponseCode.Success)
+						// Make sure not to create orphaned identity files when they cannot be registered in Teamwork
+						System.IO.File.Delete(identityPath);
+						innerIdentity = null;
+						HandleFailure(createAccountResponse);
+						// Auto-handle error -1001 which indicates an existing account by pretending that the identity was loaded, not created
+						if (createAccountResponse.Code == NoonServerResponseCode.InternalError && createAccountResponse.Exception.ToString().Contains("Code: -1001"))
 						{
-							// Make sure not to create orphaned identity files when they cannot be registered in Teamwork
-							System.IO.File.Delete(identityPath);
-							innerIdentity = null;
-							HandleFailure(createAccountResponse);
-							// Auto-handle error -1001 which indicates an existing account by pretending that the identity was loaded, not created
-							if (createAccountResponse.Code == NoonServerResponseCode.InternalError && createAccountResponse.Exception.ToString().Contains("Code: -1001"))
-							{
-								MainWindow.EndProgress();
-								innerIdentity = LoadOrCreateAccountAsync(schoolNumber, registrationKey).Result;
-							}
+							MainWindow.EndProgress();
+							innerIdentity = await LoadOrCreateAccountAsync(schoolNumber, registrationKey);
 						}
-						return innerIdentity;
-					});
-					return identity;
+					}
+					return innerIdentity;
 				}
 				finally
 				{
