@@ -61,7 +61,7 @@ namespace Jalbebex.Ttg.Data.Transfers
 
                         if (schemaTable != null && schemaTable.Rows.Count > 0)
                         {
-                            var tableName = schemaTable.Rows[0]["TABLE_NAME"].ToString();
+                            var tableName = (schemaTable.Select("TABLE_NAME LIKE '%$' OR TABLE_NAME LIKE '%$'''").FirstOrDefault() ?? schemaTable.Rows[0])["TABLE_NAME"].ToString();
 
                             using (var dataAdapter = new OleDbDataAdapter(string.Format("SELECT * FROM [{0}]", tableName), connection))
                             {
@@ -196,7 +196,7 @@ namespace Jalbebex.Ttg.Data.Transfers
 
                         students.Add(student);
 
-                        if (schoolClass.IsNew)
+                        if (schoolClass.IsNew && !schoolClasses.Contains(schoolClass))
                         {
                             schoolClasses.Add(schoolClass);
                         }
