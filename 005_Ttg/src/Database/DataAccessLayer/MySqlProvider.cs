@@ -156,7 +156,8 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
 
         public override void AddField(string tableName, string fieldName, string fieldType, object defaultValue)
         {
-            var addCommand = string.Format("ALTER TABLE `{0}` ADD `{1}` {2} NOT NULL", tableName, fieldName, fieldType);
+            var addCommand = string.Format("ALTER TABLE `{0}` ADD `{1}` {2}", tableName, fieldName, fieldType);
+            var modifyCommand = string.Format("ALTER TABLE `{0}` MODIFY `{1}` {2} NOT NULL", tableName, fieldName, fieldType);
             var updateCommand = string.Format("UPDATE `{0}` SET `{1}` = @DefaultValue WHERE `{1}` IS NULL", tableName, fieldName);
             var connect = false;
 
@@ -176,6 +177,11 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
                 using (var command = (MySqlCommand)CreateCommand(updateCommand))
                 {
                     command.Parameters.AddWithValue("@DefaultValue", defaultValue);
+                    command.ExecuteNonQuery();
+                }
+
+                using (var command = (MySqlCommand)CreateCommand(modifyCommand))
+                {
                     command.ExecuteNonQuery();
                 }
             }
@@ -348,7 +354,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
                     }
                     else
                     {
-                        assignments.Append(value);
+                        assignments.Append(value == null ? "NULL" : Convert.ToString(value, CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -422,7 +428,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
                     }
                     else
                     {
-                        values.Append(value);
+                        values.Append(value == null ? "NULL" : Convert.ToString(value, CultureInfo.InvariantCulture));
                     }
                 }
             }
