@@ -382,7 +382,7 @@ namespace Jalbebex.Ttg.ViewModels
 								sentence.PropertyChanged += this.SentencePropertyChanged;
 						}
 
-						if ( this.IsCheckedReportMode )
+						if ( this.IsCheckedReportMode && this.currentCheckedReport != null )
 						{
 							var judgements = this.currentStudent.Ratings.Where( r => r.Subject.IsGrade == false && ( this.ShowHistory && r.IsVisibleInHistory || r.IsVisible ) ).OrderBy( r => r.Subject.Position ).ThenBy( r => r.Subject.Title ).ToList();
 							var judgementsPreset = (from j in judgements
