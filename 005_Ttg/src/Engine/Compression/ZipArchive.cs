@@ -88,7 +88,11 @@ namespace Jalbebex.Ttg.Engine.Compression
                 level = Zip.CompressionLevel.Optimal;
             }
 
-            this.archive.GetEntry(ToEntryName(name))?.Delete();
+            if (this.archive.Mode != Zip.ZipArchiveMode.Create)
+            {
+                this.archive.GetEntry(ToEntryName(name))?.Delete();
+            }
+
             return new ZipFileInfo(this.archive.CreateEntry(ToEntryName(name), level));
         }
 
