@@ -166,7 +166,7 @@ namespace Jalbebex.Ttg.Noon
 
         public void HideElements(FilterGroup group)
         {
-            if (DetailArea != null && DetailArea.Group == group)
+            if (DetailArea == null || DetailArea.Group != group)
                 return;
 
             DetailArea = new EmptyDetailViewModel(null);
