@@ -29,6 +29,7 @@ namespace Jalbebex.Ttg.Engine.Gadgets
             PreviewMouseDown += (s, a) =>
                                 {
                                     var current = Mouse.DirectlyOver;
+                                    dragGadget = null;
                                     if (current is DependencyObject)
                                     {
                                         current = FindAnchestor<Gadget>((DependencyObject)current);
@@ -80,8 +81,11 @@ namespace Jalbebex.Ttg.Engine.Gadgets
                                               var dragIndex = Children.IndexOf(dragGadget);
                                               var dropIndex = Children.IndexOf((Gadget)current);
 
-                                              Children.RemoveAt(dragIndex);
-                                              Children.Insert(dropIndex, dragGadget);
+                                              if (dragIndex >= 0 && dropIndex >= 0)
+                                              {
+                                                  Children.RemoveAt(dragIndex);
+                                                  Children.Insert(dropIndex, dragGadget);
+                                              }
                                           }
                                       }
 
@@ -114,8 +118,10 @@ namespace Jalbebex.Ttg.Engine.Gadgets
                     }
                     else
                     {
-                        width = MarginSize;
-                        first = true;
+                        width = MarginSize + gadget.Width + MarginSize;
+                        size.Height += gadget.Height + MarginSize;
+                        size.Width = Math.Max(size.Width, width);
+                        first = false;
                     }
                 }
 
