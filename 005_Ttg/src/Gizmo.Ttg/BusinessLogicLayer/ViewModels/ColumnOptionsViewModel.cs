@@ -97,6 +97,10 @@ namespace Jalbebex.Ttg.ViewModels
 						select new MyGridColumn(c)				    					    
 					);
 
+					foreach (var column in Columns) {
+						AttachVisibilityHandler(column);
+					}
+
 					RaisePropertyChanged("CurrentView");
 				}
 			}
@@ -135,6 +139,25 @@ namespace Jalbebex.Ttg.ViewModels
 
 		#endregion
 		#region Methods
+
+		private void AttachVisibilityHandler(MyGridColumn column)
+		{
+			column.PropertyChanged += delegate (object s, PropertyChangedEventArgs e) {
+				if (e.PropertyName == "IsVisible" && column.IsVisible) {
+					int index = Columns.IndexOf(column) + 1;
+
+					int marker = 0;
+					for (int i = 0; i < index; i++) {
+						if (!Columns[i].IsVisible) {
+							marker++;
+						}
+					}
+					index -= marker;
+
+					column.VisibleIndex = index;
+				}
+			};
+		}
 
 		#region ViewCommands
 
@@ -257,7 +280,7 @@ namespace Jalbebex.Ttg.ViewModels
 			var currentColumn = CurrentColumn;
 			int index = Columns.IndexOf(currentColumn);
 
-			for (var z = 0; z < Columns.Count - 1; z++) {
+			for (var z = 0; z < Columns.Count; z++) {
 				if (z == index) {
                     Columns[z].VisibleIndex = 1;
 
@@ -283,7 +306,7 @@ namespace Jalbebex.Ttg.ViewModels
 			var currentColumn = CurrentColumn;
 			int index = Columns.IndexOf(currentColumn);
 
-			for (var i = 0; i < Columns.Count - 1; i++) {
+			for (var i = 0; i < Columns.Count; i++) {
 			if (i == index - 1) {
 				Columns[i].VisibleIndex = i + 2;
             } else if (i == index)
@@ -311,7 +334,7 @@ namespace Jalbebex.Ttg.ViewModels
             var currentColumn = CurrentColumn;
 			int index = Columns.IndexOf(currentColumn);
 
-            for (var i = 0; i < Columns.Count - 1; i++) {
+            for (var i = 0; i < Columns.Count; i++) {
 	            if (i == index) {
 	                Columns[i].VisibleIndex = i + 2;
 	            } else if (i == index + 1){
@@ -337,7 +360,7 @@ namespace Jalbebex.Ttg.ViewModels
             var currentColumn = CurrentColumn;
 			int index = Columns.IndexOf(currentColumn);
 
-            for (var i = 0; i < Columns.Count - 1; i++)
+            for (var i = 0; i < Columns.Count; i++)
             {
 	            if (i == index)
 	            {
