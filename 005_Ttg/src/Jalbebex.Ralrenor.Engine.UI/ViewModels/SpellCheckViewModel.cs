@@ -241,6 +241,7 @@ namespace Jalbebex.Ttg.Engine.UI.ViewModels
         private void Change(Object parameter)
         {
             spellingError.Correct(String.IsNullOrEmpty(Correction) ? Suggestion : Correction);
+            Correction = null;
             Next(parameter);
         }
 
