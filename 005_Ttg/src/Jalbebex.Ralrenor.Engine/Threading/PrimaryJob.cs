@@ -39,8 +39,8 @@ namespace Jalbebex.Ttg.Engine.Threading
                         throw new InvalidOperationException("Multiple primary jobs are not allowed to execute simultaneously.");
                     }
                     PrimaryJobBase.Current = this;
-                    MainWindow.Instance.Dispatcher.Invoke(
-                        new Action(
+                    Task preTask = MainWindow.Instance.Dispatcher.Invoke(
+                        new Func<Task>(
                             async delegate()
                             {
                                 Int32 maxValue = 0;
@@ -54,6 +54,7 @@ namespace Jalbebex.Ttg.Engine.Threading
                                 }
                                 MainWindow.BeginProgress(processText, maxValue);
                             }));
+                    preTask.GetAwaiter().GetResult();
                     TResult result = work();
                     MainWindow.Instance.Dispatcher.Invoke(
                         new Action(
