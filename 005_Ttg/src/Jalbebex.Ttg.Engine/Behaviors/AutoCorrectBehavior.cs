@@ -30,15 +30,22 @@ namespace Jalbebex.Ttg.Engine.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
+            this.AssociatedObject.Loaded += AssociatedObjectLoaded;
             Init();
         }
 
         protected override void OnDetaching()
         {
             Free();
+            this.AssociatedObject.Loaded -= AssociatedObjectLoaded;
             base.OnDetaching();
         }
         
+        private void AssociatedObjectLoaded(object sender, RoutedEventArgs args)
+        {
+            Init();
+        }
+
         private void AssociatedObjectUnloaded(object sender, RoutedEventArgs args)
         {
             Free();
@@ -51,6 +58,7 @@ namespace Jalbebex.Ttg.Engine.Behaviors
                 this.AssociatedObject.Unloaded += AssociatedObjectUnloaded;
                 this.AssociatedObject.KeyUp += TextBoxKeyUp;
                 this.isInitialized = true;
+                this.isFree = false;
             }
         }
 
@@ -61,6 +69,7 @@ namespace Jalbebex.Ttg.Engine.Behaviors
                 this.AssociatedObject.KeyUp -= TextBoxKeyUp;
                 this.AssociatedObject.Unloaded -= AssociatedObjectUnloaded;
                 this.isFree = true;
+                this.isInitialized = false;
             }
         }
         
