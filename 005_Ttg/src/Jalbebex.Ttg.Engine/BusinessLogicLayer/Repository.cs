@@ -42,8 +42,13 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
             }
             set
             {
+                var oldItem = this.list[index];
                 this.list[index] = value;
-                OnCollectionChanged(NotifyCollectionChangedAction.Replace);
+                var handler = this.CollectionChanged;
+                if (handler != null)
+                {
+                    handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldItem, index));
+                }
             }
         }
 
@@ -80,7 +85,7 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
             }
 
             OnPropertyChanged("Count");
-            OnCollectionChanged(NotifyCollectionChangedAction.Add, items.ToList());
+            OnCollectionChanged(NotifyCollectionChangedAction.Reset);
         }
 
         public void Fill(IEnumerable<T> items)
