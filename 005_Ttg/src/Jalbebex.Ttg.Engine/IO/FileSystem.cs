@@ -58,8 +58,7 @@ namespace Jalbebex.Ttg.Engine.IO
 
             return !DriveInfo.GetDrives()
                 .Where(d => string.Compare(d.RootDirectory.FullName, driveName, StringComparison.OrdinalIgnoreCase) == 0)
-                .SelectMany(d => d.RootDirectory.GetDirectories())
-                .Any();
+                .Any(d => d.IsReady);
         }
     }
 }
