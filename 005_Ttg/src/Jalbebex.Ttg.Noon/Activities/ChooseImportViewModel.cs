@@ -48,7 +48,7 @@ namespace Jalbebex.Ttg.Noon.Activities
 			{
 				IsSelectAllVisible = true;
 
-				selectedFiles.Clear();
+				selectedFiles.Fill(Files.Where(f => f.IsSelected).ToArray());
 				foreach (var file in Files)
 				{
 					file.PropertyChanged += (s2, a2) =>
