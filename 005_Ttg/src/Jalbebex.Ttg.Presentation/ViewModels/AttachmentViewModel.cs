@@ -277,6 +277,10 @@ namespace Jalbebex.Ttg.ViewModels
                 foreach (Student student in Students)
                 {
                     CurrentStudent = student;
+                    if (!ReferenceEquals(CurrentStudent, student))
+                    {
+                        break;
+                    }
                     export(directory, student);
                 }
                 CurrentStudent = currentStudent;
