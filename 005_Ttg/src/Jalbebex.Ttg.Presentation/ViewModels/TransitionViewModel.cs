@@ -137,7 +137,7 @@ namespace Jalbebex.Ttg.ViewModels
 
         private void ShowPrintPreview(object parameter)
         {
-            if (XReport != null)
+            if (XReport != null && CurrentStudent != null)
             {
                 string title = string.Format("Übergangsbogen {0} für {1} ({2})", SchoolTimestamp.Current.SchoolYear.Replace("/", "_"), CurrentStudent, CurrentStudent.ClassName);
                 PrintPreviewWindow.ShowPreview(XReport, title);
