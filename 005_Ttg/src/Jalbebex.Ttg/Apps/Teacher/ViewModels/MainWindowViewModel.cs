@@ -161,6 +161,10 @@ namespace Jalbebex.Ttg.ViewModels
                     // Gespeicherte Pfad abrufen.
                     string dataFolder = dialog.FileName;
                     DataSet dataSet = ReadAllTablesFromAccessMdb(Path.Combine(Folder.DynamicData, "Ttg.mdb"));
+                    if (dataSet == null)
+                    {
+                        return;
+                    }
                     ReportCardViewModel viewModel = new ReportCardViewModel(this);
                     if (viewModel.Load())
                     {
@@ -693,6 +697,7 @@ namespace Jalbebex.Ttg.ViewModels
             catch (Exception ex)
             {
                 Dialog.ShowError("Fehler bei der Datenweitergabe", ex.Message, ex);
+                dataSet = null;
             }
             finally
             {
@@ -1611,7 +1616,7 @@ namespace Jalbebex.Ttg.ViewModels
                             byte[] key = identity.Decrypt(foreignKey);
                             byte[] clear = Noon.Engine.Encryption.Cipher.AesDecrypt(foreignData, key);
 
-                            string accountName = selectAccountsViewModel.Accounts.Where((k) => k.Object.Value.SequenceEqual(foreignPublicKey)).Select((k) => k.Object.Key).FirstOrDefault();
+                            string accountName = selectAccountsViewModel.Accounts.Where((k) => k.Object.Value.SequenceEqual(foreignPublicKey)).Select((k) => k.Object.Key).FirstOrDefault() ?? "Unbekannter Absender";
                             string fileName = Path.Combine(Folder.Noon, CleanFileName(accountName) + ".ttgexp");
 
                             int count = 1;
