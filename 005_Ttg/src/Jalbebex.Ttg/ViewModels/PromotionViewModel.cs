@@ -197,6 +197,7 @@ namespace Jalbebex.Ttg.ViewModels
                 foreach (var schoolClass in classesToPromote.OrderByDescending(c => c.Object.ClassYear).ToList())
                 {
                     this.SourceSchoolClass = schoolClass;
+                    this.SelectAllSourceStudents(null);
                     var targetClass = CreateTargetClass(schoolClass.Object);
                     this.TargetSchoolClass = targetClass;
 
@@ -207,6 +208,9 @@ namespace Jalbebex.Ttg.ViewModels
                 }
                 this.SourceSchoolClass = this.SourceSchoolClasses.LastOrDefault();
                 this.TargetSchoolClass = null;
+
+                foreach (var promotedClass in classesToPromote)
+                    this.TargetSchoolClasses.Remove(promotedClass.Object);
 
                 if (this.SourceSchoolClasses.Count == 0)
                 {
