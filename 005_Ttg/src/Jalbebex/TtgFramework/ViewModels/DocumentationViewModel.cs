@@ -236,6 +236,10 @@ namespace Jalbebex.Ttg.ViewModels
 				foreach (var item in Students)
 				{
 					CurrentStudent = item;
+					if (CurrentStudent != item)
+					{
+						break;
+					}
 					export(folderPath, item);
 				}
 
