@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -337,7 +338,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
 					}
 					else
 					{
-						updateFields.Append(value);
+						updateFields.Append(value == null ? "NULL" : Convert.ToString(value, CultureInfo.InvariantCulture));
 					}
 				}
 			}
@@ -406,7 +407,7 @@ namespace Jalbebex.Ttg.Engine.DataAccessLayer
 					}
 					else
 					{
-						insertValues.Append(value);
+						insertValues.Append(value == null ? "NULL" : Convert.ToString(value, CultureInfo.InvariantCulture));
 					}
 				}
 			}
