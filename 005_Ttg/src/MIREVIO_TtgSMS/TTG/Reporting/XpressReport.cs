@@ -103,6 +103,8 @@ namespace Jalbebex.Ttg.Reporting
                         }
                     }
 
+                    this.underlyingReport.CalculatedFields.Clear();
+                    this.underlyingReport.ScriptsSource = string.Empty;
                     this.IsCreated = false;
                 }
 
@@ -166,7 +168,10 @@ namespace Jalbebex.Ttg.Reporting
 
                     foreach (var parameter in ((XpressTemplate)this.DetailTemplate).UnderlyingReport.Parameters)
                     {
-                        this.underlyingReport.Parameters.Add(parameter);
+                        if (!this.underlyingReport.Parameters.Any(p => p.Name == parameter.Name))
+                        {
+                            this.underlyingReport.Parameters.Add(parameter);
+                        }
                     }
                 }
 
@@ -416,7 +421,11 @@ namespace Jalbebex.Ttg.Reporting
                 foreach (var info in a.ParametersInformation)
                 {
                     var prm = info.Parameter;
-                    var op = parameters[prm];
+                    PropertyInfo op;
+                    if (!parameters.TryGetValue(prm, out op))
+                    {
+                        continue;
+                    }
 
                     if (op.PropertyType == typeof(bool))
                     {
@@ -434,7 +443,12 @@ namespace Jalbebex.Ttg.Reporting
                 foreach (var info in a.ParametersInformation)
                 {
                     var prm = info.Parameter;
-                    var op = parameters[prm];
+                    PropertyInfo op;
+                    if (!parameters.TryGetValue(prm, out op))
+                    {
+                        continue;
+                    }
+
                     var value = prm.Value;
 
                     if (op.PropertyType == typeof(int) && value is decimal)
