@@ -102,7 +102,8 @@ namespace HTMLConverter
 
         private static void AddText(Stack<KeyValuePair<string, XElement>> stack, string text)
         {
-            if (text.Length == 0 || (string.IsNullOrWhiteSpace(text) && IsBlockContainer(stack.Peek().Value)))
+            string topName = stack.Peek().Value.Name.LocalName;
+            if (text.Length == 0 || (string.IsNullOrWhiteSpace(text) && (IsBlockContainer(stack.Peek().Value) || topName == "TableRowGroup" || topName == "TableRow")))
                 return;
             InlineParent(stack).Add(new XElement(Presentation + "Run", WebUtility.HtmlDecode(text)));
         }
