@@ -26,6 +26,7 @@ namespace Jalbebex.Ttg.Noon
 		private bool isLockedForDelete;
 		private ImportViewModel importViewModel;
 		private Tuple<IList<Student>, IList<Subject>, IList<Rating>, IList<TextModule>, IList<TemplateInfo>, string> data;
+		private readonly object syncRoot = new object();
 
 		#endregion Fields
 
@@ -137,9 +138,12 @@ namespace Jalbebex.Ttg.Noon
 		/// </summary>
 		public void LockForDelete()
 		{
-			isLockedForDelete = true;
-			importViewModel = null;
-			data = null;
+			lock (syncRoot)
+			{
+				isLockedForDelete = true;
+				importViewModel = null;
+				data = null;
+			}
 		}
 
 		public void MarkAsImported()
@@ -155,14 +159,19 @@ namespace Jalbebex.Ttg.Noon
 
 		private void Analyze()
 		{
-			if (importViewModel != null || isLockedForDelete)
-				return;
+			bool failed;
+			lock (syncRoot)
+			{
+				if (importViewModel != null || isLockedForDelete)
+					return;
 
-			var viewModel = new ImportViewModel();
-			data = viewModel.Load(Path);
-			if (data == null)
+				var viewModel = new ImportViewModel();
+				data = viewModel.Load(Path);
+				failed = data == null;
+				importViewModel = viewModel;
+			}
+			if (failed)
 				Dialog.ShowError("Die Teamwork-Datei kann nicht eingelesen werden", "Möglicherweise ist die Datei beschädigt. Bitte fordern Sie die Daten erneut beim Absender an.");
-			importViewModel = viewModel;
 		}
 
 		private async void AnalyzeAsync()
