@@ -73,6 +73,7 @@ namespace Jalbebex.Ttg.Noon.Transfer {
             }
             element.PropertyChanged += this.FilterElementPropertyChanged;
             this.elements.Add(element);
+            this.isSelected = this.elements.All(e => e.IsSelected);
             this.RaisePropertyChanged("ElementCount");
             this.RaisePropertyChanged("SelectedElementCount");
             this.RaisePropertyChanged("IsSelected");
