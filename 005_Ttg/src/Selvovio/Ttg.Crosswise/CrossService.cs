@@ -20,7 +20,7 @@ namespace Jalbebex.Ttg.Crosswise
     {
         public async Task<CrossTemplate> LoadTemplateAsync(string path)
         {
-            using (var stream = File.Open(path, FileMode.Open))
+            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return await LoadTemplateAsync(stream);
             }
@@ -36,7 +36,7 @@ namespace Jalbebex.Ttg.Crosswise
 
         public CrossTemplate LoadTemplate(string path)
         {
-            using (var stream = File.Open(path, FileMode.Open))
+            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 return LoadTemplate(stream);
             }
