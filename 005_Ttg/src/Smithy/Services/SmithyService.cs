@@ -15,7 +15,7 @@ namespace Jalbebex.Ttg.Smithy.Services
     {
         public async Task<SmithyDocument> LoadTemplateAsync(string path)
         {
-            using (var stream = File.Open(path, FileMode.Open))
+            using (var stream = File.Open(path, FileMode.Open, FileAccess.Read))
             {
                 return await LoadTemplateAsync(stream);
             }
