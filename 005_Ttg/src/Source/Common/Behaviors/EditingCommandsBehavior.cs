@@ -61,6 +61,7 @@ namespace Jalbebex.Ttg.Engine.Behaviors
     /// </summary>
     protected override void OnDetaching()
     {
+      AssociatedObject.Loaded -= AssociatedObjectLoaded;
       Free();
 
       base.OnDetaching();
@@ -70,6 +71,13 @@ namespace Jalbebex.Ttg.Engine.Behaviors
     private void AssociatedObjectUnloaded(object sender, RoutedEventArgs args)
     {
       Free();
+      AssociatedObject.Loaded += AssociatedObjectLoaded;
+    }
+
+    private void AssociatedObjectLoaded(object sender, RoutedEventArgs args)
+    {
+      AssociatedObject.Loaded -= AssociatedObjectLoaded;
+      Init();
     }
     #endregion
 
@@ -316,7 +324,7 @@ namespace Jalbebex.Ttg.Engine.Behaviors
 
     private void Init()
     {
-      if (isInitialized)
+      if (isInitialized && !isFree)
         return;
 
       AssociatedObject.Unloaded += AssociatedObjectUnloaded;
@@ -333,6 +341,7 @@ namespace Jalbebex.Ttg.Engine.Behaviors
       }
 
       isInitialized = true;
+      isFree = false;
     }
 
     private void Free()
