@@ -107,6 +107,7 @@ namespace Jalbebex.Ttg.Engine.Controls
         {
             if(e.AddedItems.Contains(border))
             {
+                SelectedItem = e.RemovedItems.Count > 0 ? e.RemovedItems[0] : null;
                 e.Handled = true;
                 return;
             }
