@@ -89,6 +89,9 @@ namespace Jalbebex.Ttg.Engine.Core
                         catch(OverflowException)
                         {
                         }
+                        catch(ArgumentException)
+                        {
+                        }
                     }
                 }
                 else
