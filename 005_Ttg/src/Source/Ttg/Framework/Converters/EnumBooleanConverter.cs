@@ -24,6 +24,7 @@ namespace Jalbebex.Ttg.Framework
         public object ConvertBack(object value, [NotNull] Type targetType, object parameter, [NotNull] CultureInfo culture)
         {
             if (parameter == null) return DependencyProperty.UnsetValue;
+            if (false.Equals(value)) return Binding.DoNothing;
 
             string stringParameter = (string)parameter;
             return Enum.Parse(targetType.GetGenericArguments()[0], stringParameter);
