@@ -17,7 +17,9 @@ namespace Jalbebex.Ttg.Views
 
 		    DataContextChanged += (sender, args) =>
 		    {
-		        var viewModel = (PivotViewModel) DataContext;
+		        var viewModel = DataContext as PivotViewModel;
+		        if (viewModel == null)
+		            return;
                 viewModel.RequestLoadLayout += (s, a) =>
                 {
                     FixLayoutFile(a.LayoutPath);
