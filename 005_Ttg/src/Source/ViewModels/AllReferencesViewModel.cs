@@ -234,6 +234,8 @@ namespace Jalbebex.Ttg.ViewModels
                         student.PropertyChanged += (s, a) => { UpdateSummaryText(); };
                     }
 
+                    UpdateSummaryText();
+
                     CurrentStudent = Students.FirstOrDefault();
 
                     if (CurrentSchoolClass == Wildcard.AllSchoolClasses)
