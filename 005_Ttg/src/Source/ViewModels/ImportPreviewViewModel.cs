@@ -420,7 +420,10 @@ namespace Jalbebex.Ttg.ViewModels
         }
 
         // Select first school class
-        CurrentSchoolClass = SchoolClassRepository.FirstOrDefault();
+        MainWindow.Instance.Dispatcher.Invoke(() =>
+        {
+          CurrentSchoolClass = SchoolClassRepository.FirstOrDefault();
+        });
       });
     }
 
