@@ -268,6 +268,15 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             this.hasChanged = true;
         }
 
+        private void UpdateSentenceCount()
+        {
+            this.sentenceCount = 0;
+            for (int i = this.Entries.IndexOf(this.CurrentEntry) + 1; i < this.Entries.Count && this.Entries[i].Type == CheckedReportEntryType.Sentence; i++)
+            {
+                this.sentenceCount++;
+            }
+        }
+
         /// <summary>
         /// Inserts a new entry of the given type after the current entry and selects it.
         /// </summary>
@@ -357,8 +366,9 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             var index = this.Entries.IndexOf(this.CurrentEntry);
             var entry = this.Entries[index];
             this.Entries.Move(index, index - 1);
+            this.UpdateSentenceCount();
             var subtitle = this.FindPrecedingSubtitle(entry);
-            if (subtitle != null)
+            if (subtitle != null && entry.Type == CheckedReportEntryType.Sentence)
             {
                 entry.CheckMarkCount = subtitle.CheckMarkCount;
             }
@@ -403,8 +413,9 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             var index = this.Entries.IndexOf(this.CurrentEntry);
             var entry = this.Entries[index];
             this.Entries.Move(index, index + 1);
+            this.UpdateSentenceCount();
             var subtitle = this.FindPrecedingSubtitle(entry);
-            if (subtitle != null)
+            if (subtitle != null && entry.Type == CheckedReportEntryType.Sentence)
             {
                 entry.CheckMarkCount = subtitle.CheckMarkCount;
             }
@@ -557,6 +568,11 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                 this.underlyingReport.SetLegend(viewModel.Legend, viewModel.LegendStyle);
                 this.underlyingReport.Save();
                 this.underlyingReport.Reload(this.underlyingReport.Path);
+                foreach (var entry in this.underlyingReport.Entries)
+                {
+                    this.TrackChanges(entry);
+                }
+
                 this.hasChanged = false;
             };
 
