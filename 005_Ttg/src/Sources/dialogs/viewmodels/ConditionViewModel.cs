@@ -647,13 +647,18 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             // aktualisiere Filter in GridView
             this.Parent.GridControl.BeginDataUpdate();
             this.Parent.GridControl.FilterString = this.Expression ?? String.Empty;
-            this.Parent.GridControl.View.FilterEditorCreated += (s, a) => { a.FilterControl.Unloaded += this.FilterEditorUnloaded; };
+            this.Parent.GridControl.View.FilterEditorCreated += this.OnFilterEditorCreated;
 
             // Filterdialog in den Designmodus schalten und anzeigen
             // dieser Schalter übernimmt die Korrektur der Spaltenbezeichner
             DesignerProperties.SetIsInDesignMode(this.Parent.GridControl.View, true);
             this.Parent.GridControl.View.ShowFilterEditor(null);
             DesignerProperties.SetIsInDesignMode(this.Parent.GridControl.View, false);
+        }
+        private void OnFilterEditorCreated(Object sender, FilterEditorEventArgs args)
+        {
+            this.Parent.GridControl.View.FilterEditorCreated -= this.OnFilterEditorCreated;
+            args.FilterControl.Unloaded += this.FilterEditorUnloaded;
         }
         private void FilterEditorUnloaded(Object sender, RoutedEventArgs args)
         {
