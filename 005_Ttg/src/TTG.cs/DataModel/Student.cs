@@ -1183,7 +1183,8 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
         return rating;
       Subject orAddTimeSubject = GetOrAddTimeSubject(timeSubjectTitle);
       rating = Rating.CreateNew(this, orAddTimeSubject, true);
-      rating.Current = Absence.HasValue ? (Program.IsInteger(Absence.Value) ? Absence.Value.ToString("F0") : Absence.Value.ToString()) : string.Empty;
+      decimal? legacyValue = timeSubjectTitle == "Unentschuldigt" ? AbsenceWithoutExcuse : timeSubjectTitle == "Verspätung" ? Delay : Absence;
+      rating.Current = legacyValue.HasValue ? (Program.IsInteger(legacyValue.Value) ? legacyValue.Value.ToString("F0") : legacyValue.Value.ToString()) : string.Empty;
       rating.Save();
       Ratings.Add(rating);
       return rating;
