@@ -102,7 +102,7 @@ namespace Jalbebex.Ttg.Framework
                     }
 
                     // NOTE It makes no sense to create a subject that already exists.
-                    if (!BusinessLogicLayer.Models.Subject.Repository.Any(s => s.Name == subject.Name)) {
+                    if (!BusinessLogicLayer.Models.Subject.Repository.Any(s => s.IsDuplicateOf(subject))) {
                         subject.Save();
                     }
                 }
