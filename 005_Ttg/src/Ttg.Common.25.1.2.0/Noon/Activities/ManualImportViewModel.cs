@@ -389,6 +389,7 @@ namespace Jalbebex.Ttg.Noon.Activities
                                 existing.IsVisible13 = sourceSubject.IsVisible13;
                                 existing.Tags = sourceSubject.Tags;
                                 existing.Abbreviation = sourceSubject.Abbreviation;
+                                existing.Save();
                             }
                         }
                         finally
