@@ -289,7 +289,7 @@ namespace Jalbebex.Rescue
                     foreach (DataTable table in dataSet.Tables)
                     {
                         DataColumn[] columns = table.Columns.Cast<DataColumn>().ToArray();
-                        string commandText = $"INSERT INTO `{table.TableName}` ({string.Join(", ", columns.Select(c => $"`{c.ColumnName}`"))}) " +
+                        string commandText = $"INSERT INTO `{table.TableName.Replace("`", "``")}` ({string.Join(", ", columns.Select(c => $"`{c.ColumnName.Replace("`", "``")}`"))}) " +
                                              $"VALUES ({string.Join(", ", columns.Select(c => "@p" + c.Ordinal))})";
                         foreach (DataRow row in table.Rows)
                             Execute(database, transaction, commandText, row.ItemArray);
