@@ -35,7 +35,7 @@ namespace Jalbebex.Ttg.ViewModels
             var collection = new StudentDataCollection(new[] {studentData});
             var properties = collection.GetItemProperties(null);
             Fields = new List<string>();
-            foreach (DynamicModelPropertyDescriptor<DynamicModel> property in properties)
+            foreach (System.ComponentModel.PropertyDescriptor property in properties)
             {
                 string columnHeader = collection.GetFieldDisplayName(new[] { property.Name });
                 if (columnHeader == "UnderlyingModel" || columnHeader == "Schülerbild")

@@ -45,7 +45,7 @@ namespace Jalbebex.Ttg.BusinessLogicLayer
 			}
 
 			List<PropertyDescriptor> propertyDescriptors = new List<PropertyDescriptor>();
-			propertyDescriptors.AddRange(typeof(T).GetProperties().Where(p => p.Name != "Item").Select(p => new DynamicModelPropertyDescriptor<DynamicModel>(p.Name, p.PropertyType)));
+			propertyDescriptors.AddRange(TypeDescriptor.GetProperties(typeof(T)).Cast<PropertyDescriptor>().Where(p => p.Name != "Item"));
 
 			T dynamicModel = this.FirstOrDefault(m => m != null);
 			if (dynamicModel != null)
