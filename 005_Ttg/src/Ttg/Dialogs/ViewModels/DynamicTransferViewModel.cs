@@ -306,6 +306,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 				if (!LoadDatabase())
 				{
 					DatabasePath = null;
+					Table = null;
 					ShowOpenDatabaseFailureMessage();
 				}
 			}
