@@ -247,6 +247,7 @@ namespace Jalbebex.Ttg.Views
             memoryStream.WriteByte((byte) b);
          }
 
+         memoryStream.Position = 0;
          return memoryStream;
       }
 
