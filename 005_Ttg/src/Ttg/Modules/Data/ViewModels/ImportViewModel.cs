@@ -908,7 +908,7 @@ namespace Jalbebex.Ttg.ViewModels
 					}
 
 
-					ImportAttachments(students, null);
+					ImportAttachments(updatedStudents, differentIds);
 
 					if (this.ImportDocumentation)
 					{
