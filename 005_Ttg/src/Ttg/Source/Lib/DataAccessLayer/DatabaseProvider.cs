@@ -325,7 +325,8 @@ try
 {
 if (Connection.State == ConnectionState.Closed)
 {
-OpenConnection();
+if (!OpenConnection())
+return false;
 isNewConnection = true;
 }
 
@@ -451,8 +452,8 @@ var isNewConnection = Connection.State != ConnectionState.Open;
 var rowsAffected = 0;
 try
 {
-if (isNewConnection)
-OpenConnection();
+if (isNewConnection && !OpenConnection())
+return false;
 
 var commandText = businessObject.IsNew
 ? GetInsertCommandText(businessObject)
@@ -492,8 +493,8 @@ public bool DeleteBusinessObject([NotNull] BusinessObject businessObject)
 var isNewConnection = Connection.State != ConnectionState.Open;
 try
 {
-if (isNewConnection)
-OpenConnection();
+if (isNewConnection && !OpenConnection())
+return false;
 
 var commandText = GetDeleteCommandText(businessObject);
 
