@@ -18,6 +18,8 @@ namespace Jalbebex.Ttg.Views
 			DataContextChanged += (sender, args) =>
 			{
 				var viewModel = (TextModuleSelectionViewModel)DataContext;
+				if (viewModel == null)
+					return;
 				viewModel.DataUpdatingStarted += (s, a) => TextModulesGridControl.BeginDataUpdate();
 				viewModel.DataUpdatingCompleted += (s, a) => TextModulesGridControl.EndDataUpdate();
 			};
