@@ -468,6 +468,8 @@ namespace Jalbebex.Ttg.ViewModels
                         CurrentSchoolClass.Delete();
                     }
 
+                    SchoolClasses.Remove(CurrentSchoolClass);
+
                     CurrentSchoolClass = SchoolClasses.SecondOrFirstOrDefault();
                 }
             }
