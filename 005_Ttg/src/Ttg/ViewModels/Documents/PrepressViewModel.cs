@@ -519,7 +519,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 
             var firstTopF = gradesBlock.TopF;
             var controlsDown = reportDetailBand.Controls.Cast<XRControl>().Where(c => c.Name != "Notenblock" && !controlsAbove.Contains(c)).ToArray();
-            var distanceToGradesBlock = (controlsDown.Length == 0 ? 0 : controlsDown.Min(c => c.TopF)) - gradesBlock.TopF;
+            var distanceToGradesBlock = (controlsDown.Length == 0 ? reportDetailBand.HeightF : controlsDown.Min(c => c.TopF)) - gradesBlock.TopF;
 
             foreach (var c in controlsAbove)
                 reportDetailBand.Controls.Remove(c);
