@@ -319,8 +319,11 @@ namespace Jalbebex.Ttg.ViewModels
         if (!ReferenceEquals(this.schoolClass, value))
         {
           // Save pending changes.
-          if (this.schoolClass != null && this.schoolClass.HasChanged)
-            this.Save();
+          if (this.schoolClass != null && !this.Proceed())
+          {
+            RaisePropertyChanged("SchoolClass");
+            return;
+          }
 
           this.schoolClass = value;
           RaisePropertyChanged("SchoolClass");
@@ -463,8 +466,8 @@ namespace Jalbebex.Ttg.ViewModels
     private void CreateNew(Object parameter)
     {
       // Save currently active school class.
-      if (this.HasChanged)
-        this.Save();
+      if (this.HasChanged && !this.Save())
+        return;
 
       this.IsNew = true;
 
