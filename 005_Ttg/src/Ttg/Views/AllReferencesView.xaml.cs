@@ -101,6 +101,12 @@ namespace Jalbebex.Ttg.Views
                     column.Name = column.FieldName + "GridColumn";
                 }
 
+                GridColumn existing = AllReferencesGridControl.Columns.FirstOrDefault(c => c.FieldName == column.FieldName);
+                if (existing != null)
+                {
+                    AllReferencesGridControl.Columns.Remove(existing);
+                }
+
                 AllReferencesGridControl.Columns.Add(column);
             }
         }
