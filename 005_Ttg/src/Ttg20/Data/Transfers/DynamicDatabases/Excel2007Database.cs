@@ -16,7 +16,7 @@ namespace Jalbebex.Ttg.Data.Transfers.DynamicDatabases {
             using (var connection = new OleDbConnection(string.Format(ConnectionString, path, this.HasHeaders ? "YES" : "NO"))) {
                 try {
                     connection.Open();
-                    var sheetName = connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" }).Rows[0]["TABLE_NAME"];
+                    var sheetName = connection.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" }).Select("TABLE_NAME LIKE '%$' OR TABLE_NAME LIKE '%$'''")[0]["TABLE_NAME"];
 
                     using (var dataAdapter = new OleDbDataAdapter(string.Format("SELECT * FROM [{0}]", sheetName), connection)) {
                         table = new DataTable(tableName);
