@@ -68,6 +68,9 @@ namespace Jalbebex.Ttg.Data.Transfers.DynamicDatabases {
             } catch (IndexOutOfRangeException ex) {
                 Event.LogException(ex, true);
                 return false;
+            } catch (DuplicateNameException ex) {
+                Event.LogException(ex, true);
+                return false;
             }
 
             return true;
