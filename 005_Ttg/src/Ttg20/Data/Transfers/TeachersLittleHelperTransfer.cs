@@ -205,7 +205,7 @@ namespace Jalbebex.Ttg.Data.Transfers {
                             }
 
                             students.Add(student);
-                            if (schoolClass.IsNew) {
+                            if (schoolClass.IsNew && !schoolClasses.Contains(schoolClass)) {
                                 schoolClasses.Add(schoolClass);
                             }
                         } else {
