@@ -416,6 +416,18 @@ namespace Jalbebex.Ttg.Framework {
 				textFont = new System.Drawing.Font("Calibri", (float) style.SentenceFontSize, style.SentenceFontStyle);
 			}
 
+			if (entry.Type == CheckedReportEntryType.Text) {
+				textFont = new System.Drawing.Font("Calibri", (float) style.TextFontSize, style.TextFontStyle);
+			}
+
+			if (entry.Type == CheckedReportEntryType.SubjectTitle) {
+				textFont = new System.Drawing.Font("Calibri", (float) style.SubjectTitleFontSize, style.SubjectTitleFontStyle);
+			}
+
+			if (entry.Type == CheckedReportEntryType.SubjectText) {
+				textFont = new System.Drawing.Font("Calibri", (float) style.SubjectTextFontSize, style.SubjectTextFontStyle);
+			}
+
 
 			using (var g = System.Drawing.Graphics.FromHwnd(new WindowInteropHelper(System.Windows.Application.Current.MainWindow).Handle)) {
 				var textSize = g.MeasureString("ABCDEFGHIJKLMNOPQRSTUVWXYZÄÖÜß!\"§$%&/()=?{}[]/*-+#´`^°<>|µ@,.-;:_", textFont);
