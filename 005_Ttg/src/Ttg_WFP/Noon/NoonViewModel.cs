@@ -156,6 +156,8 @@ namespace Jalbebex.Ttg.Noon {
 		}
 		
 		public bool Save( ) {
+			if (users.Count == 0)
+				return true;
 			File.WriteAllLines( Path.Combine( Folder.DynamicData, "Teamwork.Favorites" ), from u in Users where u.IsFavorite select u.Title );
             File.WriteAllLines( Path.Combine( Folder.DynamicData, "Teamwork.Groups" ), from u in Users select u.Title + ":" + u.Group.ToString() );
 
