@@ -371,6 +371,7 @@ namespace Jalbebex.Ttg.Engine.UI.ViewModels
 				xamlBuilder.AppendLine("Die Suche brachte keine Ergebnisse.");
 			}
 
+			File.WriteAllText(Path.Combine(Path.Combine(folderPath, "Help"), "000.Help.txt"), xamlBuilder.ToString());
 			NavigateTo("000");
 		}
 
