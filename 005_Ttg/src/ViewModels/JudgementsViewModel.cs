@@ -108,6 +108,7 @@ namespace Jalbebex.Ttg.ViewModels
             // fill the data collections
             schoolClasses.Fill(SchoolClass.Repository.OrderBy(c => c.ClassYear).ThenBy(c => c.ClassName));
             // reset the current school class
+            currentStudent = null;
             CurrentSchoolClass = null;
             CurrentSchoolClass = Data.Active.SchoolClass ?? SchoolClasses.FirstOrDefault();
         }
@@ -123,7 +124,8 @@ namespace Jalbebex.Ttg.ViewModels
 
         private void LoadStudents()
         {
-            // reset the current student
+            // save and reset the current student
+            SaveCurrentChanges();
             currentStudent = null;
 
             var studentData =
@@ -168,9 +170,10 @@ namespace Jalbebex.Ttg.ViewModels
                 Rating rating = ratings[CurrentStudent];
 
                 // save the current edited student
-                string judgement = values["Beurteilung"].ToString();
+                object value = values["Beurteilung"];
+                string judgement = value != null ? value.ToString() : null;
                 // update on change
-                if (!judgement.Equals(rating.Current))
+                if (!string.Equals(judgement, rating.Current))
                 {
                     rating.Current = judgement;
                     rating.Save();
