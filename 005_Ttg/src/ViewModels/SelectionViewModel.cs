@@ -175,7 +175,7 @@ namespace Jalbebex.Ttg.ViewModels {
         }
 
         public void SelectCheckedReportTemplates() {
-            var categoryWrapper = Templates.FirstOrDefault(t => t.Object is TemplateCategory && ((TemplateCategory)t.Object).Title == "Ankreuzzeugnisse");
+            var categoryWrapper = Templates.SelectMany(t => t.Children).FirstOrDefault(t => t.Object is string && (string)t.Object == "Ankreuzzeugnisse");
             if (categoryWrapper == null) {
                 return;
             }
