@@ -123,7 +123,7 @@ namespace Jalbebex.Ttg.Framework
 
 							using (var outputStream = File.Create(outputFileName))
 							{
-								zipArchive[zipItemName].Extract(outputStream);
+								zipItem.Extract(outputStream);
 							}
 						}
 					}
