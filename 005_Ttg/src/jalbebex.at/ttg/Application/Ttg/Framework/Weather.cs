@@ -30,6 +30,8 @@ namespace Jalbebex.Ttg.Framework
 		{
 			timer = new Timer(1000);
 			TimerElapsed(this, null);
+			timer.Elapsed += TimerElapsed;
+			timer.Start();
 		}
 
 		private void TimerElapsed(object sender, ElapsedEventArgs e)
