@@ -228,6 +228,9 @@ namespace Jalbebex.Ttg.Framework
 			catch
 			{
 				DataAccessLayer.DataAccessManager.Provider.CloseConnection();
+				HasFound = false;
+				disableMessages = false;
+				throw;
 			}
 
 			HasFound = false;
