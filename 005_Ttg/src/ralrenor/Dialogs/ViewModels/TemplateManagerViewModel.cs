@@ -831,7 +831,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 
                                 report.SaveLayout(template.Path);
                             }
-                            else
+                            else if (template.Path.EndsWith(".rtf"))
                             {
                                 using (var server = new RichEditDocumentServer())
                                 {
