@@ -6,7 +6,7 @@ using Jalbebex.Ttg.Engine.Diagnostics;
 
 namespace Jalbebex.Ttg.Data
 {
-   public sealed class HierarchicalWrapper<T> where T : class
+   public sealed class HierarchicalWrapper<T> : INotifyPropertyChanged where T : class
    {
       #region Constructors
 
