@@ -162,7 +162,7 @@ namespace Jalbebex.Ttg.Data
                   }
 
                   var schoolClass = SchoolClass.Repository.Where(c => c.ClassName == "Unbekannte Klasse").FirstOrDefault();
-                  if (schoolClass != null)
+                  if (schoolClass != null && !students.Any(s => schoolClass.Equals(s.SchoolClass)))
                      schoolClass.Delete();
                }
             }
