@@ -187,7 +187,14 @@ namespace DevExpress.Xpf.Diagram.Native {
         static Binding GetBindingValue(IModelItem shape) {
             if (string.IsNullOrEmpty(shape.Name)) {
                 string propertyName = char.ToLowerInvariant(shape.ItemType.Name[0]) + shape.ItemType.Name.Substring(1);
-                shape.Name = propertyName + 1;
+                IModelItem root = shape;
+                while (root.Parent != null && !typeof(DiagramControl).IsAssignableFrom(root.ItemType))
+                    root = root.Parent;
+                HashSet<string> names = new HashSet<string>(GetDiagramModelItems(root).Select(x => x.Name).Where(x => !string.IsNullOrEmpty(x)));
+                int index = 1;
+                while (names.Contains(propertyName + index))
+                    index++;
+                shape.Name = propertyName + index;
             }
             return new Binding() { ElementName = shape.Name };
         }
@@ -298,6 +305,8 @@ namespace DevExpress.Xpf.Diagram.Native {
             AssignableServiceHelper2<DiagramControl, DialogService>.DoServiceAction(diagramControl, diagramControl.FindResourceByThemeKey<BindingEditorThemeKeysExtension, BindingEditorThemeKeys, DataTemplate>(BindingEditorThemeKeys.DialogServiceTemplate), service => {
                 result = ((IDialogService)service).ShowDialog(bindingEditorDialogCommands, DiagramControlLocalizer.GetString(DiagramControlStringId.SRBindingEditor), viewModel);
             });
+            if (result == clearReferenceCommand)
+                return null;
             if (result != null && !result.IsCancel)
                 return viewModel.GetBinding();
             return oldValue;
