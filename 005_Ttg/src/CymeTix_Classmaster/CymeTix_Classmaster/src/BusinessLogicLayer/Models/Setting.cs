@@ -142,6 +142,9 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 			catch (OverflowException)
 			{
 			}
+			catch (ArgumentException)
+			{
+			}
 
 			return result;
 		}
