@@ -512,7 +512,8 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 
         public override int GetHashCode()
         {
-            return (Title ?? string.Empty).GetHashCode();
+            // Equal subjects may share only the Id or only the title, so no field is common to all equal pairs.
+            return 0;
         }
 
         /// <summary>

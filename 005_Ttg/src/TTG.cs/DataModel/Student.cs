@@ -1510,10 +1510,8 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 
     public override int GetHashCode()
     {
-        int num = ((((unchecked (13*7) + SchoolClass.GetHashCode())*7 + (LastName ?? string.Empty).GetHashCode())*7 +
-                   (FirstName ?? string.Empty).GetHashCode())*7 + (Gender ?? string.Empty).GetHashCode())*7;
-        DateTime? birthday = Birthday;
-        return num + (!birthday.HasValue ? DateTime.MinValue : birthday.GetValueOrDefault()).GetHashCode();
+        // Equal students may share only the Id or only class, names, gender and birthday, so no field is common to all equal pairs.
+        return 0;
     }
 
     public void ClearRatings()

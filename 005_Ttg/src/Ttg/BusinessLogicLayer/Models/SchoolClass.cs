@@ -391,10 +391,8 @@ namespace Jalbebex.Ttg.BusinessLogicLayer.Models
 
         public override int GetHashCode()
         {
-            unchecked // Overflow is fine, just wrap
-            {
-                return (13 * 7) + (ClassName ?? String.Empty).GetHashCode();
-            }
+            // Equal classes may share only the Id or only year and name, so no field is common to all equal pairs.
+            return 0;
         }
 
         #endregion
