@@ -68,6 +68,7 @@ namespace Jalbebex.Ttg.Tests
             subject.Title = "Mathematik Laden";
             subject.Weight = 1.5m;
             subject.IsVisible5 = true;
+            subject.IsCoreSubject = true;
             subject.Save();
 
             var rating = Rating.CreateNew(student, subject, true);
@@ -86,6 +87,7 @@ namespace Jalbebex.Ttg.Tests
             var loadedSubject = DatabaseFixture.Reload(subject);
             Assert.Equal(1.5m, loadedSubject.Weight);
             Assert.True(loadedSubject.IsVisible5);
+            Assert.True(loadedSubject.IsCoreSubject);
 
             var loadedRating = DatabaseFixture.Reload(rating);
             Assert.Same(student, loadedRating.Student);
@@ -96,6 +98,19 @@ namespace Jalbebex.Ttg.Tests
             Assert.True(student.HasChanged);
             student.Save();
             Assert.Equal("Fiona", DatabaseFixture.Reload(student).FirstName);
+        }
+
+        [Fact]
+        public void TimeRatings_StartFromTheirOwnLegacyValues()
+        {
+            var student = CreateStudent(CreateSchoolClass("5f Fehlzeiten"), "Fehlzeit");
+            student.Absence = 5m;
+            student.AbsenceWithoutExcuse = 2m;
+            student.Delay = 1m;
+
+            Assert.Equal("5", student.GetAbsence());
+            Assert.Equal("2", student.GetAbsenceWithoutExcuse());
+            Assert.Equal("1", student.GetDelay());
         }
 
         [Fact]
@@ -167,6 +182,10 @@ namespace Jalbebex.Ttg.Tests
 
             var setting = Setting.Repository.First(s => s.Name == "MinClassYear");
             Assert.Equal("3", DatabaseFixture.Reload(setting).Value);
+
+            // A value whose enum name no longer exists is read as no value.
+            Setting.Repository.First(s => s.Name == "Test.ImportMode").Value = "Gelöscht";
+            Assert.Null(Setting.Get("Test.ImportMode"));
         }
 
         [Fact]

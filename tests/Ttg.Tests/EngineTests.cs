@@ -40,6 +40,13 @@ namespace Jalbebex.Ttg.Tests
             Assert.Equal(ImportMode.Full, loaded["Mode"]);
             Assert.Equal("Nachname", ((XElement)loaded["Element"]).Value);
             Assert.Contains("typeName=\"Jalbebex.Ttg.Data.ImportMode, Ttg\"", File.ReadAllText(path));
+
+            // An enum name that no longer exists is skipped, and the values after it are still read.
+            File.WriteAllText(path, File.ReadAllText(path).Replace(">Full<", ">Gelöscht<"));
+            loaded = new XmlConfiguration(path);
+            loaded.Load();
+            Assert.Null(loaded["Mode"]);
+            Assert.Equal("Nachname", ((XElement)loaded["Element"]).Value);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -99,6 +100,23 @@ namespace Jalbebex.Ttg.Tests
             rating.Current = "2";
             Assert.Equal("3", rating.GetValue(5, term));
             Assert.Throws<ArgumentOutOfRangeException>(() => rating.GetValue(14, 1));
+        }
+
+        [Fact]
+        public void EqualModels_FindEachOtherInSets()
+        {
+            var student = CreateStudent();
+            var renamed = CreateStudent();
+            renamed.Id = student.Id;
+            renamed.LastName = "Musterfrau";
+            Assert.Contains(renamed, new HashSet<Student> { student });
+
+            var textModule = TextModule.CreateNew(true);
+            textModule.Text = "liest gern.";
+            var edited = TextModule.CreateNew(true);
+            edited.Id = textModule.Id;
+            edited.Text = "liest sehr gern.";
+            Assert.Contains(edited, new HashSet<TextModule> { textModule });
         }
 
         [Fact]

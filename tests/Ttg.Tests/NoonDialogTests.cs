@@ -1,4 +1,6 @@
+using System.IO;
 using Jalbebex.Ttg.Dialogs.ViewModels;
+using Jalbebex.Ttg.Engine.IO;
 using Xunit;
 
 namespace Jalbebex.Ttg.Tests
@@ -25,6 +27,22 @@ namespace Jalbebex.Ttg.Tests
             Assert.False(viewModel.CanProceed);
             viewModel.AdminPasswordConfirmation = "Password";
             Assert.True(viewModel.CanProceed);
+        }
+
+        [Fact]
+        public void Teamwork_SavedBeforeTheUsersAreLoaded_KeepsTheFavorites()
+        {
+            string favorites = Path.Combine(Folder.DynamicData, "Teamwork.Favorites");
+            File.WriteAllLines(favorites, new[] { "frau.berg" });
+            try
+            {
+                Assert.True(new Noon.NoonViewModel().Save());
+                Assert.Equal(new[] { "frau.berg" }, File.ReadAllLines(favorites));
+            }
+            finally
+            {
+                File.Delete(favorites);
+            }
         }
     }
 }

@@ -196,6 +196,15 @@ namespace Jalbebex.Ttg.Tests
             Assert.False(new TextDatabase().Load(path, out _));
         }
 
+        [Fact]
+        public void TextDatabase_RefusesAHeaderRowWithANameTwice()
+        {
+            string path = Path.Combine(folder, "doppelt.csv");
+            File.WriteAllText(path, "Name;Vorname;Name\r\nLange;Anna;Lange\r\n");
+
+            Assert.False(new TextDatabase { HasHeaders = true }.Load(path, out _));
+        }
+
         private static void Map(DynamicTransferViewModel viewModel, string field, string column)
         {
             int index = viewModel.ColumnMapping.SourceColumns.IndexOf(viewModel.ColumnMapping.SourceColumns.First(c => c.Name == field));
