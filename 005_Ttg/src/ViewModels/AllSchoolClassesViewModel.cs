@@ -188,7 +188,7 @@ namespace Jalbebex.Ttg.ViewModels
 
 			if (Dialog.ShowProtection("Markierte Klassen löschen (" + SelectedSchoolClasses.Count + ")",
 				"Alle markierten Klassen und die dazugehörigen Schüler werden gelöscht.",
-				"Löschen", "Nicht löschen") != DialogResult.Yes)
+				"Löschen", "Nicht löschen") != DialogResult.Positive)
 				return;
 
 			var grid = (DevExpress.Xpf.Grid.GridControl)parameter;

@@ -536,7 +536,7 @@ namespace Jalbebex.Ttg.ViewModels
             // Eine Klasse auswählen, um die Schüler zu verschieben
             var schoolClasses = SchoolClass.Repository.Where(c => c != CurrentSchoolClass).Sort().ToArray();
 
-            if (Dialog.ListBox("Wechsel in andere Klasse (keine Versetzung)", "Zielklasse", schoolClasses, out SchoolClass targetSchoolClass, "Wechseln", "Nicht wechseln", null) != DialogResult.OK)
+            if (Dialog.ListBox("Wechsel in andere Klasse (keine Versetzung)", "Zielklasse", schoolClasses, out SchoolClass targetSchoolClass, "Wechseln", "Nicht wechseln", null) != DialogResult.Positive)
                 return;
 
             RaiseDataUpdateStarted();

@@ -166,7 +166,7 @@ namespace Jalbebex.Ttg.ViewModels
 			string inputBox = String.Empty;
 
 			while (true) {
-				if (Dialog.InputBox("Bitte geben Sie eine Bezeichnung für die neue Ansicht ein.", "Bezeichnung", ref inputBox) != DialogResult.Ok) {
+				if (Dialog.InputBox("Bitte geben Sie eine Bezeichnung für die neue Ansicht ein.", "Bezeichnung", ref inputBox) != DialogResult.Positive) {
 					inputBox = null;
 					break;
 				}
@@ -223,7 +223,7 @@ namespace Jalbebex.Ttg.ViewModels
 			string inputBox = CurrentView;
 
 			while (true) {
-				if (Dialog.InputBox("Bitte geben Sie die neue Bezeichnung für die Ansicht ein.", "Neue Bezeichnung", ref inputBox) != DialogResult.Ok) {
+				if (Dialog.InputBox("Bitte geben Sie die neue Bezeichnung für die Ansicht ein.", "Neue Bezeichnung", ref inputBox) != DialogResult.Positive) {
 					inputBox = null;
 					break;
 				}

@@ -107,7 +107,7 @@ namespace Jalbebex.Ttg.ViewModels
             "Ändern",
             "Nicht ändern");
 
-          if (result != DialogResult.FirstButton)
+          if (result != DialogResult.Positive)
           {
             RaisePropertyChanged("ClassYear");
             return;
@@ -491,7 +491,7 @@ namespace Jalbebex.Ttg.ViewModels
         "Löschen",
         "Nicht löschen");
 
-      if (result == DialogResult.FirstButton)
+      if (result == DialogResult.Positive)
       {
         this.SchoolClass.Delete();
 
@@ -553,7 +553,7 @@ namespace Jalbebex.Ttg.ViewModels
         "Aktivieren",
         "Nicht aktivieren");
 
-      if (result != DialogResult.FirstButton)
+      if (result != DialogResult.Positive)
         return;
 
       // Remove inactive flag.
@@ -584,7 +584,7 @@ namespace Jalbebex.Ttg.ViewModels
         "Deaktivieren",
         "Nicht deaktivieren");
 
-      if (result != DialogResult.FirstButton)
+      if (result != DialogResult.Positive)
         return;
 
       // Append inactive flag.

@@ -1402,7 +1402,7 @@ namespace Jalbebex.Ttg.ViewModels
         {
             var classes = Models.SchoolClass.Repository.Where(c => (c != this.SchoolClass)).Sort().ToArray();
 
-            if (Dialog.ListBox("Wechsel in andere Klasse (keine Versetzung)", "Zielklasse", classes, out Models.SchoolClass schoolClass, "Wechseln", "Nicht wechseln") != DialogResult.Affirmative)
+            if (Dialog.ListBox("Wechsel in andere Klasse (keine Versetzung)", "Zielklasse", classes, out Models.SchoolClass schoolClass, "Wechseln", "Nicht wechseln") != DialogResult.Positive)
                 return;
                 
             this.SchoolClass = schoolClass;

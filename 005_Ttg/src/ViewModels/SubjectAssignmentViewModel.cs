@@ -245,7 +245,7 @@ namespace Jalbebex.Ttg.ViewModels
             {
                 var subjectTitle = string.Empty;
                 var dialogResult = Dialog.InputBox("Neues Fach hinzufügen", "Fachbezeichnung", ref subjectTitle);
-                if (dialogResult != DialogResult.Yes)
+                if (dialogResult != DialogResult.Positive)
                 {
                     break;
                 }
@@ -325,7 +325,7 @@ namespace Jalbebex.Ttg.ViewModels
         private void RemoveSubject(object parameter)
         {
             var result = Dialog.ShowProtection("Markiertes Fach entfernen", "Das markierte Fach inklusive der zugehörigen Bewertungen jedes Schülers in diesem Fach werden entfernt.", "Entfernen", "Nicht entfernen");
-            if (result == DialogResult.Yes)
+            if (result == DialogResult.Positive)
             {
                 using (new WaitDialog("Das markierte Fach wird entfernt...", null, true))
                 {
@@ -373,7 +373,7 @@ namespace Jalbebex.Ttg.ViewModels
                 "Die zugrundeliegende Vorlage haben Sie bereits mit dem letzten Update erhalten.\n\n" +
                 "Wichtig:\nDie Gesamtkonferenz muss zuvor den Beschluss gefasst haben, das Berichtszeugnis zu verwenden.",
                 "Einrichten", "Nicht einrichten");
-            if (result != DialogResult.Yes)
+            if (result != DialogResult.Positive)
             {
                 return;
             }

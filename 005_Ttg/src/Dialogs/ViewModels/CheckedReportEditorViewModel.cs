@@ -318,7 +318,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
         {
             var viewModel = new SubjectSelectionViewModel(1, true, false, true);
             var view = new SubjectSelectionView();
-            if (Dialog.Show(viewModel, view, "Einfügen", "Nicht einfügen", true, null) != DialogResult.Ok ||
+            if (Dialog.Show(viewModel, view, "Einfügen", "Nicht einfügen", true, null) != DialogResult.Positive ||
                 !viewModel.Subjects.Any(s => s.IsSelected))
             {
                 return;

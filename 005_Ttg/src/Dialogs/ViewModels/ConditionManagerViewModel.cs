@@ -196,7 +196,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
         private void RenameCondition(Object parameter)
         {
             var content = this.SelectedCondition.Name;
-            if (Dialog.InputBox("Formatierungsbedingung umbenennen", "Bezeichnung", ref content) == DialogResult.OK)
+            if (Dialog.InputBox("Formatierungsbedingung umbenennen", "Bezeichnung", ref content) == DialogResult.Positive)
             {
                 this.SelectedCondition.Name = content;
                 this.SelectedCondition.Save();

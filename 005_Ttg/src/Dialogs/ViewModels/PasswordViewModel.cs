@@ -102,7 +102,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 				{
 					var result = Dialog.ShowProtection("Passwortänderung", string.Empty, "Ändern", "Nicht ändern");
 
-					if (result == DialogResult.Result1)
+					if (result == DialogResult.Positive)
 					{
 						if (AccessPassword.Set(path, NewPassword, CurrentPassword))
 						{

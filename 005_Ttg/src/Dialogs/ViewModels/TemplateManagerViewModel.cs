@@ -182,7 +182,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
 
             while (true)
             {
-                if (Dialog.InputBox("Vorlage umbenennen", "Neue Bezeichnung", ref name) != DialogResult.OK)
+                if (Dialog.InputBox("Vorlage umbenennen", "Neue Bezeichnung", ref name) != DialogResult.Positive)
                 {
                     return;
                 }
@@ -250,7 +250,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             {
                 var name = string.Empty;
 
-                if (Dialog.InputBox("Bezeichnung der neuen Vorlage", "Bezeichnung", ref name) != DialogResult.OK)
+                if (Dialog.InputBox("Bezeichnung der neuen Vorlage", "Bezeichnung", ref name) != DialogResult.Positive)
                 {
                     return null;
                 }
@@ -305,7 +305,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             var model = new GradesBlockCreationViewModel();
             var view = new GradesBlockCreationView();
 
-            if (Dialog.Show(model, view, "Erstellen", "Nicht erstellen") == DialogResult.OK)
+            if (Dialog.Show(model, view, "Erstellen", "Nicht erstellen") == DialogResult.Positive)
             {
                 using (var report = new XtraReport())
                 {
@@ -439,7 +439,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
             var model = new DetailCreationViewModel();
             var view = new DetailCreationView();
 
-            if (Dialog.Show(model, view, "Erstellen", "Nicht erstellen") == DialogResult.OK)
+            if (Dialog.Show(model, view, "Erstellen", "Nicht erstellen") == DialogResult.Positive)
             {
                 using (var report = new XtraReport())
                 {

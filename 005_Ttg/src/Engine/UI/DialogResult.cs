@@ -8,13 +8,6 @@ namespace Jalbebex.Ttg.Engine.UI
         Positive = 0,
         Negative = 1,
         Neutral = 2,
-
-        OK = Positive,
-        Ok = Positive,
-        Yes = Positive,
-        FirstButton = Positive,
-        Result1 = Positive,
-        Affirmative = Positive,
     }
 
     public static class DialogResultExtensions

@@ -107,7 +107,7 @@ namespace Jalbebex.Ttg.Engine.UI.ViewModels
         private void AddEntry(object parameter)
         {
             string text = string.Empty;
-            while (Dialog.InputBox("Platzhalter hinzufügen", "Inhalt", ref text) == DialogResult.OK)
+            while (Dialog.InputBox("Platzhalter hinzufügen", "Inhalt", ref text) == DialogResult.Positive)
             {
                 if (!Entries.Contains(text))
                 {
@@ -123,7 +123,7 @@ namespace Jalbebex.Ttg.Engine.UI.ViewModels
         {
             Release.Require(CurrentEntryIndex >= 0 && CurrentEntryIndex <= (Entries.Count - 1));
             string text = Entries[CurrentEntryIndex];
-            while (Dialog.InputBox("Platzhalter ändern", "Neuer Inhalt", ref text) == DialogResult.OK)
+            while (Dialog.InputBox("Platzhalter ändern", "Neuer Inhalt", ref text) == DialogResult.Positive)
             {
                 if (!Entries.Contains(text))
                 {
