@@ -73,19 +73,7 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
                 if (this.currentEntry != value)
                 {
                     this.currentEntry = value;
-                    this.sentenceCount = 0;
-                    if (this.currentEntry != null)
-                    {
-                        for (int i = this.Entries.IndexOf(this.currentEntry) + 1; i < this.Entries.Count; i++)
-                        {
-                            if (this.Entries[i].Type != CheckedReportEntryType.Sentence)
-                            {
-                                break;
-                            }
-
-                            this.sentenceCount++;
-                        }
-                    }
+                    this.UpdateSentenceCount();
 
                     this.RaisePropertyChanged("CurrentEntry");
                     this.RaisePropertyChanged("CurrentEntryCheckMarkCount");
@@ -271,9 +259,17 @@ namespace Jalbebex.Ttg.Dialogs.ViewModels
         private void UpdateSentenceCount()
         {
             this.sentenceCount = 0;
-            for (int i = this.Entries.IndexOf(this.CurrentEntry) + 1; i < this.Entries.Count && this.Entries[i].Type == CheckedReportEntryType.Sentence; i++)
+            if (this.currentEntry != null)
             {
-                this.sentenceCount++;
+                for (int i = this.Entries.IndexOf(this.currentEntry) + 1; i < this.Entries.Count; i++)
+                {
+                    if (this.Entries[i].Type != CheckedReportEntryType.Sentence)
+                    {
+                        break;
+                    }
+
+                    this.sentenceCount++;
+                }
             }
         }
 
