@@ -44,11 +44,7 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
             {
                 var oldItem = this.list[index];
                 this.list[index] = value;
-                var handler = this.CollectionChanged;
-                if (handler != null)
-                {
-                    handler(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value, oldItem, index));
-                }
+                OnCollectionChanged(NotifyCollectionChangedAction.Replace, value, oldItem, index);
             }
         }
 
@@ -179,6 +175,15 @@ namespace Jalbebex.Ttg.Engine.BusinessLogicLayer
             if (handler != null)
             {
                 handler(this, new NotifyCollectionChangedEventArgs(action, changedItem, index));
+            }
+        }
+
+        protected void OnCollectionChanged(NotifyCollectionChangedAction action, T newItem, T oldItem, int index)
+        {
+            var handler = this.CollectionChanged;
+            if (handler != null)
+            {
+                handler(this, new NotifyCollectionChangedEventArgs(action, newItem, oldItem, index));
             }
         }
 
