@@ -747,6 +747,8 @@ namespace Jalbebex.Ttg.ViewModels
                     var encoderParams2 = new EncoderParameters(1);
                     encoderParams2.Param[0] = new EncoderParameter(encoder2, quality);
 
+                    originalMemoryStream.Position = 0;
+                    compressedMemoryStream.SetLength(0);
                     using (var compressedImage = Image.FromStream(originalMemoryStream))
                         compressedImage.Save(compressedMemoryStream, codecInfo2, encoderParams2);
 
@@ -762,6 +764,8 @@ namespace Jalbebex.Ttg.ViewModels
                     return;
                 }
 
+                originalMemoryStream.Position = 0;
+                compressedMemoryStream.Position = 0;
                 if (compressedMemoryStream.Length == 0)
                 {
                     richEdit.Document.InsertPicture(richEdit.Document.CaretPosition, Image.FromStream(originalMemoryStream));
