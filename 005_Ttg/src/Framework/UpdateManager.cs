@@ -295,10 +295,10 @@ namespace Jalbebex.Ttg.Framework
 		{
 			using (var client = new System.Net.WebClient())
 			{
-				var updatePath = "http://updates.example/ttg/Update/Updates.xml";
+				var updatePath = "https://updates.example/ttg/Update/Updates.xml";
 				if (File.Exists(Path.Combine(Folder.DynamicData, "TestUpdates.on")))
 				{
-					updatePath = "http://updates.example/ttg/Update/TestUpdates.xml";
+					updatePath = "https://updates.example/ttg/Update/TestUpdates.xml";
 				}
 
 				try
