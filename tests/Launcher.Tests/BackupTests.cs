@@ -34,11 +34,17 @@ namespace Launcher.Tests
             string path = Path.Combine(NewFolder(), "Sicherung" + Backup.Extension);
             FillData(data, "Schülerdaten");
 
-            Backup.Create(data, path, encrypted, null);
+            Backup.Create(data, path, encrypted ? "Kennwort" : null, null);
             File.WriteAllText(Path.Combine(data, "AppConfig.xml"), "geändert");
             File.WriteAllText(Path.Combine(data, "Neu.txt"), "neu");
             Directory.Delete(Path.Combine(data, "Documentations"), true);
-            Backup.Restore(path, data, null);
+            if (encrypted)
+            {
+                // Another password does not open the backup, and the data stay as they are.
+                Assert.ThrowsAny<Exception>(() => Backup.Restore(path, data, null, "anderes Kennwort"));
+                Assert.True(File.Exists(Path.Combine(data, "Neu.txt")));
+            }
+            Backup.Restore(path, data, null, "Kennwort");
 
             byte[] bytes = File.ReadAllBytes(path);
             Assert.Equal(!encrypted, bytes[0] == 'P' && bytes[1] == 'K');
@@ -72,10 +78,10 @@ namespace Launcher.Tests
             string path = Path.Combine(NewFolder(), "Sicherung" + Backup.Extension);
             FillData(data, "Schülerdaten");
 
-            Backup.Create(data, path, true, database);
+            Backup.Create(data, path, "Kennwort", database);
             Query("DELETE FROM Rating; DELETE FROM Student WHERE Name = 'Ben'; UPDATE Student SET Name = 'geändert', Absence = 0;" +
                   "INSERT INTO Student VALUES ('a0eebc99-9c0b-4ef8-bb6d-6bb9bd380a11', 'Neu', 1, NULL, 1);");
-            Backup.Restore(path, data, database);
+            Backup.Restore(path, data, database, "Kennwort");
 
             Assert.Equal("Anna Müller|2.50|2015-03-04|1;Ben|0.00|-|0",
                 Query("SELECT GROUP_CONCAT(CONCAT_WS('|', Name, Absence, IFNULL(DATE(Birthday), '-'), IsActive) ORDER BY Name SEPARATOR ';') FROM Student"));
@@ -85,7 +91,7 @@ namespace Launcher.Tests
             // A table of the backup that the database no longer has: nothing is replaced.
             Query("DROP TABLE Rating; UPDATE Student SET Name = 'geändert';");
             File.WriteAllText(Path.Combine(data, "Neu.txt"), "neu");
-            Assert.ThrowsAny<System.Data.Common.DbException>(() => Backup.Restore(path, data, database));
+            Assert.ThrowsAny<System.Data.Common.DbException>(() => Backup.Restore(path, data, database, "Kennwort"));
             Assert.Equal(2L, Convert.ToInt64(Query("SELECT COUNT(*) FROM Student WHERE Name = 'geändert'")));
             Assert.True(File.Exists(Path.Combine(data, "Neu.txt")));
         }
@@ -96,11 +102,11 @@ namespace Launcher.Tests
             string data = NewFolder();
             string path = Path.Combine(NewFolder(), "Kaputt" + Backup.Extension);
             FillData(data, "Schülerdaten");
-            Backup.Create(data, path, true, null);
+            Backup.Create(data, path, "Kennwort", null);
             byte[] bytes = File.ReadAllBytes(path);
             File.WriteAllBytes(path, bytes.Take(bytes.Length / 2).ToArray());
 
-            Assert.ThrowsAny<System.Exception>(() => Backup.Restore(path, data, null));
+            Assert.ThrowsAny<System.Exception>(() => Backup.Restore(path, data, null, "Kennwort"));
             File.WriteAllText(path, "keine Sicherung");
             Assert.Throws<InvalidDataException>(() => Backup.Restore(path, data, null));
 

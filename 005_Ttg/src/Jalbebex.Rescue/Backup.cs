@@ -13,6 +13,7 @@ using Jalbebex.Ttg.DataAccessLayer;
 using Jalbebex.Ttg.Engine.DataAccessLayer;
 using Jalbebex.Ttg.Engine.Framework;
 using Jalbebex.Ttg.Engine.IO;
+using Jalbebex.Ttg.Engine.UI;
 
 namespace Jalbebex.Rescue
 {
@@ -33,11 +34,6 @@ namespace Jalbebex.Rescue
         /// Verschlüsselte Sicherungen beginnen mit dieser Kennung, danach folgen Salt und IV.
         /// </summary>
         private static readonly byte[] EncryptedHeader = Encoding.ASCII.GetBytes("TTGBAK1");
-
-        /// <summary>
-        /// Fester Schlüssel, damit eine verschlüsselte Sicherung auf jedem Rechner eingelesen werden kann.
-        /// </summary>
-        private const string Password = "TLH to Go Datensicherung";
 
         /// <summary>
         /// Legt eine Notfallsicherung des Datenordners und der Datenbank an.
@@ -61,7 +57,7 @@ namespace Jalbebex.Rescue
         public static FileInfo CreateEmergencyBackup(string dataFolder, string backupFolder, DatabaseProvider database)
         {
             string path = Path.Combine(backupFolder, string.Format(EmergencyBackupName, DateTime.Now));
-            Create(dataFolder, path, false, database);
+            Create(dataFolder, path, null, database);
             return new FileInfo(path);
         }
 
@@ -82,7 +78,7 @@ namespace Jalbebex.Rescue
         }
 
         /// <summary>
-        /// Fragt nach dem Speicherort und legt dort eine Datensicherung an.
+        /// Fragt nach dem Speicherort (und für eine verschlüsselte Sicherung nach dem Kennwort) und legt dort eine Datensicherung an.
         /// </summary>
         public static void CreateManualBackup(bool encrypted = false)
         {
@@ -96,10 +92,20 @@ namespace Jalbebex.Rescue
             if (dialog.ShowDialog() != true)
                 return;
 
+            string password = null, repeatedPassword = null;
+            if (encrypted && (Dialog.PasswordBox("Verschlüsselte Datensicherung", "Kennwort für die Sicherung:", ref password) != DialogResult.Positive || string.IsNullOrEmpty(password)
+                || Dialog.PasswordBox("Verschlüsselte Datensicherung", "Kennwort wiederholen:", ref repeatedPassword) != DialogResult.Positive))
+                return;
+            if (password != repeatedPassword)
+            {
+                MessageBox.Show("Die Kennwörter stimmen nicht überein. Die Datensicherung wurde nicht angelegt.", "TLH to Go", MessageBoxButton.OK, MessageBoxImage.Warning);
+                return;
+            }
+
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
-                Create(Folder.DynamicData, dialog.FileName, encrypted, DataAccessManager.Provider as MySqlProvider);
+                Create(Folder.DynamicData, dialog.FileName, password, DataAccessManager.Provider as MySqlProvider);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
@@ -138,12 +144,17 @@ namespace Jalbebex.Rescue
                     "TLH to Go", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                 return false;
 
+            string password = null;
+            using (FileStream file = File.OpenRead(path))
+                if (IsEncrypted(file) && Dialog.PasswordBox("Verschlüsselte Datensicherung", "Kennwort der Sicherung:", ref password) != DialogResult.Positive)
+                    return false;
+
             Mouse.OverrideCursor = Cursors.Wait;
             try
             {
                 var database = DataAccessManager.Provider as MySqlProvider;
                 CreateEmergencyBackup(Folder.DynamicData, Folder.DynamicBackups, database);
-                Restore(path, Folder.DynamicData, database);
+                Restore(path, Folder.DynamicData, database, password);
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException || ex is InvalidDataException || ex is CryptographicException || ex is DataException || ex is System.Data.Common.DbException)
             {
@@ -163,19 +174,20 @@ namespace Jalbebex.Rescue
         /// <summary>
         /// Packt den Datenordner und die Tabellen der Datenbank in eine ZIP-Datei, die auf Wunsch mit AES verschlüsselt wird.
         /// </summary>
+        /// <param name="password">Das Kennwort, aus dem der Schlüssel gebildet wird, oder <b>null</b> für eine unverschlüsselte Sicherung.</param>
         /// <param name="database">Die Datenbank, deren Tabellen gesichert werden, oder <b>null</b>.</param>
-        public static void Create(string dataFolder, string path, bool encrypted, DatabaseProvider database)
+        public static void Create(string dataFolder, string path, string password, DatabaseProvider database)
         {
             using (FileStream file = File.Create(path))
             {
-                if (!encrypted)
+                if (password == null)
                 {
                     WriteArchive(file, dataFolder, database);
                     return;
                 }
 
                 byte[] salt = RandomNumberGenerator.GetBytes(16);
-                using (System.Security.Cryptography.Aes aes = CreateAes(salt))
+                using (System.Security.Cryptography.Aes aes = CreateAes(salt, password))
                 {
                     file.Write(EncryptedHeader);
                     file.Write(salt);
@@ -191,20 +203,21 @@ namespace Jalbebex.Rescue
         /// <summary>
         /// Ersetzt den Inhalt des Datenordners und die Zeilen der Datenbank durch den Inhalt der Sicherung.
         /// </summary>
-        /// <exception cref="InvalidDataException">Die Datei ist keine Sicherung.</exception>
-        public static void Restore(string path, string dataFolder, DatabaseProvider database)
+        /// <param name="password">Das Kennwort einer verschlüsselten Sicherung.</param>
+        /// <exception cref="InvalidDataException">Die Datei ist keine Sicherung, oder das Kennwort ist falsch.</exception>
+        /// <exception cref="CryptographicException">Das Kennwort ist falsch.</exception>
+        public static void Restore(string path, string dataFolder, DatabaseProvider database, string password = null)
         {
             using (FileStream file = File.OpenRead(path))
             {
-                var header = new byte[EncryptedHeader.Length];
                 Stream stream = file;
-                if (file.Read(header, 0, header.Length) == header.Length && header.SequenceEqual(EncryptedHeader))
+                if (IsEncrypted(file))
                 {
                     byte[] salt = new byte[16];
                     byte[] iv = new byte[16];
                     file.ReadExactly(salt);
                     file.ReadExactly(iv);
-                    using (System.Security.Cryptography.Aes aes = CreateAes(salt))
+                    using (System.Security.Cryptography.Aes aes = CreateAes(salt, password))
                     {
                         stream = new MemoryStream();
                         using (var cryptoStream = new CryptoStream(file, aes.CreateDecryptor(aes.Key, iv), CryptoStreamMode.Read))
@@ -236,6 +249,12 @@ namespace Jalbebex.Rescue
                     }
                 }
             }
+        }
+
+        private static bool IsEncrypted(Stream file)
+        {
+            var header = new byte[EncryptedHeader.Length];
+            return file.Read(header, 0, header.Length) == header.Length && header.SequenceEqual(EncryptedHeader);
         }
 
         private static void WriteArchive(Stream stream, string dataFolder, DatabaseProvider database)
@@ -336,10 +355,10 @@ namespace Jalbebex.Rescue
             }
         }
 
-        private static System.Security.Cryptography.Aes CreateAes(byte[] salt)
+        private static System.Security.Cryptography.Aes CreateAes(byte[] salt, string password)
         {
             System.Security.Cryptography.Aes aes = System.Security.Cryptography.Aes.Create();
-            aes.Key = Rfc2898DeriveBytes.Pbkdf2(Password, salt, 100000, HashAlgorithmName.SHA256, 32);
+            aes.Key = Rfc2898DeriveBytes.Pbkdf2(password, salt, 100000, HashAlgorithmName.SHA256, 32);
             return aes;
         }
     }
